@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no data; the constructor does nothing.
+/// </summary>
+public class CharacterProfileModel
+{
+    public CharacterProfileModel()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// PLAYER is 0, the value of an unassigned marker.
+/// </summary>
+public enum MiniMapMarkerType
+{
+	PLAYER,
+	ENEMY,
+	DEAD
+}

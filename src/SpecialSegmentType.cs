@@ -1,0 +1,9 @@
+public enum SpecialSegmentType
+{
+    /// <summary>
+    /// START is 0, the value of an unassigned SpecialSegmentType.
+    /// </summary>
+    START,
+    END,
+    EMPTY
+}

@@ -1,0 +1,10 @@
+public enum UITransitionDirection
+{
+	/// <summary>
+	/// TOP is 0, the value of an unassigned direction.
+	/// </summary>
+	TOP,
+	BOTTOM,
+	LEFT,
+	RIGHT
+}
