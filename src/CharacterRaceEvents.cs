@@ -23,7 +23,7 @@ public class CharacterRaceEvents : CharacterBehaviour, IGameEvent
 		{
 			var character = e.character;
 			// Death statistics count only for the local player's own character in networked races.
-			if (character == null || !m_character.IsPlayer || m_character != character || User.Current == null || NetworkManager.raceType == RaceType.SINGLE)
+			if (character == null || !m_character.IsPlayer || m_character != character || User.Current == null || NetworkManager.raceType == RaceType.SINGLE_USER)
 			{
 				return;
 			}
@@ -48,7 +48,7 @@ public class CharacterRaceEvents : CharacterBehaviour, IGameEvent
 		this.On<PlayerEvent>("PERFORM_KILL", (e) =>
 		{
 			var character = e.character;
-			if (character != m_character || User.Current == null || NetworkManager.raceType == RaceType.SINGLE)
+			if (character != m_character || User.Current == null || NetworkManager.raceType == RaceType.SINGLE_USER)
 			{
 				return;
 			}

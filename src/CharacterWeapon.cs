@@ -267,13 +267,13 @@ public class CharacterWeapon : CharacterBehaviour, IGameEvent
 
             totalEquipedSkills++;
 
-            // Active cards wait in the queue in slot order; buff and debuff cards are cast at
-            // once; other types are only counted.
+            // Active cards wait in the queue in slot order; passive and triggered cards are cast
+            // at once.
             if (card.CardType == (int)SkillCardType.ACTIVE)
             {
                 ActiveSkills.Enqueue(CardsInRace[i]);
             }
-            else if (card.CardType == (int)SkillCardType.BUFF || card.CardType == (int)SkillCardType.DEBUFF)
+            else if (card.CardType == (int)SkillCardType.PASSIVE || card.CardType == (int)SkillCardType.TRIGGERED)
             {
                 DashLegends.SkillSystem.Cast(CardsInRace[i].SkillID, m_character.gameObject);
             }

@@ -31,7 +31,7 @@ public class CollectablePlaceholder : MonoBehaviour, IGameEvent
 	    item.transform.SetParent(obj.transform);
 		CollectablePlaceholder ph = obj.AddComponent<CollectablePlaceholder>();
 		ph.Type = item.Type;
-		if(ph.Type == CollectableType.PRESSURE)
+		if(ph.Type == CollectableType.WEAPON)
 		    LevelDesignEvent.Emit("ORB_CREATED", item.transform, 0f, string.Empty, DashLegends.LevelTheme.JUNGLE);
 		ph.template = item;
 

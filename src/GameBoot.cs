@@ -354,7 +354,7 @@ public class GameBoot : Photon.MonoBehaviour, IGameEvent
 	public static bool IsNetworkTimedout()
 	{
 		// Returns false if the app will reload anyway, or if no race is in progress.
-		if(IsBackgroundTooLong() || NetworkManager.raceType == PlayerRaceType.NONE) 
+		if(IsBackgroundTooLong() || NetworkManager.raceType == RaceType.NONE) 
 		{
 			return false;
 		}

@@ -96,7 +96,7 @@ public class LevelDecoration : MonoBehaviour, IGameEvent
             Quaternion originalRot = transform.localRotation;
             //If the type of decoration is cinematics dont apply scale and rotations..
             //This is a temporary workaroud and will have to change in the future
-            if (m_type == DecorationType.EYECANDY)
+            if (m_type == DecorationType.DECORATIONS)
             {
                 if (randomScale)
                 {

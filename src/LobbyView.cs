@@ -102,7 +102,7 @@ public class LobbyView : BaseView, IGameEvent
         // race.
         if (racePassword == null)
         {
-            raceType = UserPolicy.IsFirstTimeUser() ? RaceType.FIRST_TIME : RaceType.RACE;
+            raceType = UserPolicy.IsFirstTimeUser() ? RaceType.SINGLE_USER : RaceType.RACE;
         }
         else
         {
@@ -799,7 +799,7 @@ public class LobbyView : BaseView, IGameEvent
                 continue;
             }
 
-            if (cc.Bot.ShouldUseSkill == BotShouldUseSkill.NOT_SPECIFIED)
+            if (cc.Bot.ShouldUseSkill == BotShouldUseSkill.NOTSET)
             {
                 var prob = UnityEngine.Random.value;
                 // Decided once per bot: Random.value above 0.6 makes about 40% of bots use skills

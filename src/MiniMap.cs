@@ -148,7 +148,7 @@ public class MiniMap : View
 		foreach (var p in players)
 		{
 			var character = p.CharacterController();
-			AddTarget(p, character.IsPlayer ? MiniMapMarkerType.PLAYER : MiniMapMarkerType.OPPONENT, character.InventoryID);
+			AddTarget(p, character.IsPlayer ? MiniMapMarkerType.PLAYER : MiniMapMarkerType.ENEMY, character.InventoryID);
 		}
 
 		// show

@@ -919,8 +919,8 @@ public class ShopView : BaseView, IGameEvent
 			// After 3.2 seconds the character returns to idle.
 			Timer.Wait(3.2f).Tag("charcterAnimIdle").Unique().OnComplete(()=>{
 
-				// Chance of each expression: IDLE 50%, IDLE_1 25%, IDLE_2 25%.
-				FaceExpressionType type = (UnityEngine.Random.value > 0.5f ? FaceExpressionType.IDLE_1 : FaceExpressionType.IDLE_2);
+				// IDLE is the only idle expression, so the face always goes back to IDLE.
+				FaceExpressionType type = FaceExpressionType.IDLE;
 
 				type = UnityEngine.Random.value > 0.5f ? type : FaceExpressionType.IDLE;
 				

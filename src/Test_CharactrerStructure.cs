@@ -29,10 +29,10 @@ public class Test_CharactrerStructure: MonoBehaviour
         states.Add("HAND_OPEN_RIGHT");
 
         List<int> faces = new List<int>();
-        faces.Add((int)FaceExpressionType.EXCITED);
-        faces.Add((int)FaceExpressionType.FREEZED);
-        faces.Add((int)FaceExpressionType.EVIL_SMIRK);
-        faces.Add((int)FaceExpressionType.NONE);
+        faces.Add((int)FaceExpressionType.HAPPY);
+        faces.Add((int)FaceExpressionType.DEAD);
+        faces.Add((int)FaceExpressionType.EVIL);
+        faces.Add((int)FaceExpressionType.IDLE);
 
         string valkyrieInventory = "Valkyrie";
 

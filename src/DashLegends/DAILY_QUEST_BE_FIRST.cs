@@ -31,8 +31,8 @@ namespace DashLegends
 			this.On(
 				"ON_FINISHED_RACE",
 				(UserEvent e) => {
-					// Races of type Invalid never add progress.
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					// Outside a race (RaceType.NONE) no progress is added.
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					quest.AddProgress(firstPlace);

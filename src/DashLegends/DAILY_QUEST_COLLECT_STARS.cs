@@ -19,7 +19,7 @@ namespace DashLegends
 			this.On(
 				SkillEvent.ON_GIVE_STARS,
 				(SkillEvent e) => {
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					// Star amounts are truncated to whole numbers each time they are added.
@@ -30,7 +30,7 @@ namespace DashLegends
 			this.On(
 				"ON_FINISHED_RACE",
 				(UserEvent e) => {
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					quest.AddProgress(starsCollected);

@@ -25,7 +25,7 @@ namespace DashLegends
 			this.On(
 				SkillEvent.ON_GIVE_STARS,
 				(SkillEvent e) => {
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					starsCollected += e.amount;
@@ -35,7 +35,7 @@ namespace DashLegends
 			this.On(
 				"TARGET_COLLECTABLE_STAR",
 				(PlayerEvent e) => {
-					if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == UserRaceType.Invalid)
+					if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					// Each collectable star the local player picks up adds one.
@@ -46,7 +46,7 @@ namespace DashLegends
 			this.On(
 				"ON_FINISHED_RACE",
 				(UserEvent e) => {
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					quest.AddProgress((int)starsCollected);

@@ -12,7 +12,7 @@ namespace DashLegends
 			this.On(
 				"RACE_STARTED",
 				(RaceEvent e) => {
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					deaths = 0;
 				}
@@ -21,7 +21,7 @@ namespace DashLegends
 			this.On(
 				"PLAYER_KILLED_BY",
 				(PlayerEvent e) => {
-					if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == UserRaceType.Invalid)
+					if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == RaceType.NONE)
 						return;
 
 					// Deaths caused by the player's own weapons are not counted.
@@ -36,7 +36,7 @@ namespace DashLegends
 				"ON_FINISHED_RACE",
 				(UserEvent e) => {
 
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					quest.AddProgress(deaths);

@@ -21,7 +21,7 @@ namespace DashLegends
 				"RACE_STARTED",
 				(RaceEvent e) => {
 
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					// newWeapons sets both the saved parameter index and the progress for this
@@ -35,7 +35,7 @@ namespace DashLegends
 				(SkillEvent e) => {
 
 					// Only counts hits the local player makes on someone else.
-					if (NetworkManager.raceType == UserRaceType.Invalid || e.target == RaceWorld.LocalCharacter.gameObject || e.caster != RaceWorld.LocalCharacter.gameObject)
+					if (NetworkManager.raceType == RaceType.NONE || e.target == RaceWorld.LocalCharacter.gameObject || e.caster != RaceWorld.LocalCharacter.gameObject)
 						return;
 					
 					if (!weapons.Contains(e.weapon))
@@ -56,7 +56,7 @@ namespace DashLegends
 			this.On(
 				"ON_FINISHED_RACE",
 				(UserEvent e) => {
-					if (NetworkManager.raceType == UserRaceType.Invalid)
+					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
 					quest.AddProgress(newWeapons);

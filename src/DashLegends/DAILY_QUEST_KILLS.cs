@@ -23,7 +23,7 @@ namespace DashLegends
 			this.On<PlayerEvent>("PERFORM_KILL", delegate (PlayerEvent e)
 			{
 				// Kills by other racers and kills in offline races do not count.
-				if (NetworkManager.raceType == EnumRaceType.LOCAL || e.character != RaceWorld.LocalCharacter)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE || e.character != RaceWorld.LocalCharacter)
 				{
 					return; 
 				}
@@ -32,7 +32,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -23,7 +23,7 @@ namespace DashLegends
 
 			this.On<PlayerEvent>("PERFORM_KILL", delegate (PlayerEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL || e.character != RaceWorld.LocalCharacter)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE || e.character != RaceWorld.LocalCharacter)
 				{
 					return; 
 				}
@@ -39,7 +39,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -12,7 +12,7 @@ namespace DashLegends
 			this.UnsubscribeAll();
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

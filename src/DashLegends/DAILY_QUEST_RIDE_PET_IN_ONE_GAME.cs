@@ -15,7 +15,7 @@ namespace DashLegends
 
 			this.On<RaceEvent>("RACE_STARTED", delegate (RaceEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -25,7 +25,7 @@ namespace DashLegends
 
 			this.On<SkillEvent>(SkillEvent.ON_PET_CAST, delegate (SkillEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -39,7 +39,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -19,7 +19,7 @@ namespace DashLegends
 			// No character check is made here, so each MOUNTED_PET event is counted.
 			this.On<PlayerEvent>("MOUNTED_PET", delegate (PlayerEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -28,7 +28,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -15,7 +15,7 @@ namespace DashLegends
 
 			this.On<SkillEvent>(new string[] {SkillEvent.ON_REFLECTED_PROJECTILE, SkillEvent.ON_PLAYER_DEFLECTED_ATTACK}, delegate (SkillEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL ||  e.caster != Character.LocalPlayer)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE ||  e.caster != Character.LocalPlayer)
 				{
 					return; 
 				}
@@ -30,7 +30,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

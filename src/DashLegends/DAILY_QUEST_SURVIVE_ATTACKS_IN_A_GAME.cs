@@ -16,7 +16,7 @@ namespace DashLegends
 
 			this.On<RaceEvent>("RACE_STARTED", delegate (RaceEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -25,7 +25,7 @@ namespace DashLegends
 
 			this.On<SkillEvent>(new string[] {SkillEvent.ON_REFLECTED_PROJECTILE, SkillEvent.ON_PLAYER_DEFLECTED_ATTACK}, delegate (SkillEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL ||  e.caster != Character.LocalPlayer)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE ||  e.caster != Character.LocalPlayer)
 				{
 					return; 
 				}
@@ -39,7 +39,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

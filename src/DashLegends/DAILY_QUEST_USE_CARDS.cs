@@ -15,7 +15,7 @@ namespace DashLegends
 
 			this.On<RaceEvent>("RACE_STARTED", delegate (RaceEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -26,7 +26,7 @@ namespace DashLegends
 
 			this.On<SkillEvent>(SkillEvent.ON_LOCAL_PLAYER_EQUIP_CARD, delegate (SkillEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -35,7 +35,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

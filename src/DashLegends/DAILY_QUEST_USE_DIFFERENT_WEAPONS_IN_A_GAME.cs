@@ -18,7 +18,7 @@ namespace DashLegends
 
 			this.On<RaceEvent>("RACE_STARTED", delegate (RaceEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -27,7 +27,7 @@ namespace DashLegends
 
 			this.On<SkillEvent>(SkillEvent.ON_LOCAL_PLAYER_USE_SKILL, delegate (SkillEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -43,7 +43,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FINISHED_RACE", delegate (UserEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
 				{
 					return;
 				}

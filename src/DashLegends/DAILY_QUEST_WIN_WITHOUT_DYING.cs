@@ -20,7 +20,7 @@ namespace DashLegends
 
 			this.On<PlayerEvent>("PLAYER_DIED", delegate (PlayerEvent e)
 			{
-				if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
 				{
 					return;
 				}
@@ -32,7 +32,7 @@ namespace DashLegends
 			// nothing.
 			this.On<UserEvent>("ON_FIRST_PLACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

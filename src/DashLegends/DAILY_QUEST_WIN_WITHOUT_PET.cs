@@ -21,7 +21,7 @@ namespace DashLegends
 			// No character check is made here, so each MOUNTED_PET event blocks the win.
 			this.On<PlayerEvent>("MOUNTED_PET", delegate (PlayerEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }
@@ -31,7 +31,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FIRST_PLACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -21,7 +21,7 @@ namespace DashLegends
 
 			this.On<PlayerEvent>("PERFORM_KILL", delegate (PlayerEvent e)
 			{
-				if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (e.character != RaceWorld.LocalCharacter || NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
 				{
 					return;
 				}
@@ -31,7 +31,7 @@ namespace DashLegends
 
 			this.On<UserEvent>("ON_FIRST_PLACE", delegate (UserEvent e)
             {
-                if (NetworkManager.raceType == EnumRaceType.LOCAL)
+                if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -20,7 +20,7 @@ namespace DashLegends
 
 			this.On<RaceEvent>("PLAYER_FINISHED_TIME", delegate (RaceEvent e)
 			{
-				if (NetworkManager.raceType == EnumRaceType.LOCAL)
+				if (NetworkManager.raceType == RaceType.OFFLINE_PRACTICE)
                 {
                     return;
                 }

@@ -67,7 +67,7 @@ namespace DashLegends
 			quest.SetTrigger(DailyQuestTrigger.Create(q_event));
 
 			quest.AddReward(new AchievementReward(){
-				type = (rType == "coins" ? AchievementRewardType.Coins : AchievementRewardType.Gems),
+				type = (rType == "coins" ? AchievementRewardType.COINS : AchievementRewardType.DIAMONDS),
 				reward = rAmount
 			});
 

@@ -703,7 +703,7 @@ namespace DashLegends
                 if (isTargetStar && collectablePlaceholder.Type != CollectableType.STAR)
                     return false;
 
-                if (isTargetOrb && collectablePlaceholder.Type != CollectableType.ORB)
+                if (isTargetOrb && collectablePlaceholder.Type != CollectableType.WEAPON)
                     return false;
 
                 var spawnedCollectable = collectablePlaceholder.Spawn(caster);

@@ -536,7 +536,7 @@ namespace DashLegends
             {
                 // Only the exact text "coins" plays the coin sound; any other data plays the gem
                 // sound.
-                Audio.Play(e.additionalData.ToString() == "coins" ? SoundID.COIN_GAIN : SoundID.GEM_GAIN);
+                Audio.Play(e.additionalData.ToString() == "coins" ? SoundID.COINADDFX : SoundID.DIAMONDADDFX);
             });
 
             SoundMap.map.On<UIEvent>("LOBBY_NO_CARDS", e =>
@@ -635,7 +635,7 @@ namespace DashLegends
                 Audio.FadeInGroup("SFX", 2);
 
                 // Any theme other than jungle, snow included, gets the Egypt ambience loop.
-                SoundID ambientID = RaceWorld.Theme == LevelTheme.JUNGLE ? SoundID.JUNGLE_AMBIENCE_LOOP : SoundID.EGYPT_AMBIENCE_LOOP;
+                SoundID ambientID = RaceWorld.Theme == LevelTheme.JUNGLE ? SoundID.JUNGLE_AMB : SoundID.EGYPT_AMBIENCE_LOOP;
                 Audio.Play(ambientID).Tag("race_ambience");
             }
         }

@@ -61,7 +61,7 @@ namespace DashLegends
 
             switch (type)
             {
-                case DecorationType.DECOR:
+                case DecorationType.DECORATIONS:
                     asset = assets.GetRandomDecoration(theme, size);
                     break;
 
