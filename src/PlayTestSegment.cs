@@ -107,7 +107,7 @@ public class PlayTestSegment : MonoBehaviour, IGameEvent
 
       // Objects are synced to a time four seconds ahead of the current network time.
       double startTimer = PhotonNetwork.time + 4f;
-      RaceEvent.Emit("RACE_SYNC_OBJECTS_WITH_TIME", time: startTimer);
+      RaceEvent.Emit("RACE_SYNC_OBJECTS_WITH_TIME", networkTime: startTimer);
     }
 
     public string GetRandomSegmentName()
@@ -311,7 +311,7 @@ public class PlayTestSegment : MonoBehaviour, IGameEvent
       this.LoadSegments(newSegmentName, 1);
 
       double startTimer = PhotonNetwork.time + 4f;
-      RaceEvent.Emit("RACE_SYNC_OBJECTS_WITH_TIME", time: startTimer);
+      RaceEvent.Emit("RACE_SYNC_OBJECTS_WITH_TIME", networkTime: startTimer);
 
       Resources.UnloadUnusedAssets();
     }

@@ -50,7 +50,7 @@ public class UI_Reward : View {
 
 	public void CheckIfRewardAvailable() {
 		// Null means no ad vendor is ready.
-		bool show = (EltaDex.Utils.Ads.GetFirstReadyVendor() != null);
+		bool show = (Ads.GetFirstReadyVendor() != null);
 		
 		if (Application.isEditor) {
 			// In the editor the button is always shown, so the flow can be tested without ads.

@@ -132,7 +132,7 @@ public class UserCards
         return data;
     }
 
-    public static int TypeCount(DashLegends.SkillCardType type)
+    public static int TypeCount(SkillCardType type)
     {
         int itype = (int)type;
         if (!CardsAvailableByType.ContainsKey(itype))
@@ -208,7 +208,7 @@ public class UserCards
     /// Roll random custom card according type
     /// </summary>
     /// <param name="currentCards">Card list with ignored values</param>
-    public static SkillCard Roll(ref List<SkillCard> currentCards, DashLegends.SkillCardType type)
+    public static SkillCard Roll(ref List<SkillCard> currentCards, SkillCardType type)
     {
         // Throws for a type with no entry, which happens before UpdateAvailableCards has run.
         if (UserCards.CardsAvailableByType[(int)type].Count == 0)

@@ -47,10 +47,10 @@ namespace DashLegends
 			// Resource names the player event to raise, and Multiplier scales the reward.
 			PlayerEvent.Emit(Resource, 
 			                 sender: caster, 
-			                 go_1: collectable.gameObject, 
-			                 character1: characterCaster, 
-			                 str_5: collectable.RewardID, 
-			                 float_3: Multiplier);
+			                 target: collectable.gameObject, 
+			                 character: characterCaster, 
+			                 CurrentWeapon: collectable.RewardID, 
+			                 Multiplier: Multiplier);
 			
 			// The item is removed from the parent's targets and from the skill system before it
 			// goes back to the pool, so nothing keeps a reference to a recycled object.

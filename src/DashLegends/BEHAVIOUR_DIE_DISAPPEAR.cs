@@ -38,7 +38,7 @@ namespace DashLegends
 			SkillEvent.Emit (SkillEvent.ON_DIE_DISAPPEAR, this, caster);
 
 			Character character1 = casterCharacter;
-			PlayerEvent.Emit("PLAYER_DIED", sender: caster, str_1: Reason, float_3: 1f, character1: character1);
+			PlayerEvent.Emit("PLAYER_DIED", sender: caster, DeathCause: Reason, Multiplier: 1f, character: character1);
 
 			SkillBehaviour.Create (typeof(BEHAVIOUR_REVIVE_WISP)).Caster (caster).Set<float>("RespawnTime", RespawnTime).Set<Vector3>("RespawnPosition", RespawnPosition).Cast ();
 			

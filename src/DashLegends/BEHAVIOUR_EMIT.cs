@@ -63,7 +63,7 @@ namespace DashLegends
 
 			if (target != null) 
 			{
-				SkillEvent.Emit (Type, this, target, target1: character);
+				SkillEvent.Emit (Type, this, target, character: character);
 			}
 			LateDeactivate ();
 		}

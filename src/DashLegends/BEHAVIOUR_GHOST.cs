@@ -27,7 +27,7 @@ namespace DashLegends
 		{
 			SkillSystem.RemoveModifier (caster, SkillConstants.MODIFIER_GHOST);
 			SkillEvent.Emit (SkillEvent.ON_GHOST_DEACTIVATE, this, caster);
-			ParticleFXEvent.Emit ("STOP_ALL", caster, str_1: "ghost");
+			ParticleFXEvent.Emit ("STOP_ALL", caster, tag: "ghost");
 
 			Character character = RaceWorld.GetCharacterByGO (caster);
 			if (character == null) {return;}

@@ -35,7 +35,7 @@ namespace DashLegends {
                 // A killer without a photon view is reported as "Unknown".
                 string killerUsername = pvKiller != null ? pvKiller.CharacterController().Username : "Unknown";
 
-                PlayerEvent.Emit("PLAYER_KILLED_BY", caster: caster, message: killerUsername, player: victimCharacter);
+                PlayerEvent.Emit("PLAYER_KILLED_BY", caster, KilledByUsername: killerUsername, character: victimCharacter);
 
                 // Only the client whose local player is the killer emits PERFORM_KILL.
                 if (RaceWorld.LocalPlayer == pvKiller) {

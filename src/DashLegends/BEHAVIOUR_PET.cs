@@ -63,7 +63,7 @@ namespace DashLegends {
 
             SkillSystem.AddModifier(caster, SkillConstants.MODIFIER_MOUNTED);
 
-            SkillEvent.Emit(SkillEvent.ON_PET_CAST, this, caster, null, characterController, petMountTransform, registers: caster);
+            SkillEvent.Emit(SkillEvent.ON_PET_CAST, this, caster, null, characterController, petMountTransform, target: caster);
         }
 
         public override void OnDeactivate() {
