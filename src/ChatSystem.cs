@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EltaDex.Misc;
+using EltaDex.Utils;
 using LitJson;
 using UnityEngine;
 

@@ -161,7 +161,7 @@ public class CurrencyView : ModalView {
 
 		List<GameObject> coins = new List<GameObject>();
 		for (int i = 0; i < count ;i ++) {
-			GameObject coin = Pool.AssetPool.Get(resourceID);
+			GameObject coin = EltaDex.Pool.AssetPool.Get(resourceID);
 			// Parenting first with worldPositionStays false, then setting world position, keeps
 			// the scatter in world units.
 			coin.transform.SetParent(toPosition, false);
@@ -193,7 +193,7 @@ public class CurrencyView : ModalView {
 			// X and Y use different eases so the path curves; recycling hangs off the Y tween,
 			// which shares duration and delay with X.
 			coins[i].transform.DOMoveY(position.y + UnityEngine.Random.Range(-modifier, modifier), duration).SetEase(Ease.InSine).OnComplete(() => {
-				Pool.AssetPool.Recycle(coins[idx]);
+				EltaDex.Pool.AssetPool.Recycle(coins[idx]);
 				var name = resourceID;
 				UIEvent.Emit("SPARK_PUFF", toPosition.gameObject, ErrorCode.NONE, string.Empty, name);
 				

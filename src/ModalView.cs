@@ -39,7 +39,7 @@ public class ModalView : BaseView
         }
     }
 
-    public override void Hide(System.Action OnComplete)
+    public override void Hide(System.Action OnComplete = null)
     {
         // Runs before the close animation, so hide callbacks fire while the dialog is still
         // visible.

@@ -177,7 +177,7 @@ public class Test_Skills : Photon.MonoBehaviour, IGameEvent
         Character character = caster.GetComponent<Character>();
 
         //Set our caster always running
-        Timer loop = Timer.Create(2.0f, -1).OnStep(() =>
+        TimerTask loop = Timer.Create(2.0f, -1).OnStep(() =>
         {
             GameObject station = GameObject.Find("RemotePlayer");
 
@@ -205,7 +205,7 @@ public class Test_Skills : Photon.MonoBehaviour, IGameEvent
 
         // The timer is tagged with the caster's instance id so each caster's casting loop can be
         // told apart.
-        Timer casting = Timer.Create(0.1f, -1).Tag(caster.GetInstanceID().ToString()).OnStep(() =>
+        TimerTask casting = Timer.Create(0.1f, -1).Tag(caster.GetInstanceID().ToString()).OnStep(() =>
         {
             character.Physics.Jump(character.transform.position, false);
 

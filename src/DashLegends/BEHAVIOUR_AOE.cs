@@ -108,7 +108,7 @@ namespace DashLegends
         {
             if (IsRemote)
                 return;
-            Destroy(proxy);
+            UnityEngine.Object.Destroy(proxy);
         }
     }
 }

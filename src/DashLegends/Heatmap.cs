@@ -65,7 +65,7 @@ namespace DashLegends {
 			if(proxy != null) {
 				return;
 			}
-			MonoProxy.Create<HeatmapTouchCapture>(out proxy);
+			MonoProxy.Create<HeatmapTouchCapture>(ref proxy);
 		}
 
 		public static void Sample(string id, Vector2 sample) {
