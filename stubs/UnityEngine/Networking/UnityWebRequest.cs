@@ -44,6 +44,6 @@ namespace UnityEngine.Networking
 
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { this.request = request; }
 
-        protected internal override bool keepWaiting => !request.finished;
+        public override bool isDone => request.finished;
     }
 }
