@@ -285,7 +285,12 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             foreach (var b in Behaviours())
                 if (!b.started && !b.destroyed && b.isActiveAndEnabled) { b.started = true; Message(b, "Start", null); }
-            Each("FixedUpdate");
+            while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
+            {
+                Time.fixedTime += Time.fixedDeltaTime;
+                Time.inFixedStep = true;
+                try { Each("FixedUpdate"); } finally { Time.inFixedStep = false; }
+            }
             Each("Update");
             RunInvokes();
             RunCoroutines(false);
