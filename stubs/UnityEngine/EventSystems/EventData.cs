@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.EventSystems event data: what a pointer event carries.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public Vector2 position { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+    }
+}
