@@ -1,14 +1,9 @@
 // Stand-in for UnityEngine.EventSystems event data: what a pointer event carries.
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
 
         public Vector2 position { get; set; }
     }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI layout (LayoutGroup, GridLayoutGroup, LayoutElement, LayoutRebuilder,
-// ScrollRect, Mask, CanvasScaler): components hold their settings; a rebuild asks each layout group
+// ScrollRect, CanvasScaler): components hold their settings; a rebuild asks each layout group
 // under the rect for its horizontal input, and nothing is placed or drawn.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -61,10 +61,6 @@ namespace UnityEngine.UI
         }
 
         public void StopMovement() { velocity = Vector2.zero; }
-    }
-
-    public class Mask : UIBehaviour
-    {
     }
 
     public class CanvasScaler : UIBehaviour
