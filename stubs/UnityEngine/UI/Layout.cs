@@ -40,7 +40,6 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-        public Vector2 velocity { get; set; }
 
         public Vector2 normalizedPosition
         {
@@ -60,7 +59,8 @@ namespace UnityEngine.UI
             set { normalizedPosition = new Vector2(m_Position.x, value); }
         }
 
-        public void StopMovement() { velocity = Vector2.zero; }
+        // Nothing scrolls on its own here, so there is no motion to stop.
+        public void StopMovement() { }
     }
 
     public class CanvasScaler : UIBehaviour
