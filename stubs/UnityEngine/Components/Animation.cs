@@ -7,8 +7,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
-        string m_state;
-        float m_stateTime;
+        // The state playing, not copied by Instantiate.
+        [System.NonSerialized] string m_state;
+        [System.NonSerialized] float m_stateTime;
 
         public float speed { get; set; } = 1f;
 

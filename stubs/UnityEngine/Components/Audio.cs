@@ -1,5 +1,5 @@
 // Stand-in for the engine's audio (UnityEngine, UnityEngine.Audio): sources keep their settings and
-// play on the frame clock (Time.time), ending when their clip's length has elapsed unless looping;
+// play on the frame clock (Time.unscaledTime), ending when their clip's length has elapsed unless looping;
 // mixers keep their parameters and groups. No sound is made.
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -14,9 +14,10 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        bool m_playing;
-        float m_startTime;   // Time.time at which playback (after any delay) starts
-        float m_pausedAt;    // playback position while not playing
+        // Playback state, not copied by Instantiate.
+        [System.NonSerialized] bool m_playing;
+        [System.NonSerialized] float m_startTime;   // Time.unscaledTime at which playback (after any delay) starts
+        [System.NonSerialized] float m_pausedAt;    // playback position while not playing
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -38,13 +39,13 @@ namespace UnityEngine
             get
             {
                 if (!m_playing) return m_pausedAt;
-                float t = System.Math.Max(0f, Time.time - m_startTime) * System.Math.Abs(pitch);
+                float t = System.Math.Max(0f, Time.unscaledTime - m_startTime) * System.Math.Abs(pitch);
                 float len = Length;
                 return len > 0 && loop ? t % len : (len > 0 ? System.Math.Min(t, len) : t);
             }
             set
             {
-                if (m_playing) m_startTime = Time.time - value / System.Math.Max(System.Math.Abs(pitch), 1e-6f);
+                if (m_playing) m_startTime = Time.unscaledTime - value / System.Math.Max(System.Math.Abs(pitch), 1e-6f);
                 else m_pausedAt = value;
             }
         }
@@ -55,7 +56,7 @@ namespace UnityEngine
         {
             if (clip == null) return;
             m_playing = true;
-            m_startTime = Time.time + delay - m_pausedAt / System.Math.Max(System.Math.Abs(pitch), 1e-6f);
+            m_startTime = Time.unscaledTime + delay - m_pausedAt / System.Math.Max(System.Math.Abs(pitch), 1e-6f);
             m_pausedAt = 0f;
         }
 
@@ -67,7 +68,7 @@ namespace UnityEngine
 
         float Length => clip != null ? clip.length : 0f;
 
-        bool Ended => !loop && (Time.time - m_startTime) * System.Math.Abs(pitch) >= Length;
+        bool Ended => !loop && (Time.unscaledTime - m_startTime) * System.Math.Abs(pitch) >= Length;
     }
 }
 
@@ -81,7 +82,7 @@ namespace UnityEngine.Audio
 
         public AudioMixer()
         {
-            groups.Add(new AudioMixerGroup { name = "Master", path = "Master", audioMixer = this });
+            groups.Add(new AudioMixerGroup { name = "Master", path = "Master" });
         }
 
         public bool SetFloat(string name, float value)
@@ -101,6 +102,5 @@ namespace UnityEngine.Audio
     public class AudioMixerGroup : Object
     {
         internal string path;
-        public AudioMixer audioMixer { get; internal set; }
     }
 }

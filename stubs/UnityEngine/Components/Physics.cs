@@ -72,9 +72,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; } = Vector3.zero;
         public float radius { get; set; } = 0.5f;
-        internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => Vector3.one * (radius * 2f);
     }
 
@@ -94,14 +92,15 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         const float Skin = 0.001f;
-        bool m_hasFloor;
-        float m_floorY;
-        Vector3 m_movedTo;
+        // Run-time state, not copied by Instantiate.
+        [NonSerialized] bool m_hasFloor;
+        [NonSerialized] float m_floorY;
+        [NonSerialized] Vector3 m_movedTo;
 
         public Vector3 center { get; set; } = Vector3.zero;
         public float height { get; set; } = 2f;
         public float radius { get; set; } = 0.5f;
-        public CollisionFlags collisionFlags { get; private set; }
+        [field: NonSerialized] public CollisionFlags collisionFlags { get; private set; }
         public bool isGrounded => (collisionFlags & CollisionFlags.Below) != 0;
 
         internal override Vector3 LocalCenter => center;
