@@ -34,7 +34,7 @@ namespace UnityEngine.SocialPlatforms
         internal void SignOut() { authenticated = false; }
     }
 
-    sealed class Achievement : IAchievement
+    sealed class ReportedAchievement : IAchievement
     {
         public string id { get; set; }
         public double percentCompleted;
@@ -47,14 +47,14 @@ namespace UnityEngine
     public static class Social
     {
         internal static readonly LocalPlayer player = new LocalPlayer();
-        static readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
+        static readonly Dictionary<string, ReportedAchievement> achievements = new Dictionary<string, ReportedAchievement>();
 
         public static ILocalUser localUser { get { return player; } }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            Achievement a;
-            if (!achievements.TryGetValue(achievementID, out a)) achievements[achievementID] = a = new Achievement { id = achievementID };
+            ReportedAchievement a;
+            if (!achievements.TryGetValue(achievementID, out a)) achievements[achievementID] = a = new ReportedAchievement { id = achievementID };
             a.percentCompleted = Math.Max(a.percentCompleted, progress);
             if (callback != null) callback(player.authenticated);
         }
