@@ -69,7 +69,7 @@ public class Test_Skills : Photon.MonoBehaviour, IGameEvent
     /// </summary>
     void OnPhotonCreateRoomFailed(object[] codeAndMsg)
     {
-        if ((short)codeAndMsg[0] == ErrorCode.GameExists)
+        if ((short)codeAndMsg[0] == ErrorCode.GameIdAlreadyExists)
         {
             PhotonNetwork.JoinRoom("skill_test");
         }

@@ -49,8 +49,8 @@ namespace DashLegends {
                         string.Empty,
                         string.Empty,
                         killerCharacter.Username,
-                        player: RaceWorld.LocalCharacter,
-                        killer: killerCharacter
+                        character: RaceWorld.LocalCharacter,
+                        targetCharacter: killerCharacter
                     );
                 }
             }
