@@ -69,7 +69,7 @@ public class Test_Skills : Photon.MonoBehaviour, IGameEvent
     /// </summary>
     void OnPhotonCreateRoomFailed(object[] codeAndMsg)
     {
-        if ((short)codeAndMsg[0] == ErrorCode.GameIdAlreadyExists)
+        if ((short)codeAndMsg[0] == ExitGames.Client.Photon.ErrorCode.GameIdAlreadyExists)
         {
             PhotonNetwork.JoinRoom("skill_test");
         }
