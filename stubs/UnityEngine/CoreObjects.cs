@@ -151,6 +151,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => tr.GetComponentsInChildren<T>(includeInactive);
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => tr.GetComponentsInChildren(includeInactive, result);
         public T GetComponentInParent<T>() => tr.GetComponentInParent<T>();
+        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => tr.GetComponentsInChildren(t, includeInactive);
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -360,6 +361,8 @@ namespace UnityEngine
         public float length { get; internal set; }
         public int samples { get; internal set; }
         public int frequency { get; internal set; } = 44100;
+        public bool UnloadAudioData() => true;
+        public bool LoadAudioData() => true;
     }
     public class TextAsset : Object
     {
