@@ -48,10 +48,15 @@ namespace DG.Tweening
         internal static void Add(Tween t) => Active.Add(t);
         internal static void Remove(Tween t) => Active.Remove(t);
 
+        /// <summary>A tween whose callback throws is reported like the engine's own errors and killed.</summary>
         static void Update()
         {
             foreach (var t in Active.ToArray())
-                if (t.active) t.Step(Time.deltaTime);
+            {
+                if (!t.active) continue;
+                try { t.Step(Time.deltaTime); }
+                catch (Exception e) { EngineLoop.Exceptions.Add(e); Debug.LogException(e); t.Kill(); }
+            }
         }
 
         internal static List<Tween> Find(object targetOrId)

@@ -1,5 +1,4 @@
 // Stand-in for DOTween's DOTweenAnimation component (DG.Tweening): a tween set up in the inspector.
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -23,7 +22,7 @@ namespace DG.Tweening
         public Vector3 endValueV3;
         public float endValueFloat;
 
-        public Tween tween;
+        [System.NonSerialized] public Tween tween;
 
         void Awake()
         {
@@ -37,10 +36,7 @@ namespace DG.Tweening
                 case AnimationType.PunchScale: tween = t.DOPunchScale(endValueV3, duration); break;
                 case AnimationType.Fade:
                     var group = GetComponent<CanvasGroup>();
-                    var text = GetComponent<TMP_Text>();
-                    tween = group != null ? group.DOFade(endValueFloat, duration)
-                        : text != null ? text.DOFade(endValueFloat, duration)
-                        : GetComponent<Image>().DOFade(endValueFloat, duration);
+                    tween = group != null ? group.DOFade(endValueFloat, duration) : GetComponent<Graphic>().DOFade(endValueFloat, duration);
                     break;
                 default:
                     float time = 0;

@@ -66,14 +66,12 @@ namespace DG.Tweening
         public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) =>
             F(() => g.alpha, a => g.alpha = a, endValue, duration, g);
 
-        public static Tweener DOFade(this Image i, float endValue, float duration) =>
-            Alpha(() => i.color, c => i.color = c, endValue, duration, i);
+        /// <summary>Images and texts.</summary>
+        public static Tweener DOFade(this Graphic g, float endValue, float duration) =>
+            Alpha(() => g.color, c => g.color = c, endValue, duration, g);
 
         public static Tweener DOFade(this SpriteRenderer r, float endValue, float duration) =>
             Alpha(() => r.color, c => r.color = c, endValue, duration, r);
-
-        public static Tweener DOFade(this TMP_Text text, float endValue, float duration) =>
-            Alpha(() => text.color, c => text.color = c, endValue, duration, text);
 
         public static Tweener DOColor(this SpriteRenderer r, Color endValue, float duration) =>
             new TweenerCore<Color>(() => r.color, c => r.color = c, endValue, duration,

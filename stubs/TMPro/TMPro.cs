@@ -1,16 +1,17 @@
 // Stand-in for TextMeshPro (TMPro): text components that hold their values; nothing is drawn.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace TMPro
 {
     /// <summary>A font asset; art, so a blank object.</summary>
     public class TMP_FontAsset : ScriptableObject { }
 
-    public abstract class TMP_Text : MonoBehaviour
+    /// <summary>A text graphic: holds its text, colour (from Graphic), font and size.</summary>
+    public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] string m_text = "";
-        public Color color = Color.white;
         public TMP_FontAsset font;
         public float fontSize = 36;
 
@@ -21,8 +22,6 @@ namespace TMPro
             get => color.a;
             set { var c = color; c.a = value; color = c; }
         }
-
-        public RectTransform rectTransform => transform as RectTransform;
 
         /// <summary>The height the text needs: its lines, wrapped at the rect's width, times the
         /// line height, taking an average glyph as half the font size wide.</summary>
@@ -42,6 +41,7 @@ namespace TMPro
     }
 
     /// <summary>A text on a canvas.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public class TextMeshProUGUI : TMP_Text { }
 
     /// <summary>A text in the world.</summary>
