@@ -225,7 +225,7 @@ public class OfferView : ModalView
         totalDiamonds = 0;
 
         //destroy all children
-        grid.DestroyChilds();
+        grid.DestroyChildren();
 
         for (int i = 0; i < pack.gifts.Count; i++)
         {

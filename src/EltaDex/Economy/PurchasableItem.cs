@@ -89,6 +89,15 @@ namespace EltaDex.Economy
 		public List<RewardGift> Gifts = new List<RewardGift>();
 		
 		public Reward() { }
+
+		/// <summary>
+		/// Sets the item id. VirtualItem has no field for name and desc, so they are not kept.
+		/// </summary>
+		public Reward(string itemID, string name, string desc)
+		{
+			ItemID = itemID;
+		}
+
 		public int ClaimCount
 		{
 			get
