@@ -74,6 +74,7 @@ public class PlatformManifest
         platform = (PlatformTarget)System.Enum.Parse(typeof(PlatformTarget), data["platform"].ToString());
         version = data["version"].ToString();
         changes = data["changes"].ToString();
+        updateURL = data["updateURL"].ToString();
 
         // Fills this instance and returns it, so a call can be chained after construction.
         return this;
