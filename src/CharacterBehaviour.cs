@@ -1,5 +1,4 @@
 using UnityEngine;
-using PlayerPrefs = SecurePlayerPrefs;
 using Vectrosity;
 using UnityEngine.Analytics;
 using DashLegends;
