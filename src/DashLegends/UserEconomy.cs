@@ -230,7 +230,7 @@ namespace DashLegends
         {
             VirtualItem item = Store.GetItemByID<VirtualItem>(itemID);
             VirtualItem newitem = item;
-            ShopEvent.Emit(ShopEvent.Type.ITEM_BALANCE_UPDATED, null, null, null, null, null, "", newitem, null, 0);
+            ShopEvent.Emit(ShopEvent.ITEM_BALANCE_UPDATED, null, null, null, null, null, "", newitem, null, 0);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace DashLegends
 
             // VIEW: Flow Event
             PurchasableItem newitem = item;
-            ShopEvent.Emit(ShopEvent.Type.ITEM_PURCHASE_SUCCESS, null, null, null, null, null, "", newitem, null, 0);
+            ShopEvent.Emit(ShopEvent.ITEM_PURCHASE_SUCCESS, null, null, null, null, null, "", newitem, null, 0);
         }
 
         /// <summary>
@@ -269,13 +269,13 @@ namespace DashLegends
 
             if (errorCode == StoreErrorCode.CAN_NOT_AFFORD)
             {
-                ShopEvent.Emit(ShopEvent.Type.PURCHASE_CAN_NOT_AFFORD);
+                ShopEvent.Emit(ShopEvent.PURCHASE_CAN_NOT_AFFORD);
             }
 
             // VIEW: Flow Event
             PurchasableItem newitem = item;
             StoreErrorCode newerrorCode = errorCode;
-            ShopEvent.Emit(ShopEvent.Type.ITEM_PURCHASE_FAILED, null, null, null, null, null, "", newitem, null, 0, newerrorCode);
+            ShopEvent.Emit(ShopEvent.ITEM_PURCHASE_FAILED, null, null, null, null, null, "", newitem, null, 0, newerrorCode);
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace DashLegends
         public void onMarketItemsRefreshFinished(List<MarketItem> items)
         {
             ITEMS_REFRESHED = true;
-            ShopEvent.Emit(ShopEvent.Type.INAPP_ITEMS_REFRESHED);
+            ShopEvent.Emit(ShopEvent.INAPP_ITEMS_REFRESHED);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace DashLegends
         public void OnMarketPurchaseStarted(PurchasableVirtualItem pvi)
         {
             PurchasableVirtualItem newPvi = pvi;
-            ShopEvent.Emit(ShopEvent.Type.INAPP_PURCHASE_STARTED, null, null, null, null, null, "", null, newPvi, 0);
+            ShopEvent.Emit(ShopEvent.INAPP_PURCHASE_STARTED, null, null, null, null, null, "", null, newPvi, 0);
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace DashLegends
             {
                 UnityEngine.Debug.Log("-- Editor: Skipping Receipt Verification");
                 PurchasableVirtualItem newpurchasableVirtualItem = purchasableVirtualItem;
-                ShopEvent.Emit(ShopEvent.Type.INAPP_RECEIPT_SUCCESS, null, null, null, null, null, "", null, newpurchasableVirtualItem, 0);
+                ShopEvent.Emit(ShopEvent.INAPP_RECEIPT_SUCCESS, null, null, null, null, null, "", null, newpurchasableVirtualItem, 0);
                 UnityEngine.Debug.Log(" -- Soomla: Finished Purchase: " + purchasableVirtualItem.ItemId);
                 return;
             }
@@ -372,11 +372,11 @@ namespace DashLegends
 
 
                 PurchasableVirtualItem newpurchasableVirtualItem = purchasableVirtualItem;
-                ShopEvent.Emit(ShopEvent.Type.INAPP_RECEIPT_SUCCESS, null, null, null, null, null, "", null, newpurchasableVirtualItem, 0);
+                ShopEvent.Emit(ShopEvent.INAPP_RECEIPT_SUCCESS, null, null, null, null, null, "", null, newpurchasableVirtualItem, 0);
             }, delegate (ErrorCode error)
             {
                 PurchasableVirtualItem newpurchasableVirtualItem = purchasableVirtualItem;
-                ShopEvent.Emit(ShopEvent.Type.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, newpurchasableVirtualItem, 0, StoreErrorCode.INVALID_RECEIPT);
+                ShopEvent.Emit(ShopEvent.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, newpurchasableVirtualItem, 0, StoreErrorCode.INVALID_RECEIPT);
             });
         }
 
@@ -400,19 +400,19 @@ namespace DashLegends
         /// </summary>
         public void OnUnexpectedStoreError(int errorCode)
         {
-            ShopEvent.Emit(ShopEvent.Type.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, null, 0, StoreErrorCode.UNEXPECTED_ERROR);
+            ShopEvent.Emit(ShopEvent.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, null, 0, StoreErrorCode.UNEXPECTED_ERROR);
         }
 
         public void OnMarketPurchaseDeffered(PurchasableVirtualItem pvi, string payload)
         {
             PurchasableVirtualItem newpvi = pvi;
-            ShopEvent.Emit(ShopEvent.Type.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, newpvi, 0, StoreErrorCode.DEFFERED);
+            ShopEvent.Emit(ShopEvent.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, newpvi, 0, StoreErrorCode.DEFFERED);
         }
 
         public void OnMarketPurchaseCancelled(PurchasableVirtualItem pvi)
         {
             PurchasableVirtualItem newpvi = pvi;
-            ShopEvent.Emit(ShopEvent.Type.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, newpvi, 0, StoreErrorCode.INVALID_RECEIPT);
+            ShopEvent.Emit(ShopEvent.INAPP_PURCHASE_FAILED, null, null, null, null, null, "", null, newpvi, 0, StoreErrorCode.INVALID_RECEIPT);
         }
 
         /* ----------------------------------- STATIC -------------------------------- */

@@ -138,7 +138,7 @@ namespace DashLegends
             RestAPI.ApproveFriend(userId, (string payload) =>
             {
                 TableView.NeedsUpdate<FriendsTableView>();
-                UserEvent.Emit(UserEvent.Type.FRIENDS_UPDATED);
+                UserEvent.Emit(UserEvent.FRIENDS_UPDATED);
                 if (OnComplete != null) OnComplete();
             }, (ErrorCode errorCode) =>
             {
@@ -152,7 +152,7 @@ namespace DashLegends
                 DeleteFromList(userId);
 
                 TableView.Updated<FriendsTableView>();
-                UserEvent.Emit(UserEvent.Type.FRIENDS_UPDATED);
+                UserEvent.Emit(UserEvent.FRIENDS_UPDATED);
                 UserRequests.DeleteAllGameInvitesFrom(userId);
                 if (OnComplete != null) OnComplete();
             }, (ErrorCode errorCode) =>
@@ -168,7 +168,7 @@ namespace DashLegends
                 DeleteFromList(userId);
 
                 TableView.Updated<FriendsTableView>();
-                UserEvent.Emit(UserEvent.Type.FRIENDS_UPDATED);
+                UserEvent.Emit(UserEvent.FRIENDS_UPDATED);
                 UserRequests.DeleteAllGameInvitesFrom(userId);
                 if (OnComplete != null) OnComplete();
             }, (ErrorCode errorCode) =>
