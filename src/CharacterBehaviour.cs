@@ -1,8 +1,6 @@
 using UnityEngine;
-using Vectrosity;
 using UnityEngine.Analytics;
 using DashLegends;
-using DarkArtsStudios.ScreenshotCreator;
 
 public class CharacterBehaviour : Photon.MonoBehaviour
 {

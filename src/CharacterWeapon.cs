@@ -12,9 +12,7 @@ using UnityEngine.Networking;
 using Random = UnityEngine.Random;
 
 using EltaDex.Utils;
-using EltaDex.CellSwitch;
 using EltaDex.Statistics;
-using EltaDex.UI;
 
 /// <summary>
 /// Per-character weapon and skill-card state: one held weapon, a fixed-size row of race cards, and

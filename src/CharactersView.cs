@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EltaDex.UI;
 using EltaDex.Economy;
 using TMPro;
-using EltaDex.Localization;
 using DG.Tweening;
-using EltaDex.Service;
-using EltaDex.Rendering;
-using EltaDex.Network;
 using EltaDex.Misc;
 using EltaDex.Utils;
-using DarkArtsStudios.ScreenshotCreator;
 
 public class CharactersView : BaseView {
 

@@ -5,7 +5,6 @@ using DG.Tweening.Core;
 using TMPro;
 using EltaDex;
 using EltaDex.Economy;
-using EltaDex.Network;
 using EltaDex.Statistics;
 using EltaDex.Utils;
 using EltaDex.Misc;
@@ -13,8 +12,6 @@ using DashLegends;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using UnityEngine.SceneManagement;
-using Logger = EltaDex.Logger;
 
 public class CurrencyView : ModalView {
 

@@ -4,7 +4,6 @@ using EltaDex.Misc;
 using EltaDex.Pool;
 using EltaDex.Statistics;
 using EltaDex.Utils;
-using EltaDex.Utils.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -7,9 +7,7 @@ using BestHTTP;
 using UnityEngine;
 using EltaDex.Utils;
 using EltaDex.Misc;
-using UnityEngine.SceneManagement;
 using LitJson;
-using Random = EltaDex.Utils.Random;
 
 
 using UnityEngine.Networking;

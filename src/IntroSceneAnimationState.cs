@@ -2,7 +2,6 @@ using UnityEngine;
 using EltaDex.Utils;
 using System;
 using UnityEngine.UI;
-using EltaDex.Languages;
 using EltaDex.Pool;
 using EltaDex;
 using DG.Tweening;

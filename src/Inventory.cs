@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using EltaDex.Utils;
-using EltaDex.UI;
 
 /// <summary>
 /// Attaches outfit part prefabs to named bones and toggles part visibility through switch states.

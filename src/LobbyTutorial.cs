@@ -1,7 +1,6 @@
 using UnityEngine;
 using EltaDex.Misc;
 using DashLegends;
-using EltaDex.Logging;
 using EltaDex.Utils;
 
 /// <summary>

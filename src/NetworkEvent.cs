@@ -1,5 +1,4 @@
 using EltaDex.Utils;
-using Boomlagoon.JSON;
 using ExitGames.Client.Photon;
 
 /// <summary>

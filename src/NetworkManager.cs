@@ -2,10 +2,7 @@ using DashLegends;
 using UnityEngine;
 using System.Collections.Generic;
 using EltaDex;
-using EltaDex.Assets;
-using EltaDex.UI;
 using EltaDex.Utils;
-using EltaDex.Simulation;
 using ExitGames.Client.Photon;
 
 public class NetworkManager : Photon.MonoBehaviour  

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using DashLegends;
 using DG.Tweening;
 using MoonSharp.Interpreter;

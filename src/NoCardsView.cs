@@ -1,11 +1,9 @@
 using DashLegends;
 using EltaDex;
 using EltaDex.Economy;
-using EltaDex.Network;
 using EltaDex.Statistics;
 using EltaDex.Utils;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public class NoCardsView : ModalView {
 

@@ -2,8 +2,6 @@ using DashLegends;
 using DG.Tweening;
 using EltaDex;
 using EltaDex.Economy;
-using EltaDex.Gui;
-using EltaDex.Network;
 using EltaDex.Statistics;
 using EltaDex.Utils;
 using EltaDex.Misc;

@@ -1,4 +1,3 @@
-using Balance;
 using DG.Tweening;
 using DashLegends;
 using System.Collections.Generic;

@@ -4,9 +4,7 @@ using System;
 
 using EltaDex.Economy;
 using EltaDex.Pool;
-using EltaDex.Social;
 using EltaDex.Misc;
-using DarkArts;
 
 using DG.Tweening;
 using EltaDex.Utils;

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 
 using EltaDex.Economy;
 using EltaDex.Pool;
-using EltaDex.Social;
 using EltaDex.Misc;
-using DarkArts;
 
 using DG.Tweening;
 using EltaDex.Utils;

@@ -4,7 +4,6 @@ using System;
 
 using LitJson;
 
-using EltaDex.DataRequests;
 using EltaDex.Misc;
 
 using UnityEngine;

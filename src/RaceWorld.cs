@@ -5,7 +5,6 @@ using DashLegends;
 using EltaDex;
 using EltaDex.Utils;
 using EltaDex.FX;
-using EltaDex.IO;
 using EltaDex.Pool;
 
 /// <summary>

@@ -4,10 +4,8 @@ using EltaDex.Utils;
 
 using EltaDex.Economy;
 using DashLegends;
-using EltaDex.Network;
 using System;
 using DG.Tweening;
-using EltaDex.Debug;
 using UnityEngine.UI;
 
 /// <summary>

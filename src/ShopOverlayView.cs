@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using EltaDex.UIManagement;
-using EltaDex.Utils.Logger;
 using DashLegends;
 using EltaDex.Utils;
 using UnityEngine;
 using EltaDex.Economy;
-using Debug = EltaDex.Utils.Logger.Debug;
 using System.Linq;
 using EltaDex.Pool;
-using EltaDex.Notifications;
 
 public class ShopOverlayView : ModalView {
     

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using EltaDex.Economy;
 using EltaDex.Misc;
-using EltaDex.UI;
 using EltaDex.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using MoonSharp.Interpreter;
 using UnityEngine;
 using EltaDex.Utils;
-using UnityEngineInternal;
 using LuaFramework;
 
 public class SkillCard {

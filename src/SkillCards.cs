@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using MoonSharp.Interpreter;
 using UnityEngine;
 using EltaDex.Utils;
-using UnityEngineInternal;
 using LuaFramework;
 
 public class SkillCards {

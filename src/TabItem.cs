@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using System;
 using EltaDex.Economy;
-using EltaDex.UIManagement;
 using DashLegends;
 using Debug = UnityEngine.Debug;
 using EltaDex.Statistics;

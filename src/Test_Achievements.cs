@@ -1,7 +1,6 @@
 using UnityEngine;
 using DashLegends;
 using EltaDex;
-using EltaDex.Assets;
 
 public class Test_Achievements : MonoBehaviour {
 

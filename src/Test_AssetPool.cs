@@ -1,10 +1,8 @@
 using UnityEngine;
 using EltaDex;
-using EltaDex.Assets;
 using EltaDex.Pool;
 using EltaDex.Misc;
 using EltaDex.Utils;
-using UnityEngine.Scripting;
 
 public class Test_AssetPool : MonoBehaviour {
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using EltaDex;
-using EltaDex.Assets;
 
 public class Test_Cache : MonoBehaviour {
 

@@ -4,7 +4,6 @@ using DashLegends;
 using Soomla;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 using EltaDex;
 using EltaDex.Utils;
 using EltaDex.Pool;

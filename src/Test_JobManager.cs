@@ -1,4 +1,3 @@
-using RSG;
 using System.Collections;
 using System.Collections.Generic;
 using EltaDex.Utils;

@@ -4,10 +4,7 @@ using MoonSharp.Interpreter;
 using EltaDex.Pool;
 using EltaDex.Utils;
 using UnityEngine;
-using EltaDex.Game;
-using UnityEngine.SceneManagement;
 using EltaDex.Misc;
-using MTRandom = EltaDex.Utils.MTRandom;
 
 /// <summary>
 /// Networked skill test: joins or creates a Photon room, spawns a local player and casts a mine

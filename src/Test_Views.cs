@@ -1,5 +1,4 @@
 using EltaDex;
-using EltaDex.ViewManager;
 
 /// <summary>
 /// Empty view used only to satisfy BaseView's abstract members.

@@ -2,7 +2,6 @@ using DG.Tweening;
 using EltaDex.Economy;
 using EltaDex.Misc;
 using EltaDex.Statistics;
-using EltaDex.UI;
 using EltaDex.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using EltaDex.Pool;
 using L = EltaDex.Utils.L;
 using EltaDex.Utils;
-using EltaDex.Languages;
 using System;
 using System.Reflection;
 using TMPro;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Com.DalnoRex.Common;
 
 namespace DashLegends
 {

@@ -3,7 +3,6 @@ using EltaDex.Utils;
 using EltaDex.Pool;
 using MoonSharp.Interpreter;
 using LuaFramework;
-using Com.DalnoRex.Common;
 
 namespace DashLegends
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using EltaDex.Utils;
 using EltaDex.Pool;
-using Com.DalnoRex.Common;
 using MoonSharp.Interpreter;
 using LuaFramework;
 

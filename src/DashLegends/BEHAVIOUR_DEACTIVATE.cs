@@ -1,5 +1,4 @@
 using MoonSharp.Interpreter;
-using Com.DalnoRex.Common;
 
 namespace DashLegends
 {

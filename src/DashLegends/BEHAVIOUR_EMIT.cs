@@ -1,6 +1,5 @@
 using UnityEngine;
 using MoonSharp.Interpreter;
-using Com.DalnoRex.Common;
 
 namespace DashLegends
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using EltaDex.Utils;
 using MoonSharp.Interpreter;
 using LuaFramework;
-using Com.DalnoRex.Common;
 
 namespace DashLegends
 {

@@ -1,4 +1,3 @@
-using DashLegends.UI;
 using MoonSharp.Interpreter;
 using EltaDex.Utils;
 using UnityEngine;

@@ -6,7 +6,6 @@ using EltaDex.Pool;
 using EltaDex;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using EltaDex.Internationalization;
 using DG.Tweening;
 using System;
 using LitJson;

@@ -1,5 +1,4 @@
 using System;
-using EltaDex.Parser;
 using EltaDex.Utils;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
