@@ -12,7 +12,7 @@ using System.Xml.Serialization;
 /// A named visibility preset: entries toggling the attached parts that match them.
 /// </summary>
 [System.Serializable]
-public class InventoryState
+public partial class InventoryState
 {
     public string id;
     public List<InventoryStateItem> items = new List<InventoryStateItem>();
