@@ -70,7 +70,7 @@ public class Account  {
     /* Check if user is linked with server. */
     RestAPI.GetUserLinkedToService( 
       service: socialService,
-      OnSuccess: (payload) => {
+      OnComplete: (payload) => {
         socialService.LinkUser( account ); // update link information in the service
         Login_UserAndService( account, socialService );
       },
@@ -84,7 +84,7 @@ public class Account  {
     RestAPI.LoginWithService(
       service: service,
       account: account,
-      OnSuccess: (payload) => { 
+      OnCompleted: (payload) => { 
       
         // The server payload has to authorize the REST client before the local user is marked as
         // logged in and listeners hear about success.
@@ -113,7 +113,7 @@ public class Account  {
     UnityEngine.Debug.Log( "Logging using username/password.." );
     RestAPI.LoginWithUser(
       account: account,
-      OnSuccess: (payload) => { 
+      OnCompleted: (payload) => { 
         RestAPI.Authorize( payload );
         User.LoginLocalWithAccount( account );
         ClientEvent.Emit( "USER_LOGIN_SUCCESS", error: ErrorCode.NONE );
@@ -217,7 +217,7 @@ public class Account  {
       // User is not linked with server. The account is new, but the device is linked to a back-end user.
 
     RestAPI.GetUserLinkedToService( service,
-      OnSuccess: (payload) => {
+      OnComplete: (payload) => {
 
         // Case: User is already linked with an existing account on server. The account on the device is new, but the device is linked with a user on the server.
         User user = User.Create( payload );

@@ -45,10 +45,10 @@ public class ConnectionIntegrity  {
 
   public static void StartPolling() {
 
-    // A step count of -1 keeps the timer repeating until it is stopped. Unique, combined with the
+    // A repeat count of -1 keeps the timer repeating until it is stopped. Unique, combined with the
     // tag, keeps repeated Home showings from starting more than one poll.
     Timer.Create( Globals.CONNECTION_POLL_TIME, 
-      steps: -1
+      repeat: -1
     )
     .Tag( timerTag )
     .Unique()

@@ -49,7 +49,7 @@ public class LobbyTutorial : MonoBehaviour, IGameEvent
     public void OnLocalPlayerJoined(LobbyEvent e)
     {
         // Skipping the tutorial hides the close button and acts as if the master's timer ran out.
-        ActorDialogView.Show("tutorial_lobby_player_join", heading: "tutorial_lobby_player_join",delay:2f,onSkip: ()=> {
+        ActorDialogView.Show("tutorial_lobby_player_join", message: "tutorial_lobby_player_join",minTime:2f,onHideAction: ()=> {
 			view.GetButton ("Button_Close").gameObject.SetActive (false);
 			view.LobbyEvent_TimeExpiredFromMaster (null);
 		});
@@ -63,7 +63,7 @@ public class LobbyTutorial : MonoBehaviour, IGameEvent
 		
 		view.skillsRollPanel.gameObject.SetActive (true);
 
-        ActorDialogView.Show("tutorial_lobby_skills", heading: "tutorial_lobby_skills", delay:2f ,onShow:SkillTutorial);
+        ActorDialogView.Show("tutorial_lobby_skills", message: "tutorial_lobby_skills", minTime:2f ,onAfterHideAction:SkillTutorial);
     }
 
     public void SkillTutorial()
@@ -80,7 +80,7 @@ public class LobbyTutorial : MonoBehaviour, IGameEvent
     public void CardsBought(LobbyEvent e)
     {
 		FocusControl.RemoveFocus ();
-		ActorDialogView.Hide(blockInput:false);
+		ActorDialogView.Hide(cancelActions:false);
     }
 
     public void TapCards()
@@ -90,7 +90,7 @@ public class LobbyTutorial : MonoBehaviour, IGameEvent
 
     public void CardTapped(UIEvent e)
     {
-        ActorDialogView.Hide(blockInput: false);
+        ActorDialogView.Hide(cancelActions: false);
     }
 
     public void ReadyForRace()

@@ -46,7 +46,7 @@ public class NetworkManager : Photon.MonoBehaviour
 
 	//only if u want to store some values in this manager for someone to read when he gets NetworkEvent
 	//as race type and password in Race screen 
-	static public void SetRaceOptions(RaceType type, string password)
+	static public void SetRaceOptions(RaceType type, string password = "")
 	{
 		raceType = type;
 		FriendRacePassword = password;

@@ -45,9 +45,9 @@ public class RanksTableView : TableView
                         Debug.Log(errorCode.Message());
 
                         ViewManager.ShowErrorDialog(
-                            message: errorCode.Message(), 
-                            okLabel: "OK", 
-                            onOkAction: () => { 
+                            errorMessage: errorCode.Message(), 
+                            buttonLabel: "OK", 
+                            action: () => { 
                                 ViewManager.TransitionTo("Home"); 
                             } );
                     }
@@ -67,9 +67,9 @@ public class RanksTableView : TableView
                             Debug.Log(errorCode.Message());
 
                             ViewManager.ShowErrorDialog(
-                                message: errorCode.Message(),
-                                okLabel: "OK",
-                                onOkAction: () =>
+                                errorMessage: errorCode.Message(),
+                                buttonLabel: "OK",
+                                action: () =>
                                 {
                                     ViewManager.TransitionTo("Home");
                                 });

@@ -115,7 +115,7 @@ public class ShopView : BaseView, IGameEvent
 
 			ViewManager.ShowNotificationDialog(message, 
 								buttonLabel:L.T("claim"), 
-								callback:()=>
+								action:()=>
 			{
 				Store.Give("coins", compensation);
 				UserEconomy.SyncVirtualItemPurchases();
@@ -150,7 +150,7 @@ public class ShopView : BaseView, IGameEvent
 
 		ViewManager.ShowNotificationDialog(message, 
 			buttonLabel:L.T("claim"), 
-			callback:()=>
+			action:()=>
 			{
 				Store.gear[1].Give();
 				// The claim is recorded in the same callback that grants the item, so it is given
@@ -283,13 +283,13 @@ public class ShopView : BaseView, IGameEvent
 	#region Chat
 	void SetupChat()
 	{
-		On<ChatEvent>("UNREAD_MESSAGE_NOTIFICATION", delegate(ChatEvent e) {
+		this.On<ChatEvent>("UNREAD_MESSAGE_NOTIFICATION", delegate(ChatEvent e) {
 			if(ViewManager.IsViewVisible("Chat"))return;
 
 			GetButton("Button_Feedback").transform.Find("Notification").gameObject.SetActive(true);
 		});
 
-		On<UIEvent>("VIEW_SHOWING", delegate(UIEvent e) {
+		this.On<UIEvent>("VIEW_SHOWING", delegate(UIEvent e) {
 			if(e.viewName != "Chat")return;
 
 			GetButton("Button_Feedback").transform.Find("Notification").gameObject.SetActive(false);
@@ -378,6 +378,26 @@ public class ShopView : BaseView, IGameEvent
 		inventorySlotsUI.Remove(item.hash);
 	}
 
+	/// <summary>
+	/// Opens the shop on a tab. "Cardpacks" leads to the cards view, where card packs are sold; a
+	/// currency in any case ("coins", "Diamonds") opens the shop overlay on its tab, and no tab
+	/// opens the overlay on its first one.
+	/// </summary>
+	public static void ShopTab(string tab = null)
+	{
+		if (tab == null)
+		{
+			ViewManager.Show("ShopOverlay");
+			return;
+		}
+
+		string name = Helpers.UppercaseFirst(tab);
+		if (name == "Cardpacks")
+			ViewManager.TransitionTo("Cards");
+		else
+			ViewManager.Show("ShopOverlay", name);
+	}
+
 	public static void OnNoFreeSlots(Action OnSlotPurchase = null)
 	{
 		int availableSlots  = Gear.GetAvailableSlotsForCharacter(selectedCharacter);
@@ -417,7 +437,7 @@ public class ShopView : BaseView, IGameEvent
 		L.T("buy_now"),
 		()=>{},
 		L.T("button_close"),
-		cancelButtonClose:true);
+		hasAction2:true);
 	}
 	
 	private void Render_AddGearItem(GearItem item)
@@ -482,19 +502,19 @@ public class ShopView : BaseView, IGameEvent
 	{
 		SetupChat();
 
-		On<ClientEvent>("LANGUAGE_CHANGE", delegate(ClientEvent e) {
+		this.On<ClientEvent>("LANGUAGE_CHANGE", delegate(ClientEvent e) {
 			InitGUI ();
 		});
 
-		On<UIEvent>("USERNAME_UPDATED", delegate(UIEvent e) {
+		this.On<UIEvent>("USERNAME_UPDATED", delegate(UIEvent e) {
 			SetLabel("Username", User.Current.username);
 		});
 	
-		On<UIEvent>("GEAR_PACK_REWARD", delegate(UIEvent e) {
+		this.On<UIEvent>("GEAR_PACK_REWARD", delegate(UIEvent e) {
 			ViewManager.Show("ChestReward", e.additionalData);
 		});
 
-		On<UIEvent>("GEAR_EMPTY_SLOT_CLICKED", delegate(UIEvent e) {
+		this.On<UIEvent>("GEAR_EMPTY_SLOT_CLICKED", delegate(UIEvent e) {
 			// If no more inventory, dont show this reminder
 			if(Gear.inventory.Find(item=>item.equiped == string.Empty) != null)return;
 
@@ -507,14 +527,14 @@ public class ShopView : BaseView, IGameEvent
 		});
 
 
-		On<ClientEvent>("ONLINE_MODE", delegate(ClientEvent e) {
+		this.On<ClientEvent>("ONLINE_MODE", delegate(ClientEvent e) {
 			ViewManager.CloseAnyGenericDialog();
 			
 			ViewManager.ShowNotificationDialog(L.T("dialog_connection_is_back"), L.T("button_ok", "OK"));
 		});
 
 		// Shop Events
-		On<ShopEvent>("ITEM_BALANCE_UPDATED", delegate(ShopEvent e) {
+		this.On<ShopEvent>("ITEM_BALANCE_UPDATED", delegate(ShopEvent e) {
 			// In case user coins or diamond balance changes
 			if(e.item.GetType() == typeof(VirtualCurrency))
 			{
@@ -522,7 +542,7 @@ public class ShopView : BaseView, IGameEvent
 			}
 		});
 
-		On<ShopEvent>("ITEM_PURCHASE_SUCCESS", delegate(ShopEvent e) {
+		this.On<ShopEvent>("ITEM_PURCHASE_SUCCESS", delegate(ShopEvent e) {
 			// In card packs a cardpack purchase may have been unlocked because user had partial amount
 			// We need to show the card pack with isPreview false
 			if(e.item.Category == "cardpack") {
@@ -546,22 +566,22 @@ public class ShopView : BaseView, IGameEvent
 			ShopEvent.Emit("PURCHASE_" + e.item.Category.ToUpper());
 		});
 
-		On<ShopEvent>("INAPP_RECEIPT_SUCCESS", delegate(ShopEvent e) {			
+		this.On<ShopEvent>("INAPP_RECEIPT_SUCCESS", delegate(ShopEvent e) {			
 			SetCanvasInteractable(true);
 			ShowStatusAndHide(L.T("purchase_success", "PURCHASE SUCCESSFULL.."));
 		});
 
-		On<ShopEvent>("INAPP_PURCHASE_STARTED", delegate(ShopEvent e) {			
+		this.On<ShopEvent>("INAPP_PURCHASE_STARTED", delegate(ShopEvent e) {			
 			SetCanvasInteractable(false);
 			 ShowStatusAndHide(L.T("purchase_progress", "PURCHASE IN PROGRESS.."));
 		});
 
-		On<ShopEvent>("INAPP_PURCHASE_FAILED", delegate(ShopEvent e) {			
+		this.On<ShopEvent>("INAPP_PURCHASE_FAILED", delegate(ShopEvent e) {			
 			SetCanvasInteractable(true);
 			ShowStatusAndHide(L.T("purchase_failed", "PURCHASE FAILED.."));
 		});
 
-		On<ShopEvent>("ITEM_SELECTED", delegate(ShopEvent e) {
+		this.On<ShopEvent>("ITEM_SELECTED", delegate(ShopEvent e) {
 		// ITEM_SELECTED is also raised by other views. Only this view's selections are handled
 		// here.
 		if(e.view != "Shop")return;
@@ -577,12 +597,12 @@ public class ShopView : BaseView, IGameEvent
 			}		
 		});
 
-		On<UIEvent>("GEAR_ITEM_ADDED", delegate(UIEvent e) {
+		this.On<UIEvent>("GEAR_ITEM_ADDED", delegate(UIEvent e) {
 			GearItem item = ((GearItem)e.sender);
 			Render_AddGearItem(item);
 		});
 
-		On<UIEvent>("GEAR_ITEM_EQUIPED", delegate(UIEvent e) {
+		this.On<UIEvent>("GEAR_ITEM_EQUIPED", delegate(UIEvent e) {
 			// Any pending selection is cleared before the item moves from the grid into its slot.
 			GearSlot.selection = null;
 
@@ -597,7 +617,7 @@ public class ShopView : BaseView, IGameEvent
 			UIEvent.Emit("GEAR_SLOT_UNLOCKED", item.equiped);
 		});
 		
-		On<UIEvent>("GEAR_ITEM_UNEQUIPED", delegate(UIEvent e) {
+		this.On<UIEvent>("GEAR_ITEM_UNEQUIPED", delegate(UIEvent e) {
 
 			GearItem item = ((GearItem)e.sender);
 
@@ -616,7 +636,7 @@ public class ShopView : BaseView, IGameEvent
 			UIEvent.Emit("GEAR_SLOT_UNLOCKED", selectedCharacter);
 		});
 		
-		On<UIEvent>("GEAR_ITEM_SOLD", delegate(UIEvent e) {
+		this.On<UIEvent>("GEAR_ITEM_SOLD", delegate(UIEvent e) {
 			
 			GearItem item = ((GearItem)e.sender);
 			
@@ -639,11 +659,11 @@ public class ShopView : BaseView, IGameEvent
 			UIEvent.Emit("GEAR_SLOT_UNLOCKED", selectedCharacter);
 		});
 
-		On<UIEvent>("SHOW_CHARACTER_PREVIEW", delegate(UIEvent e) {
+		this.On<UIEvent>("SHOW_CHARACTER_PREVIEW", delegate(UIEvent e) {
 			characterPreview.gameObject.SetActive(true);
 		});
 
-		On<UIEvent>("HIDE_CHARACTER_PREVIEW", delegate(UIEvent e) {
+		this.On<UIEvent>("HIDE_CHARACTER_PREVIEW", delegate(UIEvent e) {
 			characterPreview.gameObject.SetActive(false);
 		});
 

@@ -142,7 +142,7 @@ public class UI_SkillRoll : View, IGameEvent
 
 	public void ShowSkill(int idx, SkillCard card)
 	{
-		cards[idx].PopulateInfo(card.CardID, upgradeable: false);
+		cards[idx].PopulateInfo(card.CardID, showQty: false);
 		cards[idx].ShowFront();
 	}
 

@@ -171,7 +171,7 @@ public class View : MonoBehaviour, IGameEvent
         return null;
     }
 
-    public void InitAnimation(UITransitionDirection direction, float time)
+    public void InitAnimation(UITransitionDirection direction, float time = 1f)
     {
         if (m_rectTransform == null)
             return;
