@@ -381,7 +381,7 @@ public class NetworkManager : Photon.MonoBehaviour
         joinedRoom = false;
 
 		string message = (string)codeAndMsg[1];
-		NetworkEvent.Emit("PHOTON_ROOM_DISCONNECTED", errorReason: message);
+		NetworkEvent.Emit("PHOTON_ROOM_DISCONNECTED", errorMessage: message);
     }
 
     void OnPhotonRandomJoinFailed(object[] codeAndMsg)
@@ -433,7 +433,7 @@ public class NetworkManager : Photon.MonoBehaviour
 	//this is Multiplayer lobby client eventss
 	void OnPhotonCustomRoomPropertiesChanged(ExitGames.Client.Photon.Hashtable hashtable)
 	{
-        LobbyEvent.Emit("ROOM_PROPERTIES_CHANGED", customProperties: hashtable);
+        LobbyEvent.Emit("ROOM_PROPERTIES_CHANGED", roomProperties: hashtable);
 	}
 	
 	public void FakeOnLeaveEvent(int playerID)
@@ -507,7 +507,7 @@ public class NetworkManager : Photon.MonoBehaviour
 
 		UpdateClientActivityToCurrentTime(addedPlayer);
 
-		NetworkEvent.Emit("PLAYER_ADDED", completeData: addedPlayer);
+		NetworkEvent.Emit("PLAYER_ADDED", player: addedPlayer);
 	}
 	
 	static public void RemovePlayer(PhotonPlayer removedPlayer)
@@ -519,7 +519,7 @@ public class NetworkManager : Photon.MonoBehaviour
 
 		s_instance.m_playerLastActivity.Remove(removedPlayer.ID);
 
-		NetworkEvent.Emit("PLAYER_REMOVED", completeData: removedPlayer);
+		NetworkEvent.Emit("PLAYER_REMOVED", player: removedPlayer);
 	}
 	
 	static public void AddLocalPlayerToRoom()
@@ -804,10 +804,10 @@ public class NetworkManager : Photon.MonoBehaviour
 		}
 		m_gotStartCountdown = true;
 		double eventTime = time; //assign time for event so the DashNetworkManager has it for synchronization
-		RaceEvent.Emit("COUNTDOWN_STARTED", raceStartedNetworkTime: eventTime);
+		RaceEvent.Emit("COUNTDOWN_STARTED", networkTime: eventTime);
 		
 		eventTime = time + 5d; //assign time for event so the DashNetworkManager has it for synchronization
-		RaceEvent.Emit("RACE_SYNC_OBJECTS_WITH_TIME", raceStartedNetworkTime: eventTime);
+		RaceEvent.Emit("RACE_SYNC_OBJECTS_WITH_TIME", networkTime: eventTime);
 	}
 
 	[PunRPC]
@@ -821,7 +821,7 @@ public class NetworkManager : Photon.MonoBehaviour
 		}
 		m_gotStartTimeout = true;
 		double eventTime = time; //assign time for event so the DashNetworkManager has it for synchronization
-		RaceEvent.Emit("TIMEOUT_STARTED", raceStartedNetworkTime: eventTime);
+		RaceEvent.Emit("TIMEOUT_STARTED", networkTime: eventTime);
 	}
 	
 	[PunRPC]
