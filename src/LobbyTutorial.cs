@@ -49,7 +49,7 @@ public class LobbyTutorial : MonoBehaviour, IGameEvent
     public void OnLocalPlayerJoined(LobbyEvent e)
     {
         // Skipping the tutorial hides the close button and acts as if the master's timer ran out.
-        ActorDialogView.Show("tutorial_lobby_player_join", message: "tutorial_lobby_player_join",minTime:2f,onHideAction: ()=> {
+        ActorDialogView.Show("tutorial_lobby_player_join", message: "tutorial_lobby_player_join",minTime:2f,onAfterHideAction: ()=> {
 			view.GetButton ("Button_Close").gameObject.SetActive (false);
 			view.LobbyEvent_TimeExpiredFromMaster (null);
 		});
