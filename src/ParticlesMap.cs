@@ -207,7 +207,7 @@ public class ParticlesMap : IGameEvent
 						// Attaching first and then clearing the parent (line 179) places the
 						// effect at the collider's bounds centre with identity rotation. It is
 						// then left in world space, so it outlives the orb.
-						ParticleFX particleFX = ParticleFX.Create(R.PickBuff).AttachTo(component.transform).Position(component.bounds.center)
+						ParticleFX particleFX = (ParticleFX)ParticleFX.Create(R.PickBuff).AttachTo(component.transform).Position(component.bounds.center)
 							.AutoRecycle();
 						particleFX.prefab.transform.localRotation = UnityEngine.Quaternion.identity;
 						particleFX.prefab.transform.parent = null;
@@ -218,7 +218,7 @@ public class ParticlesMap : IGameEvent
 			map.On("ORB_CREATED", delegate(LevelDesignEvent e)
 			{
 				UnityEngine.Transform transform = e.sender as UnityEngine.Transform;
-				ParticleFX particleFX = ParticleFX.Create(R.OrbShine).Owner(transform.gameObject).Position(transform).AttachTo(transform);
+				ParticleFX particleFX = (ParticleFX)ParticleFX.Create(R.OrbShine).Owner(transform.gameObject).Position(transform).AttachTo(transform);
 				// Resets the rotation after attaching so the shine does not inherit the orb's
 				// rotation.
 				particleFX.prefab.transform.localRotation = UnityEngine.Quaternion.identity;

@@ -7,11 +7,11 @@ using DG.Tweening;
 public static class UIHelpers
 {
 	/// <summary>
-	/// A tween that slides the element off the screen past the given edge. It is kept after it
-	/// ends, so Restart hides the element again and PlayBackwards brings it back. It waits paused
-	/// unless play is set, which starts the slide at once.
+	/// A tween that slides the element off the screen past the given edge; it starts at once. It
+	/// is kept after it ends, so PlayBackwards brings the element back and Restart hides it
+	/// again. hideNow puts the element off the screen straight away.
 	/// </summary>
-	public static Tweener CreateHideAnchoredTween(RectTransform target, UITransitionDirection direction, float time, bool play = false, string id = null)
+	public static Tweener CreateHideAnchoredTween(RectTransform target, UITransitionDirection direction, float time, bool hideNow = false, string id = null)
 	{
 		Vector2 offset = Vector2.zero;
 		switch (direction)
@@ -31,8 +31,8 @@ public static class UIHelpers
 		}
 
 		Tweener tween = target.DOAnchorPos(target.anchoredPosition + offset, time).SetAutoKill(false).SetId(id);
-		if (!play)
-			tween.Pause();
+		if (hideNow)
+			tween.Complete();
 
 		return tween;
 	}
