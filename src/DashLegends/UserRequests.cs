@@ -1,72 +1,46 @@
 using System.Collections.Generic;
-using LitJson;
 using EltaDex.Utils;
 
 namespace DashLegends
 {
 	/// <summary>
-	/// Requests from other players, read from the "requests" of the server's status reply
-	/// ({userId, username, type, racePassword} each, the password empty but for race invites). A new request is queued and shown in the
-	/// Request view, one at a time, every REQUESTS_NOTIFICATIONS_POLL_TIME seconds.
+	/// Requests from other players, which come with the status reply (UserStatusService). Every
+	/// REQUESTS_NOTIFICATIONS_POLL_TIME seconds the oldest one not yet shown opens the Request
+	/// view, one at a time.
 	/// </summary>
 	public static class UserRequests
 	{
 		const string OWNER = "UserRequests";
 
 		public static List<UserRequest> requestList = new List<UserRequest>();
-		static List<UserRequest> unseen = new List<UserRequest>();
+		static List<UserRequest> shown = new List<UserRequest>();
 
 		public static void Init()
 		{
 			Timer.StopOwnedBy(OWNER);
 			requestList.Clear();
-			unseen.Clear();
+			shown.Clear();
 
 			Timer.Create(Globals.REQUESTS_NOTIFICATIONS_POLL_TIME, -1).OnStep(ShowNext).Owner(OWNER).Start();
 		}
 
+		/// <summary>
+		/// New requests arrive with the next status reply.
+		/// </summary>
 		public static void PollForRequests()
 		{
-			RestAPI.GetUserStatus((string payload) =>
-			{
-				JsonData data = JsonMapper.ToObject(payload);
-				if (!data.Keys.Contains("requests"))
-					return;
-
-				bool added = false;
-				JsonData list = data["requests"];
-				for (int i = 0; i < list.Count; i++)
-				{
-					UserRequest request = new UserRequest();
-					request.userId = list[i]["userId"].ToString();
-					request.username = list[i]["username"].ToString();
-					request.type = list[i]["type"].ToString();
-					request.racePassword = list[i]["racePassword"].ToString();
-
-					// The server sends a request until it is answered, so a known one is skipped.
-					if (Find(request) != null)
-						continue;
-
-					requestList.Add(request);
-					unseen.Add(request);
-					added = true;
-				}
-
-				if (added)
-					TableView.NeedsUpdate<GameInviteTableView>();
-			});
+			UserStatusService.Poll();
 		}
 
 		public static void DeleteRequest(UserRequest request)
 		{
 			requestList.Remove(request);
-			unseen.Remove(request);
+			shown.Remove(request);
 		}
 
 		public static void DeleteAllGameInvitesFrom(string userId)
 		{
 			requestList.RemoveAll(r => r.type == "gameinvite" && r.userId == userId);
-			unseen.RemoveAll(r => r.type == "gameinvite" && r.userId == userId);
 		}
 
 		/// <summary>
@@ -81,26 +55,20 @@ namespace DashLegends
 			}
 		}
 
-		static UserRequest Find(UserRequest request)
-		{
-			return requestList.Find(r => r.userId == request.userId && r.type == request.type && r.racePassword == request.racePassword);
-		}
-
 		/// <summary>
-		/// Shows the oldest unseen request unless the Request view is already open; stale
-		/// invites are not shown.
+		/// Shows the oldest request not yet shown, unless the Request view is open; stale invites
+		/// are passed over.
 		/// </summary>
 		static void ShowNext()
 		{
-			if (unseen.Count == 0 || ViewManager.IsViewVisible("Request"))
+			if (ViewManager.IsViewVisible("Request"))
 				return;
 
-			UserRequest request = unseen[0];
-			unseen.RemoveAt(0);
-
-			if (request.type == "gameinvite" && request.IsExpired())
+			UserRequest request = requestList.Find(r => !shown.Contains(r) && !(r.type == "gameinvite" && r.IsExpired()));
+			if (request == null)
 				return;
 
+			shown.Add(request);
 			ViewManager.Show("Request", request);
 		}
 	}

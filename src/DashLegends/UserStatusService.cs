@@ -1,14 +1,15 @@
 using UnityEngine;
 using LitJson;
 using EltaDex.Utils;
-using EltaDex.Misc;
 
 namespace DashLegends
 {
 	/// <summary>
-	/// Keeps the player online on the server: every STATUS_POLL_TIME seconds the status is asked
-	/// for, which the server takes as a sign of life. A reply carrying requests raises
-	/// REQUESTS_UPDATED. Also names and colours the statuses of friends.
+	/// Asks the server for the player's status every STATUS_POLL_TIME seconds, which keeps the
+	/// player online there. The reply brings the friends' statuses
+	/// ({userId, status, online} each) and the requests other players sent
+	/// ({userId, username, type, racePassword} each, the password only for race invites); the
+	/// server sends each request once. Also names and colours a status.
 	/// </summary>
 	public static class UserStatusService
 	{
@@ -26,8 +27,37 @@ namespace DashLegends
 			RestAPI.GetUserStatus((string payload) =>
 			{
 				JsonData data = JsonMapper.ToObject(payload);
-				if (data.Keys.Contains("requests") && data["requests"].Count > 0)
+
+				JsonData friends = data["friends"];
+				for (int i = 0; i < friends.Count; i++)
 				{
+					string id = friends[i]["userId"].ToString();
+					UserFriend friend = UserFriends.Friends.Find(f => f.userId == id);
+					if (friend == null)
+						continue;
+
+					friend.isOnline = (bool)friends[i]["online"];
+					friend.status = friend.isOnline ? (UserStatus)(int)friends[i]["status"] : UserStatus.OFFLINE;
+				}
+				TableView.Updated<FriendsTableView>();
+
+				bool added = false;
+				JsonData requests = data["requests"];
+				for (int i = 0; i < requests.Count; i++)
+				{
+					UserRequest request = new UserRequest();
+					request.userId = requests[i]["userId"].ToString();
+					request.username = requests[i]["username"].ToString();
+					request.type = requests[i]["type"].ToString();
+					request.racePassword = requests[i].Keys.Contains("racePassword") ? requests[i]["racePassword"].ToString() : string.Empty;
+
+					UserRequests.requestList.Add(request);
+					added = true;
+				}
+
+				if (added)
+				{
+					TableView.NeedsUpdate<GameInviteTableView>();
 					UIEvent.Emit(UIEvent.REQUESTS_UPDATED);
 				}
 			});
