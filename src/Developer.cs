@@ -7,7 +7,7 @@ using DashLegends;
 
 /// <summary>
 /// Switches and test choices for developers. A player build carries no developer settings, so
-/// every switch is off and Settings stays null; the dev race view fills the test choices.
+/// Settings is empty and every switch is off; the dev race view fills the test choices.
 /// </summary>
 public static class Developer
 {
@@ -30,7 +30,7 @@ public static class Developer
 
 	public static void Init()
 	{
-		Debug.Log("Developer: no developer settings in this build");
+		Settings = new DeveloperSettings();
 	}
 
 	public static bool UseFakeGooglePlay()
