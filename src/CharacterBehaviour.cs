@@ -1,9 +1,6 @@
 using UnityEngine;
-using PlayerPrefs = SecurePlayerPrefs;
-using Vectrosity;
 using UnityEngine.Analytics;
 using DashLegends;
-using DarkArtsStudios.ScreenshotCreator;
 
 public class CharacterBehaviour : Photon.MonoBehaviour
 {
