@@ -3,7 +3,9 @@
 // plain file; a prefab is an engine asset and is not written: the answer is a blank placeholder, a GameObject
 // named after the path's last part carrying the project's component of that name ("Prefabs/Views/X" carries
 // XView), whose unset serialized engine-object fields hold blank objects of their type. An optional
-// "<path>.prefab.json" lists further components and field values for a placeholder. Art is a blank object.
+// "<path>.prefab.json" (or "_folder.prefab.json" for every prefab of its folder) lists further components,
+// children and field values for a placeholder. An untyped load of "<path>.json" reads the data asset whose
+// class its "$type" names. Art is a blank object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,9 +59,9 @@ namespace UnityEngine
                 var f = FindFile(path, TextExtensions);
                 return f == null ? null : new TextAsset(File.ReadAllText(f)) { name = last };
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(type) || (type == typeof(Object) && FindFile(path, ".asset.json") != null))
+            if (typeof(ScriptableObject).IsAssignableFrom(type) || (type == typeof(Object) && FindFile(path, ".json") != null))
             {
-                var f = FindFile(path, ".json", ".asset.json");
+                var f = FindFile(path, ".json");
                 if (f == null) return null;
                 var doc = JsonDocument.Parse(File.ReadAllText(f)).RootElement;
                 var t = doc.TryGetProperty("$type", out var tn) ? EngineLoop.FindType(tn.GetString()) : type;
@@ -85,7 +87,8 @@ namespace UnityEngine
             var go = new GameObject(last, false) { isPrefabAsset = true };
             var own = GameTypes().FirstOrDefault(t => t.Name == last + "View") ?? GameTypes().FirstOrDefault(t => t.Name == last);
             if (own != null) go.AddComponent(own);
-            var f = FindFile(path, ".prefab.json");
+            var dir = path.Contains("/") ? path.Substring(0, path.LastIndexOf('/') + 1) : "";
+            var f = FindFile(path, ".prefab.json") ?? FindFile(dir + "_folder", ".prefab.json");
             if (f != null) Describe(go, JsonDocument.Parse(File.ReadAllText(f)).RootElement);
             foreach (var c in go.GetComponentsInChildren<Component>(true)) FillBlanks(c, 0);
             return go;
@@ -137,9 +140,14 @@ namespace UnityEngine
                     if (ft.IsAbstract && ft != typeof(Transform)) continue;
                     if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
                     {
-                        var ch = new GameObject(f.Name, false);
-                        ch.tr.SetParent(owner.transform, false);
-                        Object v = ft == typeof(GameObject) ? (Object)ch : ft == typeof(Transform) ? ch.tr : (Object)ch.AddComponent(ft);
+                        // A described child of the field's name stands for it; else a blank child is made.
+                        var ch = owner.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == f.Name && t != owner.transform)?.gameObject;
+                        if (ch == null)
+                        {
+                            ch = new GameObject(f.Name, false);
+                            ch.tr.SetParent(owner.transform, false);
+                        }
+                        Object v = ft == typeof(GameObject) ? (Object)ch : ft == typeof(Transform) ? ch.tr : (Object)(ch.GetComponent(ft) ?? ch.AddComponent(ft));
                         f.SetValue(c, v);
                         if (v is Component vc && !(vc is Transform)) FillBlanks(vc, depth + 1);
                     }
@@ -183,6 +191,8 @@ namespace UnityEngine
             if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt32());
             if (t == typeof(bool)) return v.GetBoolean();
             if (t.IsPrimitive) return System.Convert.ChangeType(v.GetDouble(), t);
+            var fromInt = t.GetMethod("op_Implicit", new[] { typeof(int) });
+            if (v.ValueKind == JsonValueKind.Number && fromInt != null && fromInt.ReturnType == t) return fromInt.Invoke(null, new object[] { v.GetInt32() });
             if (typeof(Object).IsAssignableFrom(t))
                 return v.ValueKind == JsonValueKind.String ? Load(v.GetString(), t) : null;
             if (t.IsArray)
