@@ -5,7 +5,9 @@
 // (default ./persistent), or --server URL and --data PATH.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.EventSystems;
 using DashLegends;
 
@@ -16,6 +18,13 @@ public static class Program
         string server = Setting(args, "--server", "SERVER_URL", "http://127.0.0.1:8000");
         Application.persistentDataPath = Setting(args, "--data", "PERSISTENT_DATA_PATH", "persistent");
         LoadBootScene(server);
+        string screen = "";
+        EngineLoop.OnUpdate += () =>
+        {
+            // Nothing is drawn here: the screen is told as the names of the views it shows.
+            var shown = string.Join(", ", Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name).OrderBy(n => n));
+            if (shown != screen) Console.WriteLine("Screen: " + (screen = shown));
+        };
         EngineLoop.RunUntilQuit();
         return 0;
     }

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using DashLegends;
+using GameServerStub;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// One game per test process, as on a device: the server stand-in on a free loopback port, a fresh
+/// persistent data folder, the boot scene from the start, frames until login lands on a screen.
+/// </summary>
+public class BootFixture : IDisposable
+{
+    public readonly GameServer Server;
+    public readonly GameBoot Boot;
+
+    public BootFixture()
+    {
+        Server = GameServer.Start(0);
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-boot-" + Guid.NewGuid().ToString("N"));
+        Boot = Program.LoadBootScene(Server.Url);
+        if (!Harness.Until(() => User.Current != null && (ViewManager.IsViewVisible("HeroSelect") || ViewManager.IsViewVisible("Shop")), 60))
+            throw new Exception("the game did not reach a screen after login");
+    }
+
+    public void Dispose() => Server.Stop();
+}
+
+[CollectionDefinition("Booted game")]
+public class BootedGame : ICollectionFixture<BootFixture> { }
