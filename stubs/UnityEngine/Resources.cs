@@ -4,8 +4,8 @@
 // named after the path's last part carrying the project's component of that name ("Prefabs/Views/X" carries
 // XView), whose unset serialized engine-object fields hold blank objects of their type. An optional
 // "<path>.prefab.json" (or "_folder.prefab.json" for every prefab of its folder) lists further components,
-// children and field values for a placeholder. An untyped load of "<path>.json" reads the data asset whose
-// class its "$type" names. Art is a blank object.
+// children, tags, layers and field values for a placeholder (a field described as null stays null). An
+// untyped load of "<path>.json" reads the data asset whose class its "$type" names. Art is a blank object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +19,8 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+        // Fields a description sets to null on purpose: they stay null, as an unassigned reference does.
+        static readonly HashSet<(object, string)> describedNull = new HashSet<(object, string)>();
         static readonly string[] TextExtensions = { ".txt", ".json", ".lua", ".bytes", ".csv", ".xml", ".html", "" };
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -94,9 +96,11 @@ namespace UnityEngine
             return go;
         }
 
-        // {"components": {"Type": {"field": value}}, "children": {"name": {...}}}
+        // {"tag": "T", "layer": "L", "components": {"Type": {"field": value}}, "children": {"name": {...}}}
         static void Describe(GameObject go, JsonElement e)
         {
+            if (e.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
+            if (e.TryGetProperty("layer", out var layer)) go.layer = LayerMask.NameToLayer(layer.GetString());
             if (e.TryGetProperty("components", out var comps))
                 foreach (var p in comps.EnumerateObject())
                 {
@@ -133,7 +137,7 @@ namespace UnityEngine
             if (c is Transform || c.GetType().Assembly != typeof(Object).Assembly && depth > 3) return;
             foreach (var f in SerializedFields(c.GetType()))
             {
-                if (f.GetValue(c) != null && !(f.GetValue(c) is Object o && o == null)) continue;
+                if (f.GetValue(c) != null && !(f.GetValue(c) is Object o && o == null) || describedNull.Contains((c, f.Name))) continue;
                 var ft = f.FieldType;
                 if (c is Component owner && typeof(Object).IsAssignableFrom(ft))
                 {
@@ -178,6 +182,7 @@ namespace UnityEngine
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, All | BindingFlags.DeclaredOnly);
                 if (f != null) f.SetValue(target, Convert(p.Value, f.FieldType));
+                if (f != null && p.Value.ValueKind == JsonValueKind.Null) describedNull.Add((target, f.Name));
                 else target.GetType().GetProperty(p.Name, All)?.SetValue(target, Convert(p.Value, target.GetType().GetProperty(p.Name, All).PropertyType));
             }
             if (!(target is Component)) foreach (var f in SerializedFields(target.GetType()))
