@@ -1,4 +1,7 @@
 using System.IO;
+using EltaDex.Economy;
+using LuaFramework;
+using MoonSharp.Interpreter;
 using UnityEngine;
 
 namespace DashLegends
@@ -32,6 +35,7 @@ namespace DashLegends
 
 			// The economy's Lua functions are set up by its Init, which only runs once.
 			UserEconomy.Init();
+			OfferPacks.Init();
 			if (File.Exists(Path.Combine(UserEconomy.LOCAL_PATH, UserEconomy.FILENAME)))
 				UserEconomy.CompileLocal();
 			else if (economySource != null)
@@ -72,6 +76,32 @@ namespace DashLegends
 				return null;
 			}
 			return asset.text;
+		}
+	}
+
+	/// <summary>
+	/// Offers in the economy source: OfferPack { ItemID, ProductID, HoursUntilExpire, Gifts = { ... } }
+	/// adds an OfferPack to the store, the item the starter offer and its view look up. The store's
+	/// own Lua functions have no offer, so it is registered here, before the economy compiles.
+	/// </summary>
+	public static class OfferPacks
+	{
+		public static void Init()
+		{
+			LuaMap.Init();
+			LuaMap.Register("OfferPack", new System.Action<DynValue>(Add));
+		}
+
+		static void Add(DynValue luaTable)
+		{
+			OfferPack pack = LuaReader.Read<OfferPack>(luaTable);
+			DynValue gifts = luaTable.Table.Get("Gifts");
+			if (gifts.IsNotNil())
+			{
+				foreach (TablePair gift in gifts.Table.Pairs)
+					pack.gifts.Add(LuaReader.Read<RewardGift>(gift.Value));
+			}
+			Store.Inventory.Add(pack);
 		}
 	}
 }
