@@ -100,6 +100,8 @@ public class GameBoot : Photon.MonoBehaviour, IGameEvent
 		ViewManager.HideAllModal();
 		ViewManager.TransitionTo("Loading");
 
+		// The connection is checked again, which ConnectionIntegrity skips while it counts as online.
+		Globals.IsOnline = false;
 		Init();
 	}
 

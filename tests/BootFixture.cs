@@ -13,6 +13,7 @@ public class BootFixture : IDisposable
 {
     public readonly GameServer Server;
     public readonly GameBoot Boot;
+    public readonly string FirstScreen;
 
     public BootFixture()
     {
@@ -21,6 +22,7 @@ public class BootFixture : IDisposable
         Boot = Program.LoadBootScene(Server.Url);
         if (!Harness.Until(() => User.Current != null && (ViewManager.IsViewVisible("HeroSelect") || ViewManager.IsViewVisible("Shop")), 60))
             throw new Exception("the game did not reach a screen after login");
+        FirstScreen = ViewManager.IsViewVisible("HeroSelect") ? "HeroSelect" : "Shop";
     }
 
     public void Dispose() => Server.Stop();

@@ -72,9 +72,15 @@ namespace UnityEngine
         internal static void Register(GameObject go) => objects.Add(go);
         internal static IEnumerable<GameObject> LiveObjects() => objects.Where(g => !g.destroyed && !g.InPrefab).ToArray();
 
-        public static Type FindType(string name) =>
-            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null)
-            ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name);
+        // The game's own types and the stand-ins' come before any other assembly's of the same name.
+        public static Type FindType(string name)
+        {
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies()
+                .OrderBy(a => a.GetName().Name == "Game" ? 0 : a == typeof(Object).Assembly ? 1 : 2).ToArray();
+            return assemblies.Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null)
+                ?? assemblies.SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t))
+                ?? assemblies.SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name);
+        }
 
         internal static IEnumerable<Type> SafeTypes(Assembly a)
         {
