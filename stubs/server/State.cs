@@ -109,7 +109,8 @@ public sealed class ServerState
         ["hacked"] = false, ["verified"] = false, ["referer"] = "", ["paid"] = false, ["rated"] = false, ["last_client_version"] = "",
         ["economy"] = new JsonObject { ["items"] = new JsonObject(), ["rewards"] = new JsonObject() },
         ["cards"] = new JsonObject(),
-        ["gear"] = new JsonObject { ["availableSlots"] = new JsonObject(), ["inventory"] = new JsonArray() },
+        // No slot counts until one is bought: the client's LitJson reads an empty object back as null.
+        ["gear"] = new JsonObject { ["inventory"] = new JsonArray() },
         ["achievements"] = new JsonArray(),
         ["analytics"] = new JsonObject(),
     };
