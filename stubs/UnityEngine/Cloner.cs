@@ -122,6 +122,7 @@ namespace UnityEngine
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
                 case string _: return v;
                 case Delegate _: return null;
+                case Events.UnityEventBase _: return New(v.GetType());
             }
             var t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || t.IsValueType || depth > 8) return v;

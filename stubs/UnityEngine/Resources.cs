@@ -19,6 +19,8 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+        // Fields a description sets to null on purpose: they stay null, as an unassigned reference does.
+        static readonly HashSet<(object, string)> describedNull = new HashSet<(object, string)>();
         static readonly string[] TextExtensions = { ".txt", ".json", ".lua", ".bytes", ".csv", ".xml", ".html", "" };
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -133,7 +135,7 @@ namespace UnityEngine
             if (c is Transform || c.GetType().Assembly != typeof(Object).Assembly && depth > 3) return;
             foreach (var f in SerializedFields(c.GetType()))
             {
-                if (f.GetValue(c) != null && !(f.GetValue(c) is Object o && o == null)) continue;
+                if (f.GetValue(c) != null && !(f.GetValue(c) is Object o && o == null) || describedNull.Contains((c, f.Name))) continue;
                 var ft = f.FieldType;
                 if (c is Component owner && typeof(Object).IsAssignableFrom(ft))
                 {
@@ -178,6 +180,7 @@ namespace UnityEngine
                 for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, All | BindingFlags.DeclaredOnly);
                 if (f != null) f.SetValue(target, Convert(p.Value, f.FieldType));
+                if (f != null && p.Value.ValueKind == JsonValueKind.Null) describedNull.Add((target, f.Name));
                 else target.GetType().GetProperty(p.Name, All)?.SetValue(target, Convert(p.Value, target.GetType().GetProperty(p.Name, All).PropertyType));
             }
             if (!(target is Component)) foreach (var f in SerializedFields(target.GetType()))
