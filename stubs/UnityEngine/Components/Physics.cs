@@ -275,15 +275,17 @@ namespace UnityEngine
         {
             var live = Collider.LiveColliders();
             var moving = new HashSet<Collider>(live.FindAll(c => c.Dynamic));
+            var box = new Dictionary<Collider, Bounds>();
+            foreach (var c in live) box[c] = c.bounds;
             var now = new HashSet<(Collider, Collider)>();
             foreach (var a in moving)
             {
-                Bounds ab = a.bounds;
+                Bounds ab = box[a];
                 foreach (var b in live)
                 {
                     if (a == b || (!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject) continue;
                     if (moving.Contains(b) && now.Contains((b, a))) continue;
-                    if (Overlap(ab, b.bounds)) now.Add((a, b));
+                    if (Overlap(ab, box[b])) now.Add((a, b));
                 }
             }
             var before = s_touching;
