@@ -39,6 +39,7 @@ public class RaceTests
     static void Paced(Func<bool> condition, string what) => Assert.True(Harness.Until(condition, 15), what);
 
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+    static T View<T>() => ViewManager.Get().GetView<T>();
     static Character Local => RaceWorld.LocalCharacter;
 
     /// <summary>The Shop, where every race starts and ends; a returning player (the lobby tutorial and a race behind).</summary>
@@ -47,9 +48,13 @@ public class RaceTests
         UserPolicy.HasPassedLobbyTutorial = true;
         if (User.Current.analytics.games_played == 0) User.Current.analytics.games_played = 1;
         ViewManager.HideAllModal();
+        Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
         Frames(() => ViewManager.IsViewVisible("Shop") && Find<ShopView>() != null, 5, "no Shop");
-        Harness.Frames(2);
+        // The Shop's one-off gifts come in a dialog of their own.
+        Harness.Frames(60);
+        ViewManager.CloseAnyGenericDialog();
+        Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
         EngineLoop.Exceptions.Clear();
         return Find<ShopView>();
     }
@@ -58,17 +63,17 @@ public class RaceTests
     static RaceResults RaceToResults(List<string> popups)
     {
         Frames(() => ViewManager.IsViewVisible("Race") && Local != null, 60, "the race did not start");
-        RaceResults results = null;
+        var results = View<RaceView>().GetComponentInChildren<RaceResults>(true);
         Frames(() =>
         {
-            foreach (var popup in new BaseView[] { Find<ProgressView>(), Find<ProgressSettingView>(), Find<ProgressQuestView>(), Find<AchievementUnlockedView>() })
+            if (Time.frameCount % 10 != 0) return false;
+            foreach (var popup in new BaseView[] { View<ProgressView>(), View<ProgressSettingView>(), View<ProgressQuestView>(), View<AchievementUnlockedView>() })
                 if (popup != null && popup.IsVisible)
                 {
                     if (popups.LastOrDefault() != popup.Name) popups.Add(popup.Name);
                     popup.OnClickAnywhere();
                 }
-            results = Find<RaceResults>();
-            return results != null && results.GetButton("Button_Home").interactable;
+            return results.GetButton("Button_Home").interactable;
         }, 150, "no results");
         Frames(() => RaceWorld.FinishedPlayers.Count == RaceWorld.Players.Count, 20, "a runner never reached the finish");
         return results;
@@ -119,7 +124,11 @@ public class RaceTests
         observer.On<SkillEvent>(SkillEvent.ON_LOCAL_PLAYER_USE_SKILL, e => weapons.Add(e.skill));
         Frames(() => Local.IsRaceRunning, 60, "the race did not start");
         Assert.Equal(4, RaceWorld.Players.Count);
-        Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
+        var bots = RaceWorld.Players.Select(p => p.CharacterController()).Where(c => c.IsBot).ToList();
+        Assert.Equal(3, bots.Count);
+        // Each bot decided once in the lobby whether it plays cards; one that does not holds none.
+        Assert.DoesNotContain(bots, b => b.Bot.ShouldUseSkill == BotShouldUseSkill.NOTSET);
+        Assert.All(bots.Where(b => b.Bot.ShouldUseSkill == BotShouldUseSkill.NO), b => Assert.All(b.Weapon.CardsInRace, Assert.Null));
 
         // Tap: a jump, and in the air a double jump.
         Frames(() => Local.Controller.isGrounded && !Local.IsDead, 5, "not on the ground");
@@ -214,5 +223,188 @@ public class RaceTests
         Home(results);
         Assert.False(PhotonNetwork.offlineMode);
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheFirstRaceAfterHeroSelectIsTheLobbyTutorial()
+    {
+        // HeroSelect's Play leads a new player to the lobby; a player past it is one who has not raced yet.
+        var heroSelect = View<HeroSelectView>();
+        EngineLoop.Exceptions.Clear();
+        if (heroSelect != null && heroSelect.IsVisible)
+        {
+            Harness.Until(() => false, 2);
+            heroSelect.UpdateSelection(0);
+            heroSelect.GetButton("Button_Play").onClick.Invoke();
+        }
+        else
+        {
+            ViewManager.HideAllModal();
+            UserPolicy.HasPassedLobbyTutorial = false;
+            User.Current.analytics.games_played = 0;
+            ViewManager.TransitionTo("Lobby");
+        }
+        Store.Give("coins", 300);
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        Assert.Equal(RaceType.SINGLE_USER, NetworkManager.raceType);
+        Assert.Contains("1/1", PhotonNetwork.room.ToString());
+
+        // The tutorial's dialogs: tapped on, then a booster pack bought and a card drawn when asked.
+        var dialog = View<ActorDialogView>();
+        var roll = View<LobbyView>().skillsRollPanel.GetComponent<UI_SkillRoll>();
+        var shown = new List<string>();
+        Paced(() =>
+        {
+            if (ViewManager.IsViewVisible("Race")) return true;
+            if (dialog == null) dialog = View<ActorDialogView>();
+            if (dialog == null || !dialog.IsVisible) return false;
+            string message = dialog.GetLabel("Text_Message").text;
+            if (shown.LastOrDefault() != message) shown.Add(message);
+            if (message == "tutorial_lobby_buy_cards") roll.GetButton("Button_BuyCards").onClick.Invoke();
+            else if (message == "tutorial_lobby_tap_cards") roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+            else { dialog.OnClickAnywhere(); Harness.Frames(30); }
+            return false;
+        }, "the tutorial did not lead to the race");
+        Assert.Equal(new[] { "tutorial_lobby_player_join", "tutorial_lobby_skills", "tutorial_lobby_buy_cards", "tutorial_lobby_tap_cards", "tutorial_lobby_ready_for_race" },
+            shown.Where(m => m.StartsWith("tutorial_lobby") && !shown.Any(o => o != m && o.StartsWith(m))).Distinct());
+        Assert.True(UserPolicy.HasPassedLobbyTutorial);
+        Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
+        Assert.NotNull(Local.Weapon.CardsInRace[0]);
+
+        var results = RaceToResults(new List<string>());
+        Assert.Equal(1, User.Current.analytics.games_played);
+        Home(results);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void FriendRaceInAPrivateRoomByPasswordEndsInARematch()
+    {
+        var shop = OnShopAsReturningPlayer();
+        shop.OnButton_FriendRace();
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        string password = NetworkManager.FriendRacePassword;
+        Assert.Equal(RaceType.FRIEND_RACE, NetworkManager.raceType);
+        Assert.Contains("'" + password + "' hidden,open 1/4", PhotonNetwork.room.ToString());
+        var lobby = View<LobbyView>();
+        Assert.True(lobby.GetButton("Button_StartRace").gameObject.activeSelf);
+
+        // Leaving asks first; the same password leads back to a room of that name, as an invite's accept does.
+        lobby.GetButton("Button_Close").onClick.Invoke();
+        var dialog = View<GenericDialogView>();
+        Assert.True(dialog.IsVisible);
+        dialog.GetButton("Button_Action").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop") && PhotonNetwork.room == null, 5, "still in the room");
+        ViewManager.TransitionTo("Lobby", password);
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        Assert.Contains("'" + password + "' hidden", PhotonNetwork.room.ToString());
+
+        // The host starts; the lobby's bots take the free places.
+        Frames(() => lobby.GetButton("Button_StartRace").gameObject.activeSelf, 5, "no start button");
+        lobby.GetButton("Button_StartRace").onClick.Invoke();
+        var results = RaceToResults(new List<string>());
+        Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
+
+        // Rematch: a new room whose password keeps the old one but for its end, the level's seed.
+        string seed = RaceWorld.LevelSeed.ToString();
+        Assert.Equal(L.T("button_rematch", "REMATCH"), results.GetLabel("Text_Race").text);
+        results.GetButton("Button_Race").onClick.Invoke();
+        Frames(() => PhotonNetwork.room != null && ViewManager.IsViewVisible("Lobby") && RaceWorld.LocalPlayer != null, 10, "no rematch room");
+        Assert.Equal(password.Substring(0, password.Length - seed.Length) + seed, NetworkManager.FriendRacePassword);
+        Assert.Contains("'" + NetworkManager.FriendRacePassword + "' hidden", PhotonNetwork.room.ToString());
+
+        View<LobbyView>().GetButton("Button_Close").onClick.Invoke();
+        View<GenericDialogView>().GetButton("Button_Action").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AThrownWeaponKillsTheRunnerAheadWhoComesBack()
+    {
+        OnShopAsReturningPlayer().OnButton_OfflinePractice();
+        Frames(() => ViewManager.IsViewVisible("Race") && Local != null && Local.IsRaceRunning, 30, "the race did not start");
+        Harness.Frames(30);
+
+        // A bot throws a glaive at the bot running just ahead of it.
+        var runners = RaceWorld.Players.Select(p => p.CharacterController()).OrderBy(c => c.transform.position.x).ToList();
+        int i = Enumerable.Range(0, 3).First(k => runners[k].IsBot && runners[k + 1].IsBot);
+        Character thrower = runners[i], target = runners[i + 1];
+        var deaths = new List<string>();
+        var observer = new Observer();
+        observer.On<PlayerEvent>("PLAYER_DIED", e => { if (e.character == target) deaths.Add(e.DeathCause); });
+        thrower.Weapon.UseWeaponOfType("skill_glaive");
+        Frames(() => deaths.Count > 0, 3, "the glaive missed");
+        Assert.Equal(new[] { SkillConstants.WEAPON_GLAIVE }, deaths);
+        Assert.True(target.IsDead);
+        Frames(() => !target.IsDead, 5, "the runner did not come back");
+        Assert.False(thrower.IsDead);
+        observer.UnsubscribeAll();
+
+        View<RaceView>().GetButton("Button_Close").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- the rules the race rests on ----
+
+    [Fact]
+    public void TheLevelJoinsTheThemesSegmentsUntilItsLengthBetweenStartAndEnd()
+    {
+        // A theme comes with the level its first segments need: Egypt at 3, Snow at 5.
+        Assert.Equal(new[] { LevelTheme.JUNGLE }, LevelGenerator.GetSupportedThemes(1));
+        Assert.Equal(new[] { LevelTheme.JUNGLE, LevelTheme.EGYPT }, LevelGenerator.GetSupportedThemes(3));
+        Assert.Equal(3, LevelGenerator.GetSupportedThemes(5).Count);
+
+        string Build(int seed)
+        {
+            LevelGenerator.GenerateLevel(seed, 5, Globals.LEVEL_LENGTH, LevelTheme.SNOW);
+            var map = RaceWorld.RaceSegmentsMap;
+            Assert.Equal("StartSegment", map.First().segmentName);
+            Assert.Equal("EndSegment", map.Last().segmentName);
+            for (int k = 1; k < map.Count; k++) Assert.Equal(map[k - 1].endX, map[k].startX, 3);
+            var middle = map.Skip(1).Take(map.Count - 2).ToList();
+            Assert.All(middle, m => Assert.StartsWith("Snow_", m.segmentName));
+            float length = middle.Sum(m => m.endX - m.startX);
+            Assert.True(length > Globals.LEVEL_LENGTH && length - (middle.Last().endX - middle.Last().startX) <= Globals.LEVEL_LENGTH);
+            string names = string.Join(",", map.Select(m => m.segmentName));
+            LevelGenerator.DestroyCurrentLevel();
+            return names;
+        }
+        Assert.Equal(Build(7), Build(7));
+    }
+
+    [Fact]
+    public void RunnersAreRankedByHowFarTheyRan()
+    {
+        var saved = RaceWorld.Players.ToList();
+        var runners = new[] { 10f, 30f, 30f, 20f }.Select((x, k) =>
+        {
+            var view = new GameObject("runner" + k).AddComponent<PhotonView>();
+            view.viewID = 900 + k;
+            view.transform.position = new Vector3(x, 0, 0);
+            return view;
+        }).ToList();
+        try
+        {
+            RaceWorld.Players.Clear();
+            RaceWorld.Players.AddRange(runners);
+            // Standing during the race: ties share the better place.
+            Assert.Equal(new[] { 4, 1, 1, 3 }, runners.Select(RaceWorld.GetCurrentRaceStanding));
+
+            // Places given at the finish timeout: a tie is broken, each runner gets its own.
+            var race = Resources.Load<GameObject>("Prefabs/Views/Race").GetComponent<RaceView>();
+            var xs = runners.Select(r => r.transform.position).ToList();
+            var places = Enumerable.Range(0, 4).Select(k => race.ResolveFinalPositionFromX(ref xs, k)).ToList();
+            Assert.Equal(3, places[0]);
+            Assert.Equal(2, places[3]);
+            Assert.Equal(new[] { 0, 1 }, new[] { places[1], places[2] }.OrderBy(p => p));
+        }
+        finally
+        {
+            RaceWorld.Players.Clear();
+            RaceWorld.Players.AddRange(saved);
+            foreach (var r in runners) Object.Destroy(r.gameObject);
+        }
     }
 }
