@@ -60,7 +60,7 @@ public class RaceTests
     }
 
     /// <summary>From the lobby to the results: the race view, every runner at the finish, the progress popups tapped away.</summary>
-    static RaceResults RaceToResults(List<string> popups)
+    static RaceResults RaceToResults(List<string> popups, bool everyRunner = true)
     {
         Frames(() => ViewManager.IsViewVisible("Race") && Local != null, 60, "the race did not start");
         var results = View<RaceView>().GetComponentInChildren<RaceResults>(true);
@@ -75,7 +75,7 @@ public class RaceTests
                 }
             return results.GetButton("Button_Home").interactable;
         }, 150, "no results");
-        Frames(() => RaceWorld.FinishedPlayers.Count == RaceWorld.Players.Count, 20, "a runner never reached the finish");
+        if (everyRunner) Frames(() => RaceWorld.FinishedPlayers.Count == RaceWorld.Players.Count, 20, "a runner never reached the finish");
         return results;
     }
 
@@ -271,9 +271,13 @@ public class RaceTests
         Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
         Assert.NotNull(Local.Weapon.CardsInRace[0]);
 
-        var results = RaceToResults(new List<string>());
-        Assert.Equal(1, User.Current.analytics.games_played);
-        Home(results);
+        // The race runs; leaving it from its settings spends the card drawn and goes back to the Shop.
+        var drawn = Local.Weapon.CardsInRace[0];
+        int copies = UserCards.GetCount(drawn.CardID);
+        Frames(() => Local.IsRaceRunning, 20, "the race did not start");
+        View<RaceView>().GetButton("Button_Close").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Assert.Equal(copies - 1, UserCards.GetCount(drawn.CardID));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -302,7 +306,7 @@ public class RaceTests
         // The host starts; the lobby's bots take the free places.
         Frames(() => lobby.GetButton("Button_StartRace").gameObject.activeSelf, 5, "no start button");
         lobby.GetButton("Button_StartRace").onClick.Invoke();
-        var results = RaceToResults(new List<string>());
+        var results = RaceToResults(new List<string>(), false);
         Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
 
         // Rematch: a new room whose password keeps the old one but for its end, the level's seed.

@@ -19,19 +19,17 @@ namespace UnityEngine
         /// <summary>World-space box around the collider's shape.</summary>
         public Bounds bounds => WorldBox(transform, LocalCenter, LocalSize);
 
-        /// <summary>The world box around a local box (center, size) placed by a transform.</summary>
+        /// <summary>The world box around a local box (center, size) placed by a transform: the box's
+        /// center and its three half-edges, placed, give the extents of its corners.</summary>
         internal static Bounds WorldBox(Transform t, Vector3 c, Vector3 size)
         {
-            Vector3 e = size * 0.5f, min = Vector3.zero, max = Vector3.zero;
-            for (int i = 0; i < 8; i++)
-            {
-                var p = t.TransformPoint(new Vector3(c.x + ((i & 1) == 0 ? -e.x : e.x),
-                    c.y + ((i & 2) == 0 ? -e.y : e.y), c.z + ((i & 4) == 0 ? -e.z : e.z)));
-                if (i == 0) { min = max = p; continue; }
-                min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-                max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
-            }
-            return new Bounds((min + max) * 0.5f, max - min);
+            Vector3 e = size * 0.5f, center = t.TransformPoint(c);
+            Vector3 x = t.TransformPoint(new Vector3(c.x + e.x, c.y, c.z)) - center;
+            Vector3 y = t.TransformPoint(new Vector3(c.x, c.y + e.y, c.z)) - center;
+            Vector3 z = t.TransformPoint(new Vector3(c.x, c.y, c.z + e.z)) - center;
+            var extents = new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x),
+                Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
+            return new Bounds(center, extents * 2f);
         }
 
         internal virtual Vector3 LocalCenter => Vector3.zero;
