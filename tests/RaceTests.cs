@@ -45,18 +45,31 @@ public class RaceTests
     /// <summary>The Shop, where every race starts and ends; a returning player (the lobby tutorial and a race behind).</summary>
     static ShopView OnShopAsReturningPlayer()
     {
+        // A game left offline (by an earlier job's lost server) comes back online as the player
+        // would have it: restarted, logged in again.
+        if (!Globals.IsOnline)
+        {
+            GameBoot.ReloadApp();
+            Paced(() => Globals.IsOnline && !ViewManager.IsViewVisible("Loading") && (ViewManager.IsViewVisible("Shop") || ViewManager.IsViewVisible("HeroSelect")), "no login");
+        }
+        LeaveAnyRace();
         UserPolicy.HasPassedLobbyTutorial = true;
         if (User.Current.analytics.games_played == 0) User.Current.analytics.games_played = 1;
         ViewManager.HideAllModal();
         Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
-        Frames(() => ViewManager.IsViewVisible("Shop") && Find<ShopView>() != null, 5, "no Shop");
-        // The Shop's one-off gifts come in a dialog of their own.
-        Harness.Frames(60);
-        ViewManager.CloseAnyGenericDialog();
-        Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
+        BackOnShop();
         EngineLoop.Exceptions.Clear();
         return Find<ShopView>();
+    }
+
+    /// <summary>A lobby or race an earlier job left is left as its close button leaves it.</summary>
+    static void LeaveAnyRace()
+    {
+        if (!ViewManager.IsViewVisible("Lobby") && !ViewManager.IsViewVisible("Race")) return;
+        NetworkManager.Get().Disconnect();
+        ViewManager.TransitionTo("Shop");
+        Frames(() => PhotonNetwork.room == null && ViewManager.IsViewVisible("Shop"), 5, "still racing");
     }
 
     /// <summary>From the lobby to the results: the race view, every runner at the finish, the progress popups tapped away.</summary>
@@ -82,7 +95,16 @@ public class RaceTests
     static void Home(RaceResults results)
     {
         results.GetButton("Button_Home").onClick.Invoke();
-        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "Home did not lead to the Shop");
+        BackOnShop();
+    }
+
+    /// <summary>Back on the Shop, whose one-off gifts may come in a dialog, closed for the next job.</summary>
+    static void BackOnShop()
+    {
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Harness.Frames(60);
+        ViewManager.CloseAnyGenericDialog();
+        Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
     }
 
     static int Place => RaceWorld.FinishedPlayers.IndexOf(RaceWorld.LocalPlayer);
@@ -110,9 +132,9 @@ public class RaceTests
 
         // Race cards: a booster pack bought in the lobby, a card drawn into the first slot and shown to the room.
         var roll = Find<UI_SkillRoll>();
-        int owned = UserCards.AvailableCards();
+        int owned = UserCards.CardsInventory.Values.Sum();
         roll.GetButton("Button_BuyCards").onClick.Invoke();
-        Assert.Equal(owned + 3, UserCards.AvailableCards());
+        Assert.Equal(owned + 3, UserCards.CardsInventory.Values.Sum());
         roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
         var card = Local.Weapon.CardsInRace[0];
         Assert.NotNull(card);
@@ -239,6 +261,7 @@ public class RaceTests
         }
         else
         {
+            LeaveAnyRace();
             ViewManager.HideAllModal();
             UserPolicy.HasPassedLobbyTutorial = false;
             User.Current.analytics.games_played = 0;
@@ -276,7 +299,7 @@ public class RaceTests
         int copies = UserCards.GetCount(drawn.CardID);
         Frames(() => Local.IsRaceRunning, 20, "the race did not start");
         View<RaceView>().GetButton("Button_Close").onClick.Invoke();
-        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        BackOnShop();
         Assert.Equal(copies - 1, UserCards.GetCount(drawn.CardID));
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -298,7 +321,8 @@ public class RaceTests
         var dialog = View<GenericDialogView>();
         Assert.True(dialog.IsVisible);
         dialog.GetButton("Button_Action").onClick.Invoke();
-        Frames(() => ViewManager.IsViewVisible("Shop") && PhotonNetwork.room == null, 5, "still in the room");
+        BackOnShop();
+        Assert.Null(PhotonNetwork.room);
         ViewManager.TransitionTo("Lobby", password);
         Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
         Assert.Contains("'" + password + "' hidden", PhotonNetwork.room.ToString());
@@ -319,7 +343,7 @@ public class RaceTests
 
         View<LobbyView>().GetButton("Button_Close").onClick.Invoke();
         View<GenericDialogView>().GetButton("Button_Action").onClick.Invoke();
-        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        BackOnShop();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -346,7 +370,7 @@ public class RaceTests
         observer.UnsubscribeAll();
 
         View<RaceView>().GetButton("Button_Close").onClick.Invoke();
-        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        BackOnShop();
         Assert.Empty(EngineLoop.Exceptions);
     }
 
