@@ -24,7 +24,8 @@ public class ShopTests
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!condition())
         {
-            Assert.True(clock.Elapsed.TotalSeconds < 10, what);
+            Assert.True(clock.Elapsed.TotalSeconds < 10, what + "; shown: " + string.Join(", ",
+                Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name)) + "; " + string.Join("; ", EngineLoop.Exceptions));
             EngineLoop.Step();
             System.Threading.Thread.Sleep(15);
         }
@@ -36,16 +37,16 @@ public class ShopTests
     static int Balance(string id) => Store.GetItemBalance(id);
 
     /// <summary>The Shop screen, shown as a race's end shows it; the job's errors are counted from here.</summary>
-    static ShopView OnShop(bool again = false)
+    static ShopView OnShop(bool again = false, bool keepDialogs = false)
     {
         ViewManager.HideAllModal();
-        Harness.Frames(2);
+        Until(() => !Object.FindObjectsOfType<ModalView>().Any(v => v.IsVisible), "a dialog stays");
         if (again && ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Cards");
         Until(() => !again || !ViewManager.IsViewVisible("Shop"), "the Shop stays");
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
         Until(() => ViewManager.IsViewVisible("Shop") && !ViewManager.IsViewVisible("Loading"), "no Shop");
         Harness.Frames(2);
-        ViewManager.CloseAnyGenericDialog();
+        if (!keepDialogs) ViewManager.CloseAnyGenericDialog();
         Harness.Frames(2);
         EngineLoop.Exceptions.Clear();
         return Object.FindObjectOfType<ShopView>();
@@ -64,8 +65,10 @@ public class ShopTests
     public void PickAndBuyACharacterInTheShop()
     {
         var shop = OnShop();
-        Store.Give("coins", 2000 - Balance("coins"));
-        Store.Give("diamonds", 10 - Balance("diamonds"));
+        Store.SetItemBalance("coins", 2000);
+        Store.SetItemBalance("diamonds", 10);
+        Store.SetItemBalance("character_farah", 0);
+        Store.SetItemBalance("character_cleo", 0);
         var characters = Child<ShopItemCarrousel>(shop, c => c.ItemsCategory == "character");
         var info = Child<ShopCharacterInfo>(shop, i => i.category == "character");
 
@@ -104,8 +107,8 @@ public class ShopTests
     public void ShopOverlaySellsCoinsForDiamondsNeverDiamondsForMoneyAndOpensGearPacks()
     {
         var shop = OnShop();
-        Store.Give("diamonds", 100 - Balance("diamonds"));
-        Store.Give("coins", 1000 - Balance("coins"));
+        Store.SetItemBalance("diamonds", 100);
+        Store.SetItemBalance("coins", 1000);
         bool paid = User.Current.paid;
 
         // A coin pack costs diamonds.
@@ -157,7 +160,7 @@ public class ShopTests
     {
         string hero = User.Current.inventory;
         if (Balance("character_" + hero) <= 0) Store.Give("character_" + hero);
-        Store.Give("diamonds", 100 - Balance("diamonds"));
+        Store.SetItemBalance("diamonds", 100);
         var cap = Added("leather_cap");
         var helm = Added("golden_helm");
         var shop = OnShop(again: true);
@@ -196,6 +199,177 @@ public class ShopTests
         Assert.Equal(slots + 1, Gear.GetAvailableSlotsForCharacter(hero));
         Assert.Equal(diamonds - slots * 20, Balance("diamonds"));
         ServerKeeps(u => (int?)u["gear"]["availableSlots"]?[hero] == slots + 1 && Item(u, "diamonds") == diamonds - slots * 20);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void PickAndBuyAPetInTheCharactersScreen()
+    {
+        OnShop();
+        Store.SetItemBalance("pet_wolf", 1);
+        Store.SetItemBalance("pet_tiger", 0);
+        Store.SetItemBalance("coins", 1000);
+        Store.SetItemBalance("diamonds", 0);
+        ViewManager.TransitionTo("Characters");
+        Until(() => ViewManager.IsViewVisible("Characters"), "no Characters screen");
+        Harness.Frames(2);
+        var screen = Object.FindObjectOfType<CharactersView>();
+        var pets = Child<ShopItemCarrousel>(screen, c => c.ItemsCategory == "pet");
+
+        // An owned pet becomes the player's pet.
+        Tap(pets, "pet_wolf");
+        Assert.Equal("wolf", User.Current.pet_id);
+
+        // An unowned one is bought with the coins its price names.
+        Tap(pets, "pet_tiger");
+        Tap(screen, "Button_BuyPet");
+        Assert.Equal(1, Balance("pet_tiger"));
+        Assert.Equal(0, Balance("coins"));
+        Assert.Equal("tiger", User.Current.pet_id);
+
+        // A hero paid in diamonds the player lacks opens the diamond shop.
+        Tap(Child<ShopItemCarrousel>(screen, c => c.ItemsCategory == "character"), "character_cleo");
+        Tap(screen, "Button_BuyCharacter");
+        Assert.True(ViewManager.IsViewVisible("ShopOverlay"));
+        Assert.Equal(0, Balance("character_cleo"));
+
+        // Closing the screen sends the choice.
+        ViewManager.HideAllModal();
+        screen.OnButton_Close();
+        ServerKeeps(u => (string)u["pet_id"] == "tiger" && Item(u, "pet_tiger") == 1 && Item(u, "coins") == 0);
+        Assert.Contains("\"pet_id\":\"tiger\"", System.IO.File.ReadAllText(User.LOCAL_USER_FILE_STORAGE));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    static int CardsHeld() => UserCards.CardsInventory.Values.Sum();
+
+    [Fact]
+    public void CardCollectionCardInfoAndAFreePackAfterAnAd()
+    {
+        OnShop().OnButton_Cards();
+        Until(() => ViewManager.IsViewVisible("Cards"), "no Cards screen");
+        Harness.Frames(2);
+        var screen = Object.FindObjectOfType<CardsView>();
+
+        // The collection lists every card, with the counts held of each type.
+        var shown = Child<CardsTableView>(screen, t => true).grid.GetComponentsInChildren<SmallCardView>();
+        Assert.Equal(SkillCards.Cards.Count, shown.Length);
+        Assert.Equal(UserCards.TypeCount(SkillCardType.ACTIVE).ToString(), screen.GetLabel("Text_ActiveCards").text);
+
+        // A card's info.
+        shown[0].button.onClick.Invoke();
+        Until(() => ViewManager.IsViewVisible("CardInfo"), "no card info");
+        Assert.Equal(EltaDex.Utils.L.T(SkillCards.Cards[0].SkillID + "_title"), Object.FindObjectOfType<CardInfoView>().GetLabel("Text_Name").text);
+        Object.FindObjectOfType<CardInfoView>().OnClickAnywhere();
+        Until(() => !ViewManager.IsViewVisible("CardInfo"), "card info stays");
+
+        // The ad finishes, a three-card pack opens, the cards are the player's and the server's.
+        int held = CardsHeld();
+        Tap(screen, "Button_Free");
+        Until(() => ViewManager.IsViewVisible("CardPack"), "no card pack");
+        Assert.Equal(held + 3, CardsHeld());
+        var pack = Object.FindObjectOfType<CardPackView>();
+        Until(() => pack.GetButton("Button_Done").gameObject.activeSelf, "the pack never opens");
+        Tap(pack, "Button_Done");
+        Until(() => !ViewManager.IsViewVisible("CardPack"), "the pack stays");
+        Assert.Equal(UserCards.TypeCount(SkillCardType.ACTIVE).ToString(), screen.GetLabel("Text_ActiveCards").text);
+        ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held + 3);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void StarterPackOfferShowsAfterThreeGamesWithItsTimerAndIsNeverPaid()
+    {
+        string pack = PlayerPrefs.GetString(Globals.STARTER_PACK_ID_KEY, Globals.STARTER_PACK_MEN);
+        User.Current.analytics.games_played = 2;
+        var shop = OnShop(again: true);
+        Assert.False(Child<StarterPackButton>(shop, b => true).gameObject.activeSelf);
+
+        // After the third game the shop shows the offer's button, and the offer itself once.
+        User.Current.analytics.games_played = 3;
+        shop = OnShop(again: true);
+        var button = Child<StarterPackButton>(shop, b => true);
+        Assert.True(button.gameObject.activeSelf);
+        Until(() => ViewManager.IsViewVisible("Offer") && button.expireTime.text.StartsWith("47:59:"), "no offer with its timer");
+        var offer = Object.FindObjectOfType<OfferView>();
+        Assert.StartsWith("47:59:", offer.GetLabel("Text_ExpireTime").text);
+        Assert.Equal("USD 4.99", offer.GetLabel("Text_OfferPrice").text);
+        Assert.Equal(3, offer.grid.GetComponentsInChildren<OfferItemView>().Length);
+
+        // Buying it is real money: the market cancels and the store grants nothing.
+        int diamonds = Balance("diamonds");
+        Tap(offer, "Button_Buy");
+        Harness.Frames(5);
+        Assert.Equal(diamonds, Balance("diamonds"));
+        Assert.True(Balance(pack) <= 0);
+        Assert.False(User.Current.paid);
+        Tap(offer, "Button_Close");
+        Until(() => !ViewManager.IsViewVisible("Offer"), "the offer stays");
+
+        // From then on it opens on a tap.
+        button.showOfferButton.onClick.Invoke();
+        Until(() => ViewManager.IsViewVisible("Offer"), "the button opens no offer");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void PromoCodeGivesItsRewardsOnce()
+    {
+        OnShop();
+        int coins = Balance("coins");
+        ViewManager.Show("PromoCodeDialog");
+        Until(() => ViewManager.IsViewVisible("PromoCodeDialog"), "no promo dialog");
+        var dialog = Object.FindObjectOfType<PromoCodeDialogView>();
+        dialog.codeInput.text = "welcome";
+        Assert.Equal("WELCOME", dialog.codeInput.text);
+        Tap(dialog, "Button_Submit");
+        Until(() => ViewManager.IsViewVisible("PromoCodeRewards"), "no rewards");
+        Assert.Equal(coins + 100, Balance("coins"));
+        Object.FindObjectOfType<PromoCodeRewardsView>().OnButton_Close();
+        Until(() => !ViewManager.IsViewVisible("PromoCodeDialog") && !ViewManager.IsViewVisible("PromoCodeRewards"), "the rewards stay");
+
+        // The server keeps the codes it has answered: the same code again is an error, nothing more is given.
+        ViewManager.Show("PromoCodeDialog");
+        Until(() => ViewManager.IsViewVisible("PromoCodeDialog") && !ViewManager.IsViewVisible("PromoCodeRewards"), "no promo dialog");
+        dialog = Object.FindObjectOfType<PromoCodeDialogView>();
+        dialog.codeInput.text = "WELCOME";
+        Tap(dialog, "Button_Submit");
+        Until(() => dialog.GetLabel("Text_ErrorMessage").text != "", "no error shown");
+        Assert.Equal(coins + 100, Balance("coins"));
+        ViewManager.CloseAnyGenericDialog();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void OneOffGiftsAreGivenOnceAfterLogin()
+    {
+        // The server holds a card this version retired, and the first gear gift is unclaimed.
+        OnShop();
+        Store.SetClaimCount("first_gear", 0);
+        UserEconomy.SyncVirtualItemPurchases();
+        UserCards.SetCount("card_magnetism", 2);
+        UserCards.SyncRemote();
+        ServerKeeps(u => (int?)u["cards"]?["card_magnetism"] == 2 && (int?)u["economy"]["rewards"]["first_gear"] == 0);
+
+        // Back from a long time away the game logs in again: the retired cards are paid in coins.
+        GameBoot.ReloadApp();
+        Until(() => ViewManager.IsViewVisible("Loading"), "no reload");
+        Until(() => ViewManager.IsViewVisible("Shop") && ViewManager.IsViewVisible("GenericDialog"), "no gift");
+        int coins = Balance("coins"), gear = Gear.inventory.Count;
+        Tap(Object.FindObjectOfType<GenericDialogView>(), "Button_Action");
+        Assert.Equal(coins + 2 * Globals.PATCH_1_0_48_CARD_COMPENSATION_COINS, Balance("coins"));
+
+        // Then the first gear gift: a gear pack opened for free.
+        Until(() => ViewManager.IsViewVisible("GenericDialog") && Object.FindObjectOfType<GenericDialogView>().GetLabel("Text_Message").text
+            == EltaDex.Utils.L.T("first_gear_message"), "no gear gift");
+        Tap(Object.FindObjectOfType<GenericDialogView>(), "Button_Action");
+        Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count > gear, "no gear given");
+        ServerKeeps(u => ((int?)u["cards"]?["card_magnetism"] ?? 0) == 0 && (int?)u["economy"]["rewards"]["first_gear"] == 1
+            && Item(u, "coins") == Balance("coins") && u["gear"]["inventory"].AsArray().Count == Gear.inventory.Count);
+
+        // Neither is offered again.
+        OnShop(again: true, keepDialogs: true);
+        Assert.False(ViewManager.IsViewVisible("GenericDialog"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
