@@ -370,28 +370,25 @@ public class HTTP
 
 
     /// <summary>
-    /// Spaces sends at least ALLOWED_SEND_RATE_THRESHOLD seconds apart. Example: 0.2 s after the
-    /// last send, it waits 0.3 s and checks again.
+    /// Spaces sends at least ALLOWED_SEND_RATE_THRESHOLD seconds apart, in the order they were
+    /// made: each request takes the next free send time. Example: 0.2 s after the last send, it
+    /// waits 0.3 s.
     /// </summary>
     private static void REQUEST_LIMITER(HTTPRequest request)
     {
-        TimeSpan ts = DateTime.UtcNow - lastSentRequestTime;
-        double diff = HTTP.ALLOWED_SEND_RATE_THRESHOLD - ts.TotalSeconds;
+        DateTime now = DateTime.UtcNow;
+        DateTime sendTime = lastSentRequestTime.AddSeconds(HTTP.ALLOWED_SEND_RATE_THRESHOLD);
+        if (sendTime < now) sendTime = now;
+        lastSentRequestTime = sendTime;
+
+        double diff = (sendTime - now).TotalSeconds;
         if (diff > 0f)
         {
-            Timer.Wait((float)diff).OnComplete(()=> 
-            {
-                HTTP.REQUEST_LIMITER(request);
-                return;
-
-            }).Start();
+            Timer.Wait((float)diff).OnComplete(()=> request.Send()).Start();
             return;
         }
-       
+
         request.Send();
-        // The time is stamped only on an actual send, so several waiting requests can all pass at
-        // the same later check and go out together.
-        lastSentRequestTime = DateTime.UtcNow;
     }
 
 

@@ -65,7 +65,7 @@ public class ShopTests
     public void PickAndBuyACharacterInTheShop()
     {
         var shop = OnShop();
-        Store.SetItemBalance("coins", 2000);
+        Store.SetItemBalance("coins", 2345);
         Store.SetItemBalance("diamonds", 10);
         Store.SetItemBalance("character_farah", 0);
         Store.SetItemBalance("character_cleo", 0);
@@ -76,7 +76,7 @@ public class ShopTests
         Tap(characters, "character_farah");
         Assert.True(info.GetButton("Button_Buy").gameObject.activeSelf);
         Tap(info, "Button_Buy");
-        Assert.Equal(500, Balance("coins"));
+        Assert.Equal(845, Balance("coins"));
         Assert.Equal(1, Balance("character_farah"));
         Assert.Equal("farah", User.Current.inventory);
         Assert.Contains("\"inventory\":\"farah\"", System.IO.File.ReadAllText(User.LOCAL_USER_FILE_STORAGE));
@@ -91,7 +91,7 @@ public class ShopTests
         // Leaving the shop sends the choice; the server keeps the purchase and the hero.
         ViewManager.HideAllModal();
         shop.OnButton_Cards();
-        ServerKeeps(u => (string)u["inventory"] == "farah" && Item(u, "character_farah") == 1 && Item(u, "coins") == 500);
+        ServerKeeps(u => (string)u["inventory"] == "farah" && Item(u, "character_farah") == 1 && Item(u, "coins") == 845);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -107,32 +107,32 @@ public class ShopTests
     public void ShopOverlaySellsCoinsForDiamondsNeverDiamondsForMoneyAndOpensGearPacks()
     {
         var shop = OnShop();
-        Store.SetItemBalance("diamonds", 100);
-        Store.SetItemBalance("coins", 1000);
+        Store.SetItemBalance("diamonds", 111);
+        Store.SetItemBalance("coins", 1111);
         bool paid = User.Current.paid;
 
         // A coin pack costs diamonds.
         Tap(shop, "Button_Currency");
         Assert.True(ViewManager.IsViewVisible("ShopOverlay"));
         Row("Coins", "500").GetComponent<UI_Button>().onClick.Invoke();
-        Assert.Equal(90, Balance("diamonds"));
-        Assert.Equal(1500, Balance("coins"));
+        Assert.Equal(101, Balance("diamonds"));
+        Assert.Equal(1611, Balance("coins"));
 
         // A diamond pack is real money: the purchase starts, the market cancels it, nothing is granted.
         Tap(Object.FindObjectOfType<ShopOverlayView>(), "DiamondsSelect");
         Row("Diamonds", "300").GetComponent<UI_Button>().onClick.Invoke();
         Harness.Frames(5);
-        Assert.Equal(90, Balance("diamonds"));
+        Assert.Equal(101, Balance("diamonds"));
         Assert.Equal(paid, User.Current.paid);
 
         // A gear pack bought with coins: the server makes its gear, the chest shows what dropped.
         int gear = Gear.inventory.Count;
         Tap(Object.FindObjectOfType<ShopOverlayView>(), "GearSelect");
         Row("Gear", "800").GetComponent<UI_Button>().onClick.Invoke();
-        Assert.Equal(700, Balance("coins"));
+        Assert.Equal(811, Balance("coins"));
         Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count == gear + 1, "no chest");
         var made = Gear.inventory.Last();
-        ServerKeeps(u => (string)Kept(u, made)["id"] == made.id && Item(u, "coins") == 700 && Item(u, "diamonds") == 90);
+        ServerKeeps(u => (string)Kept(u, made)["id"] == made.id && Item(u, "coins") == 811 && Item(u, "diamonds") == 101);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -160,7 +160,7 @@ public class ShopTests
     {
         string hero = User.Current.inventory;
         if (Balance("character_" + hero) <= 0) Store.Give("character_" + hero);
-        Store.SetItemBalance("diamonds", 100);
+        Store.SetItemBalance("diamonds", 123);
         var cap = Added("leather_cap");
         var helm = Added("golden_helm");
         var shop = OnShop(again: true);
@@ -174,7 +174,7 @@ public class ShopTests
 
         // The helm is above the player's level: unlocking it costs a diamond a level; then it takes the cap's place.
         GearAction(shop, helm, "equipButton", "YesUnlockButton");
-        int diamonds = 100 - (helm.tier - User.Current.level);
+        int diamonds = 123 - (helm.tier - User.Current.level);
         Assert.Equal(diamonds, Balance("diamonds"));
         ServerKeeps(u => (bool)Kept(u, helm)["bypassTierGate"] && Item(u, "diamonds") == diamonds);
         Tap(Child<GearInfoPanel>(shop, p => true), "equipButton");
@@ -208,7 +208,7 @@ public class ShopTests
         OnShop();
         Store.SetItemBalance("pet_wolf", 1);
         Store.SetItemBalance("pet_tiger", 0);
-        Store.SetItemBalance("coins", 1000);
+        Store.SetItemBalance("coins", 1234);
         Store.SetItemBalance("diamonds", 0);
         ViewManager.TransitionTo("Characters");
         Until(() => ViewManager.IsViewVisible("Characters"), "no Characters screen");
@@ -224,7 +224,7 @@ public class ShopTests
         Tap(pets, "pet_tiger");
         Tap(screen, "Button_BuyPet");
         Assert.Equal(1, Balance("pet_tiger"));
-        Assert.Equal(0, Balance("coins"));
+        Assert.Equal(234, Balance("coins"));
         Assert.Equal("tiger", User.Current.pet_id);
 
         // A hero paid in diamonds the player lacks opens the diamond shop.
@@ -236,7 +236,7 @@ public class ShopTests
         // Closing the screen sends the choice.
         ViewManager.HideAllModal();
         screen.OnButton_Close();
-        ServerKeeps(u => (string)u["pet_id"] == "tiger" && Item(u, "pet_tiger") == 1 && Item(u, "coins") == 0);
+        ServerKeeps(u => (string)u["pet_id"] == "tiger" && Item(u, "pet_tiger") == 1 && Item(u, "coins") == 234);
         Assert.Contains("\"pet_id\":\"tiger\"", System.IO.File.ReadAllText(User.LOCAL_USER_FILE_STORAGE));
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -370,6 +370,72 @@ public class ShopTests
         // Neither is offered again.
         OnShop(again: true, keepDialogs: true);
         Assert.False(ViewManager.IsViewVisible("GenericDialog"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void StoreChargesTheNamedCurrencyOwnsALifetimeItemOnceAndRefusesWithoutFunds()
+    {
+        OnShop();
+        var failed = new System.Collections.Generic.List<StoreErrorCode>();
+        var watcher = new object();
+        EltaDex.Utils.GameEvent.On<ShopEvent>(watcher, "ITEM_PURCHASE_FAILED", e => failed.Add(e.errorCode));
+        try
+        {
+            Store.SetItemBalance("coins", 1000);
+            Store.SetItemBalance("diamonds", 0);
+            Store.SetItemBalance("pet_tiger", 0);
+            Store.Buy("pet_tiger");
+            Assert.Equal(1, Balance("pet_tiger"));
+            Assert.Equal(0, Balance("coins"));
+
+            Store.SetItemBalance("coins", 1000);
+            Store.Buy("pet_tiger");
+            Store.Buy("pet_polar_bear");
+            Store.Buy("coins_pack_1");
+            Assert.Equal(new[] { StoreErrorCode.COUNT_LIMIT, StoreErrorCode.CAN_NOT_AFFORD, StoreErrorCode.CAN_NOT_AFFORD }, failed);
+            Assert.Equal(1000, Balance("coins"));
+            Assert.Equal(0, Balance("pet_polar_bear"));
+            Assert.Equal(0, Balance("coins_pack_1"));
+        }
+        finally { EltaDex.Utils.GameEvent.UnsubscribeAll(watcher); }
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    /// <summary>Buys a card pack with the Shop shown and returns the cards it dealt, once its view has opened them.</summary>
+    static System.Collections.Generic.List<SkillCard> Open(string pack)
+    {
+        var held = UserCards.CardsInventory.ToDictionary(c => c.Key, c => c.Value);
+        Store.Buy(pack);
+        Until(() => ViewManager.IsViewVisible("CardPack"), "no card pack");
+        var view = Object.FindObjectOfType<CardPackView>();
+        Until(() => view.GetButton("Button_Done").gameObject.activeSelf, "the pack never opens");
+        Tap(view, "Button_Done");
+        Until(() => !ViewManager.IsViewVisible("CardPack"), "the pack stays");
+        return UserCards.CardsInventory.SelectMany(c => Enumerable.Repeat(SkillCards.CardsDefintions[c.Key],
+            c.Value - (held.TryGetValue(c.Key, out int n) ? n : 0))).ToList();
+    }
+
+    [Fact]
+    public void CardPacksBoughtInTheShopDealByTheirRules()
+    {
+        OnShop();
+        Store.SetItemBalance("diamonds", 90);
+        Store.SetItemBalance("coins", 300);
+
+        // Nine cards, one of them legendary and two more at least rare.
+        var nine = Open("booster_pack_9");
+        Assert.Equal(9, nine.Count);
+        Assert.Contains(nine, c => c.Rarety == (int)SkillCardRarety.LEGENDARY);
+        Assert.True(nine.Count(c => c.Rarety != (int)SkillCardRarety.NORMAL) >= 3);
+        Assert.Equal(0, Balance("diamonds"));
+
+        // Three cards, all different.
+        var three = Open("booster_pack_3");
+        Assert.Equal(3, three.Select(c => c.CardID).Distinct().Count());
+        Assert.Equal(0, Balance("coins"));
+        int held = CardsHeld();
+        ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held && Item(u, "booster_pack_3") == Balance("booster_pack_3"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
