@@ -263,6 +263,17 @@ public class ShopTests
         Object.FindObjectOfType<CardInfoView>().OnClickAnywhere();
         Until(() => !ViewManager.IsViewVisible("CardInfo"), "card info stays");
 
+        // The gear tab lists every gear item; one opens as a card too.
+        Tap(screen, "Button_Gear");
+        var gear = Child<GearTableView>(screen, t => true).grid.GetComponentsInChildren<SmallCardView>(true);
+        Assert.Equal(Gear.map.Count, gear.Length);
+        gear[0].button.onClick.Invoke();
+        Until(() => ViewManager.IsViewVisible("CardInfo"), "no gear info");
+        Assert.Equal(EltaDex.Utils.L.T(Gear.map[0].id + "_title"), Object.FindObjectOfType<CardInfoView>().GetLabel("Text_Name").text);
+        Object.FindObjectOfType<CardInfoView>().OnClickAnywhere();
+        Until(() => !ViewManager.IsViewVisible("CardInfo"), "gear info stays");
+        Tap(screen, "Button_Cards");
+
         // The ad finishes, a three-card pack opens, the cards are the player's and the server's.
         int held = CardsHeld();
         Tap(screen, "Button_Free");
@@ -436,6 +447,21 @@ public class ShopTests
         Assert.Equal(0, Balance("coins"));
         int held = CardsHeld();
         ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held && Item(u, "booster_pack_3") == Balance("booster_pack_3"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void NoCardsOffersAFreePackAfterAnAd()
+    {
+        OnShop();
+        // As the Characters screen shows it when a race is asked for without cards.
+        ViewManager.Show("NoCards");
+        Until(() => ViewManager.IsViewVisible("NoCards"), "no NoCards");
+        int held = CardsHeld();
+        Tap(Object.FindObjectOfType<NoCardsView>(), "Button_Free");
+        Until(() => ViewManager.IsViewVisible("CardPack") && !ViewManager.IsViewVisible("NoCards"), "no card pack");
+        Assert.Equal(held + 3, CardsHeld());
+        ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held + 3);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
