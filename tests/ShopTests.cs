@@ -24,8 +24,9 @@ public class ShopTests
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!condition())
         {
-            Assert.True(clock.Elapsed.TotalSeconds < 10, what + "; shown: " + string.Join(", ",
-                Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name)) + "; " + string.Join("; ", EngineLoop.Exceptions));
+            if (clock.Elapsed.TotalSeconds > 10)
+                Assert.Fail(what + "; shown: " + string.Join(", ", Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name))
+                    + "; " + string.Join("; ", EngineLoop.Exceptions));
             EngineLoop.Step();
             System.Threading.Thread.Sleep(15);
         }
@@ -122,6 +123,7 @@ public class ShopTests
         Tap(Object.FindObjectOfType<ShopOverlayView>(), "DiamondsSelect");
         Row("Diamonds", "300").GetComponent<UI_Button>().onClick.Invoke();
         Harness.Frames(5);
+        Assert.Equal(EltaDex.Utils.L.T("purchase_failed"), shop.GetLabel("Text_PruchaseStatus").text);
         Assert.Equal(101, Balance("diamonds"));
         Assert.Equal(paid, User.Current.paid);
 
@@ -311,6 +313,7 @@ public class ShopTests
         int diamonds = Balance("diamonds");
         Tap(offer, "Button_Buy");
         Harness.Frames(5);
+        Assert.Equal(EltaDex.Utils.L.T("purchase_failed"), offer.GetLabel("Text_PruchaseStatus").text);
         Assert.Equal(diamonds, Balance("diamonds"));
         Assert.True(Balance(pack) <= 0);
         Assert.False(User.Current.paid);
