@@ -15,10 +15,7 @@ public class ShopTests
 
     JsonObject ServerUser => game.Server.State.UserDocument(User.Current.id);
 
-    /// <summary>
-    /// Frames at the player's pace, as the game spaces its requests in real time, until the condition
-    /// holds: what a job sends then reaches the server stand-in in the order the job sent it.
-    /// </summary>
+    /// <summary>Frames until the condition holds; past 10 s the job fails, naming the views shown and the errors caught.</summary>
     static void Until(System.Func<bool> condition, string what)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -28,7 +25,7 @@ public class ShopTests
                 Assert.Fail(what + "; shown: " + string.Join(", ", Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name))
                     + "; " + string.Join("; ", EngineLoop.Exceptions));
             EngineLoop.Step();
-            System.Threading.Thread.Sleep(15);
+            System.Threading.Thread.Sleep(1);
         }
     }
 
