@@ -30,7 +30,7 @@ public class SocialTests
         readonly string url, token;
         public readonly string Id, Name;
 
-        public Player(GameServer server)
+        public Player(GameServer server, string name = null)
         {
             url = server.Url;
             var user = Call("POST", "/user", new JsonObject { ["inventory"] = "mike", ["pet_id"] = "wolf" });
@@ -38,6 +38,7 @@ public class SocialTests
             Name = (string)user["username"];
             token = (string)Call("POST", "/oauth/token", new JsonObject { ["grant_type"] = "password", ["userId"] = Id,
                 ["password"] = (string)user["password"], ["client_id"] = (string)user["clientId"], ["client_secret"] = (string)user["clientSecret"] })["access_token"];
+            if (name != null) Call("PUT", "/user", new JsonObject { ["username"] = Name = name });
         }
 
         public JsonNode Call(string method, string path, JsonObject body = null)
@@ -96,7 +97,9 @@ public class SocialTests
     [Fact]
     public void FriendRequestAcceptedAndDeleted()
     {
-        var other = new Player(game.Server);
+        string name = "Ann" + new System.Random().Next(100000, 999999);
+        var other = new Player(game.Server, name);
+        var namesake = new Player(game.Server, name + "a");
         Shop().OnButton_Friends();
         Assert.True(Until(() => ViewManager.IsViewVisible("Friends")));
         Press(View<FriendsView>(), "Button_AddFriends");
@@ -104,12 +107,12 @@ public class SocialTests
         var search = View<FriendsSearch>();
         search.usernameInput.text = other.Name;
         Press(search, "Button_SearchFriends");
-        Assert.True(Until(() => search.GetComponentsInChildren<FriendSearchItemView>().Length == 1));
-        var row = search.GetComponentsInChildren<FriendSearchItemView>()[0];
-        Assert.Equal(other.Name, row.usernameText.text);
+        Assert.True(Until(() => search.GetComponentsInChildren<FriendSearchItemView>().Length == 2));
+        var row = search.GetComponentsInChildren<FriendSearchItemView>().Single(r => r.usernameText.text == other.Name);
         row.addFriendButton.onClick.Invoke();
         Assert.True(Until(() => !row.addFriendButton.gameObject.activeSelf));
         Assert.Equal("requested by " + User.Current.id, game.Server.State.FriendState(User.Current.id, other.Id));
+        Assert.Null(game.Server.State.FriendState(User.Current.id, namesake.Id));
 
         // The other device answers; the status poll brings the news in a Request popup.
         Assert.Equal(0, (int)other.Call("GET", "/friends")["friends"][0]["state"]);
