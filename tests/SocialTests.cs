@@ -41,6 +41,8 @@ public class SocialTests
             if (name != null) Call("PUT", "/user", new JsonObject { ["username"] = Name = name });
         }
 
+        public Player(string url, string token) { this.url = url; this.token = token; }
+
         public JsonNode Call(string method, string path, JsonObject body = null)
         {
             var rq = new HttpRequestMessage(new HttpMethod(method), url + path);
@@ -68,6 +70,9 @@ public class SocialTests
         }
         return true;
     }
+
+    /// <summary>The game's own account, for setting the scene over HTTP.</summary>
+    Player Me() => new Player(game.Server.Url, RestAPI.AccessToken);
 
     static T View<T>() where T : BaseView => ViewManager.Get().GetView<T>();
 
@@ -140,6 +145,153 @@ public class SocialTests
         Press(View<GenericDialogView>(), "Button_Action");
         Assert.True(Until(() => friends.GetComponentsInChildren<FriendItemView>().Length == 0));
         Assert.Null(game.Server.State.FriendState(User.Current.id, other.Id));
+        NoErrors();
+    }
+
+    [Fact]
+    public void FriendRequestsFromOtherDevicesAnsweredInThePopup()
+    {
+        var asker = new Player(game.Server);
+        var declined = new Player(game.Server);
+        asker.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        declined.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        Shop().OnButton_Friends();
+
+        foreach (var (from, button) in new[] { (asker, "Button_Accept"), (declined, "Button_Decline") })
+        {
+            Assert.True(Until(() => ViewManager.IsViewVisible("Request") && View<RequestView>().GetLabel("Text_Username").text == from.Name));
+            var request = View<RequestView>();
+            Assert.Equal(L.T("request_friend"), request.GetLabel("Text_Title").text);
+            Press(request, button);
+            Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
+        }
+        Assert.True(Until(() => game.Server.State.FriendState(User.Current.id, asker.Id) == "friends"
+                                && game.Server.State.FriendState(User.Current.id, declined.Id) == null));
+        var friends = View<FriendsView>();
+        Assert.True(Until(() => friends.GetComponentsInChildren<FriendItemView>().Select(f => f.usernameText.text)
+                                       .Intersect(new[] { asker.Name, declined.Name }).SequenceEqual(new[] { asker.Name })));
+        Assert.Equal("friendaccept", (string)asker.Call("GET", "/status")["requests"][0]["type"]);
+        Press(friends, "Button_Close");
+        NoErrors();
+    }
+
+    [Fact]
+    public void GameInviteBecomesARequestUntilItExpires()
+    {
+        var friend = new Player(game.Server);
+        friend.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        Me().Call("PUT", "/friends", new JsonObject { ["friendUserId"] = friend.Id });
+        friend.Call("GET", "/status");
+        friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-1" });
+        Shop().OnButton_Friends();
+
+        // The invite pops up as a request; declining tells the inviter.
+        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        var request = View<RequestView>();
+        Assert.Equal(L.T("request_game_invite"), request.GetLabel("Text_Title").text);
+        Assert.Equal(friend.Name, request.GetLabel("Text_Username").text);
+        Press(request, "Button_Decline");
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
+        JsonNode declined = null;
+        Assert.True(Until(() => (declined = friend.Call("GET", "/status")["requests"].AsArray().FirstOrDefault()) != null));
+        Assert.Equal("gamedecline", (string)declined["type"]);
+        Assert.Equal("eu=race-1", (string)declined["racePassword"]);
+
+        // A second invite, left unanswered, waits in the friends' game invites until it goes stale.
+        friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-2" });
+        Press(View<FriendsView>(), "Button_Close");
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Friends")));
+        Shop().OnButton_Friends();
+        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        Press(View<RequestView>(), "Button_Close");
+        var invites = View<FriendsView>().GetComponentInChildren<GameInviteTableView>();
+        Assert.True(Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 1));
+        var row = invites.GetComponentsInChildren<GameInviteTableViewItem>()[0];
+        Assert.True(row.approveButton.gameObject.activeSelf);
+
+        var invite = UserRequests.requestList.Single(r => r.racePassword == "eu=race-2");
+        invite.dateTimeReceived = DateTime.UtcNow.AddMinutes(-UserRequest.EXPIRE_MINUTES);
+        TableView.NeedsUpdate<GameInviteTableView>();
+        Until(() => false, 0.2f);
+        row = invites.GetComponentsInChildren<GameInviteTableViewItem>()[0];
+        Assert.False(row.approveButton.gameObject.activeSelf);
+        Assert.True(row.expiredText.gameObject.activeSelf);
+        row.deleteButton.onClick.Invoke();   // a stale invite is dropped without telling the inviter
+        Assert.True(Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 0));
+        Assert.DoesNotContain(invite, UserRequests.requestList);
+        Until(() => false, 1);
+        Assert.Empty(friend.Call("GET", "/status")["requests"].AsArray());
+        Press(View<FriendsView>(), "Button_Close");
+        NoErrors();
+    }
+
+    [Fact]
+    public void SupportChatMessageRoundTrip()
+    {
+        var shop = Shop();
+        if (Notifications.Get() == null) { var h = new GameObject("ScratchNotifications"); h.AddComponent<RectTransform>(); var n = h.AddComponent<Notifications>(); n.grid = h.GetComponent<RectTransform>(); }
+        shop.OnButton_Feedback();
+        Assert.True(Until(() => ViewManager.IsViewVisible("Chat")));
+        var chat = View<ChatView>();
+        chat.input.text = "My pet ran away";
+        Press(chat, "Button_Submit");
+        Assert.True(Until(() => chat.grid.GetComponentsInChildren<ChatMessageView>().Length == 1));
+        var sent = game.Server.State.MessagesTo("support_agent").Single(m => (string)m["from"] == User.Current.id);
+        Assert.Equal("My pet ran away", (string)sent["message"]);
+        Assert.Equal("", chat.input.text);
+
+        var reply = game.Server.State.SupportReply(User.Current.id, "It is back in your stable");
+        Assert.True(Until(() => chat.grid.GetComponentsInChildren<ChatMessageView>().Length == 2));
+        var shown = chat.grid.GetComponentsInChildren<ChatMessageView>()[0];   // the newest on top
+        Assert.Equal("It is back in your stable", shown.message.text);
+        Assert.Equal("Support", shown.author.text);
+        Assert.True(Until(() => (bool)game.Server.State.MessagesTo(User.Current.id).Single(m => (string)m["_id"] == (string)reply["_id"])["read"]));
+        Press(chat, "Button_Close");
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Chat")));
+        NoErrors();
+    }
+
+    [Fact]
+    public void LeaderboardsTopTenPlaceFriendsAndAPlayerCard()
+    {
+        var rival = new Player(game.Server);
+        rival.Call("PUT", "/user", new JsonObject { ["league_points"] = 45, ["level"] = 3,
+            ["analytics"] = new JsonObject { ["games_played"] = 4, ["place_finished_1"] = 3, ["place_finished_2"] = 1 } });
+        var friend = new Player(game.Server);
+        friend.Call("PUT", "/user", new JsonObject { ["league_points"] = 44 });
+        friend.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        Me().Call("PUT", "/friends", new JsonObject { ["friendUserId"] = friend.Id });
+
+        Shop().OnButton_Leaderboards();
+        Assert.True(Until(() => ViewManager.IsViewVisible("Leaderboards")));
+        var boards = View<LeaderboardsView>();
+        var ranks = boards.GetComponentInChildren<RanksTableView>();
+        string[] Board() => ranks.GetComponentsInChildren<LeaderboardsRankView>().Select(r => r.place.text + " " + r.username.text).ToArray();
+
+        // The top 10 of the player's league, the player's place in it.
+        Assert.True(Until(() => boards.GetLabel("Text_Place").text != "?" && Board().Length > 0));
+        var top = Board();
+        Assert.Equal("1 " + rival.Name, top[0]);
+        Assert.InRange(top.Length, 2, 10);
+        Assert.Equal(User.Current.league_place.ToString(), boards.GetLabel("Text_Place").text);
+        Assert.True(User.Current.league_place > 2);
+
+        // The friends' board: the player and the friends, by league points.
+        Press(boards, "Button_Friends");
+        Assert.True(Until(() => Board().SequenceEqual(new[] { "1 " + friend.Name, "2 " + User.Current.username })));
+
+        // A row opens the player card.
+        Press(boards, "Button_Top10");
+        Assert.True(Until(() => Board().FirstOrDefault() == "1 " + rival.Name));
+        ranks.GetComponentsInChildren<LeaderboardsRankView>()[0].profileButton.onClick.Invoke();
+        Assert.True(Until(() => ViewManager.IsViewVisible("UserCard") && View<UserCardView>().userCardPanel.gameObject.activeSelf));
+        var card = View<UserCardView>();
+        Assert.Equal(rival.Name, card.GetLabel("Text_Username").text);
+        Assert.Equal("3", card.GetLabel("Text_Level").text);
+        Assert.Equal(L.T("total_games", "Total Games") + ": 4", card.GetLabel("Text_RankPanelTitle").text);
+        Assert.True(card.GetButton("Button_AddFriend").gameObject.activeSelf);
+        Press(card, "Button_Close");
+        Assert.True(Until(() => !ViewManager.IsViewVisible("UserCard")));
         NoErrors();
     }
 }

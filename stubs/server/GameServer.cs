@@ -99,7 +99,7 @@ public sealed class GameServer
             case "POST /leaderboards/place": return Place(Me(), b);
             case "GET /leaderboards/friends":
                 return new JsonArray(State.FriendsOf(Me()).Append(Me()).OrderByDescending(u => u.Int("league_points")).ThenBy(u => u.Username)
-                    .Select(u => (JsonNode)new JsonObject { ["username"] = u.Username, ["league_points"] = u.Int("league_points"), ["level"] = u.Int("level"), ["league_id"] = u.Int("league_id") }).ToArray());
+                    .Select(u => (JsonNode)new JsonObject { ["username"] = u.Username, ["league_points"] = u.Int("league_points"), ["level"] = u.Int("level") }).ToArray());
             case "GET /status": return Status(Me());
             case "GET /friends": return FriendList(Me());
             case "POST /friends": return RequestFriend(Me(), State.Get(Str(b, "friendUserId")));
@@ -253,7 +253,8 @@ public sealed class GameServer
             .OrderByDescending(u => u.Int("league_points")).ThenByDescending(u => u.Int("level")).ThenBy(u => u.Username);
     }
 
-    // No league_id in these rows: with it the client shows a league icon in place of the place number.
+    // No league_id in the boards' rows: with it the client shows a league icon, from a cache that nothing fills, in place
+    // of the place number.
     JsonNode Top10(UserRecord me, JsonObject b) => new JsonArray(InLeague(b).Take(10).Select(u => (JsonNode)new JsonObject
         { ["username"] = u.Username, ["league_points"] = u.Int("league_points"), ["level"] = u.Int("level") }).ToArray());
 

@@ -63,6 +63,18 @@ public sealed class ServerState
     public List<JsonObject> ErrorReportsKept() { lock (Gate) return ErrorReports.Select(h => h.DeepClone().AsObject()).ToList(); }
     public string? FriendState(string a, string b) { lock (Gate) { var f = Friendship(a, b); return f == null ? null : f.Accepted ? "friends" : $"requested by {f.From}"; } }
 
+    /// <summary>The support desk's answer to a player (its staff work outside the game): a message from "support_agent".</summary>
+    public JsonObject SupportReply(string userId, string message)
+    {
+        lock (Gate)
+        {
+            var m = new JsonObject { ["_id"] = Hex(24), ["message"] = message, ["from"] = "support_agent", ["fromName"] = "Support",
+                ["read"] = false, ["to"] = Get(userId).Id, ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+            Messages.Add(m);
+            return m.DeepClone().AsObject();
+        }
+    }
+
     // --- lookups ---
     internal UserRecord? Find(string? idOrName)
     {
