@@ -221,6 +221,24 @@ public class SocialTests
         Assert.DoesNotContain(invite, UserRequests.requestList);
         Until(() => false, 1);
         Assert.Empty(friend.Call("GET", "/status")["requests"].AsArray());
+
+        // The player's own invite from a friend race (the lobby's friend row sends it), declined: a popup tells it
+        // and the lobby's list hears that the friend may be invited again.
+        LobbyEvent heard = null;
+        GameEvent.On<LobbyEvent>("SocialTests", LobbyEvent.GAME_INVITE_DECLINE, e => heard = e);
+        bool sent = false;
+        RestAPI.GameInviteFriend("eu=race-3", friend.Id, payload => sent = true);
+        Assert.True(Until(() => sent));
+        Assert.Equal("eu=race-3", (string)friend.Call("GET", "/status")["requests"][0]["racePassword"]);
+        friend.Call("POST", "/gamedecline", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-3" });
+        UserRequests.PollForRequests();
+        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        GameEvent.UnsubscribeAll("SocialTests");
+        Assert.Equal(L.T("request_game_decline"), View<RequestView>().GetLabel("Text_Title").text);
+        Assert.False(View<RequestView>().GetButton("Button_Accept").gameObject.activeSelf);
+        Assert.Equal((friend.Name, "eu=race-3"), (heard.username, heard.racePassword));
+        Press(View<RequestView>(), "Button_Close");   // or it fades away by itself
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
         Press(View<FriendsView>(), "Button_Close");
         NoErrors();
     }
@@ -292,6 +310,68 @@ public class SocialTests
         Assert.True(card.GetButton("Button_AddFriend").gameObject.activeSelf);
         Press(card, "Button_Close");
         Assert.True(Until(() => !ViewManager.IsViewVisible("UserCard")));
+        NoErrors();
+    }
+
+    [Fact]
+    public void UsernameChangeKeepsAFreeNameAndRefusesATakenOne()
+    {
+        var other = new Player(game.Server, "Taken" + new System.Random().Next(100000, 999999));
+        string free = "Free" + new System.Random().Next(100000, 999999);
+        Shop();
+
+        // The policy offers the change (the lobby tutorial's last step sets it); the offer keeps a free name.
+        UserPolicy.OfferUsernameChange = true;
+        ViewManager.Show("ChangeUsernameOffer");
+        Assert.True(Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
+        var offer = View<ChangeUsernameOfferView>();
+        Assert.Equal(User.Current.username, offer.newUsername.text);
+        offer.newUsername.text = free;
+        Press(offer, "Button_Save");
+        Assert.True(Until(() => !ViewManager.IsViewVisible("ChangeUsernameOffer")));
+        Assert.Equal(free, User.Current.username);
+        Assert.Equal(free, (string)game.Server.State.UserDocument(User.Current.id)["username"]);
+        Assert.False(UserPolicy.OfferUsernameChange);
+
+        // A taken name is refused with its error, in the offer and in the game's error dialog, whose OK reloads the app.
+        UserPolicy.OfferUsernameChange = true;
+        ViewManager.Show("ChangeUsernameOffer");
+        Assert.True(Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
+        offer.newUsername.text = other.Name;
+        Press(offer, "Button_Save");
+        string refused = EltaDex.Misc.ErrorMap.Message(EltaDex.Misc.ErrorCode.USERNAME_ALREDY_REGISTERED);
+        Assert.True(Until(() => offer.GetLabel("Text_ErrorMessage").text == refused));
+        Assert.True(Until(() => ViewManager.IsViewVisible("GenericDialog")));
+        Assert.Equal(refused, View<GenericDialogView>().GetLabel("Text_Message").text);
+        Assert.Equal(free, User.Current.username);
+        Press(View<GenericDialogView>(), "Button_Action");
+        Assert.True(Until(() => ViewManager.IsViewVisible("Loading")));
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Loading") && ViewManager.IsViewVisible("Shop"), 10));
+        Assert.Equal(free, User.Current.username);
+        Assert.Equal(free, (string)game.Server.State.UserDocument(User.Current.id)["username"]);
+        NoErrors();
+    }
+
+    [Fact]
+    public void FacebookConnectLinksTheAccountAndTheAppReloadsWithIt()
+    {
+        Shop();
+        ViewManager.TransitionTo("Home");
+        Until(() => ViewManager.IsViewVisible("Home"));
+        var home = View<HomeView>();
+        EngineLoop.Exceptions.Clear();   // Home's own description is not this job's
+        home.OnButton_Facebook();
+        Assert.True(Until(() => ViewManager.IsViewVisible("FacebookConnect")));
+        Press(View<FacebookConnectView>(), "Button_Connect");
+        Assert.True(Until(() => ViewManager.IsViewVisible("Loading")));
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Loading") && User.Current != null && ViewManager.IsViewVisible("Shop"), 10));
+        var doc = game.Server.State.UserDocument(User.Current.id);
+        Assert.True((bool)doc["fbIsLinked"]);
+        Assert.True(User.Current.fbIsLinked);
+        Assert.Equal((string)doc["fbId"], User.Current.fbId);
+        Assert.IsType<FB_SocialService>(SocialHub.Current);
+        Assert.True(SocialHub.Current.IsLoggedIn);
+        home.OnButton_InviteFacebook();
         NoErrors();
     }
 }

@@ -53,6 +53,10 @@ namespace DashLegends
 
 					UserRequests.requestList.Add(request);
 					added = true;
+
+					// The lobby's invite list lets the friend who declined be invited again.
+					if (request.type == "gamedecline")
+						LobbyEvent.Emit(LobbyEvent.GAME_INVITE_DECLINE, null, null, 0, -1, request.username, request.racePassword);
 				}
 
 				if (added)
