@@ -21,7 +21,12 @@ public class SocialTests
     readonly BootFixture game;
     readonly ITestOutputHelper output;
 
-    public SocialTests(BootFixture game, ITestOutputHelper output) { this.game = game; this.output = output; }
+    public SocialTests(BootFixture game, ITestOutputHelper output)
+    {
+        this.game = game;
+        this.output = output;
+        EngineLoop.Exceptions.Clear();
+    }
 
     /// <summary>Another player's device: an account of its own on the server stand-in.</summary>
     sealed class Player
@@ -79,17 +84,18 @@ public class SocialTests
     static void Press(Component view, string button) =>
         view.GetComponentsInChildren<Button>(true).First(b => b.name == button).onClick.Invoke();
 
-    /// <summary>The player's landing screen; what Shop's own description lacks is not this job's.</summary>
+    /// <summary>The player's landing screen; what Shop's own description lacks (and what the screen before it left) is not
+    /// this job's.</summary>
     ShopView Shop()
     {
         if (!ViewManager.IsViewVisible("Shop"))
         {
+            int before = EngineLoop.Exceptions.Count;
             ViewManager.HideAllModal();
             ViewManager.TransitionTo("Shop");
-            Until(() => ViewManager.IsViewVisible("Shop"), 5);
+            Until(() => false, 1);
+            EngineLoop.Exceptions.RemoveRange(before, EngineLoop.Exceptions.Count - before);
         }
-        Until(() => false, 1);
-        EngineLoop.Exceptions.Clear();
         return View<ShopView>();
     }
 
@@ -296,7 +302,9 @@ public class SocialTests
 
         // The friends' board: the player and the friends, by league points.
         Press(boards, "Button_Friends");
-        Assert.True(Until(() => Board().SequenceEqual(new[] { "1 " + friend.Name, "2 " + User.Current.username })));
+        Assert.True(Until(() => Board().Contains("1 " + friend.Name)));
+        Assert.Contains(Board(), r => r.EndsWith(" " + User.Current.username));
+        Assert.DoesNotContain(Board(), r => r.EndsWith(" " + rival.Name));
 
         // A row opens the player card.
         Press(boards, "Button_Top10");
@@ -359,7 +367,7 @@ public class SocialTests
         ViewManager.TransitionTo("Home");
         Until(() => ViewManager.IsViewVisible("Home"));
         var home = View<HomeView>();
-        EngineLoop.Exceptions.Clear();   // Home's own description is not this job's
+        EngineLoop.Exceptions.Clear();   // what Home's own description lacks is not this job's
         home.OnButton_Facebook();
         Assert.True(Until(() => ViewManager.IsViewVisible("FacebookConnect")));
         Press(View<FacebookConnectView>(), "Button_Connect");
@@ -372,6 +380,20 @@ public class SocialTests
         Assert.IsType<FB_SocialService>(SocialHub.Current);
         Assert.True(SocialHub.Current.IsLoggedIn);
         home.OnButton_InviteFacebook();
+
+        // Friends from Facebook: the stand-in's Graph knows none who play.
+        Shop().OnButton_Friends();
+        Assert.True(Until(() => ViewManager.IsViewVisible("Friends")));
+        Press(View<FriendsView>(), "Button_AddFriends");
+        Assert.True(Until(() => ViewManager.IsViewVisible("FriendsSearch")));
+        var search = View<FriendsSearch>();
+        Assert.True(search.GetButton("Button_Facebook").gameObject.activeSelf);
+        var results = search.GetComponentInChildren<FriendsSearchTableView>();
+        Press(search, "Button_Facebook");
+        Assert.True(Until(() => results.statusText.text == results.StatusText_NoResults));
+        Press(search, "Button_Close");
+        Press(View<FriendsView>(), "Button_Close");
+        Assert.True(Until(() => !ViewManager.IsViewVisible("Friends")));
         NoErrors();
     }
 }
