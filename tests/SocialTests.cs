@@ -25,6 +25,8 @@ public class SocialTests
     {
         this.game = game;
         this.output = output;
+        ViewManager.HideAllModal();   // what an earlier job left open
+        Until(() => false, 0.4f);
         EngineLoop.Exceptions.Clear();
     }
 
@@ -76,13 +78,26 @@ public class SocialTests
         return true;
     }
 
-    /// <summary>The game's own account, for setting the scene over HTTP.</summary>
-    Player Me() => new Player(game.Server.Url, RestAPI.AccessToken);
+    /// <summary>Friends already, set over HTTP with the game's own account; neither side is left a request to answer.</summary>
+    void BecomeFriends(Player other)
+    {
+        var me = new Player(game.Server.Url, RestAPI.AccessToken);
+        other.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        me.Call("PUT", "/friends", new JsonObject { ["friendUserId"] = other.Id });
+        me.Call("GET", "/status");
+        other.Call("GET", "/status");
+    }
 
     static T View<T>() where T : BaseView => ViewManager.Get().GetView<T>();
 
-    static void Press(Component view, string button) =>
-        view.GetComponentsInChildren<Button>(true).First(b => b.name == button).onClick.Invoke();
+    /// <summary>A tap: only on a button that is on screen and takes taps.</summary>
+    static void Press(Component view, string name) => Press(view.GetComponentsInChildren<Button>(true).First(b => b.name == name));
+
+    static void Press(Button button)
+    {
+        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " cannot be tapped");
+        button.onClick.Invoke();
+    }
 
     /// <summary>The player's landing screen; what Shop's own description lacks (and what the screen before it left) is not
     /// this job's.</summary>
@@ -120,7 +135,7 @@ public class SocialTests
         Press(search, "Button_SearchFriends");
         Assert.True(Until(() => search.GetComponentsInChildren<FriendSearchItemView>().Length == 2));
         var row = search.GetComponentsInChildren<FriendSearchItemView>().Single(r => r.usernameText.text == other.Name);
-        row.addFriendButton.onClick.Invoke();
+        Press(row.addFriendButton);
         Assert.True(Until(() => !row.addFriendButton.gameObject.activeSelf));
         Assert.Equal("requested by " + User.Current.id, game.Server.State.FriendState(User.Current.id, other.Id));
         Assert.Null(game.Server.State.FriendState(User.Current.id, namesake.Id));
@@ -146,7 +161,7 @@ public class SocialTests
         var friend = friends.GetComponentsInChildren<FriendItemView>()[0];
         Assert.Equal(other.Name, friend.usernameText.text);
         Assert.Equal(L.T("status_online"), friend.onlineStatus.text);
-        friend.deleteButton.onClick.Invoke();
+        Press(friend.deleteButton);
         Assert.True(Until(() => ViewManager.IsViewVisible("GenericDialog")));
         Press(View<GenericDialogView>(), "Button_Action");
         Assert.True(Until(() => friends.GetComponentsInChildren<FriendItemView>().Length == 0));
@@ -185,9 +200,7 @@ public class SocialTests
     public void GameInviteBecomesARequestUntilItExpires()
     {
         var friend = new Player(game.Server);
-        friend.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
-        Me().Call("PUT", "/friends", new JsonObject { ["friendUserId"] = friend.Id });
-        friend.Call("GET", "/status");
+        BecomeFriends(friend);
         friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-1" });
         Shop().OnButton_Friends();
 
@@ -222,7 +235,7 @@ public class SocialTests
         row = invites.GetComponentsInChildren<GameInviteTableViewItem>()[0];
         Assert.False(row.approveButton.gameObject.activeSelf);
         Assert.True(row.expiredText.gameObject.activeSelf);
-        row.deleteButton.onClick.Invoke();   // a stale invite is dropped without telling the inviter
+        Press(row.deleteButton);   // a stale invite is dropped without telling the inviter
         Assert.True(Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 0));
         Assert.DoesNotContain(invite, UserRequests.requestList);
         Until(() => false, 1);
@@ -283,8 +296,7 @@ public class SocialTests
             ["analytics"] = new JsonObject { ["games_played"] = 4, ["place_finished_1"] = 3, ["place_finished_2"] = 1 } });
         var friend = new Player(game.Server);
         friend.Call("PUT", "/user", new JsonObject { ["league_points"] = 44 });
-        friend.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
-        Me().Call("PUT", "/friends", new JsonObject { ["friendUserId"] = friend.Id });
+        BecomeFriends(friend);
 
         Shop().OnButton_Leaderboards();
         Assert.True(Until(() => ViewManager.IsViewVisible("Leaderboards")));
@@ -309,7 +321,7 @@ public class SocialTests
         // A row opens the player card.
         Press(boards, "Button_Top10");
         Assert.True(Until(() => Board().FirstOrDefault() == "1 " + rival.Name));
-        ranks.GetComponentsInChildren<LeaderboardsRankView>()[0].profileButton.onClick.Invoke();
+        Press(ranks.GetComponentsInChildren<LeaderboardsRankView>()[0].profileButton);
         Assert.True(Until(() => ViewManager.IsViewVisible("UserCard") && View<UserCardView>().userCardPanel.gameObject.activeSelf));
         var card = View<UserCardView>();
         Assert.Equal(rival.Name, card.GetLabel("Text_Username").text);
