@@ -96,8 +96,6 @@ public class GameBoot : Photon.MonoBehaviour, IGameEvent
 	{
 		UserStatusService.StopPolling();
 		NetworkManager.ReloadApp ();
-		// The reload checks the connection again, as the first start does; its ONLINE_MODE starts the login.
-		Globals.IsOnline = false;
 
 		ViewManager.HideAllModal();
 		ViewManager.TransitionTo("Loading");

@@ -101,6 +101,8 @@ public class SocialTests
 
     /// <summary>The player's landing screen; what Shop's own description lacks (and what the screen before it left) is not
     /// this job's.</summary>
+    static bool landed;
+
     ShopView Shop()
     {
         if (!ViewManager.IsViewVisible("Shop"))
@@ -108,7 +110,8 @@ public class SocialTests
             int before = EngineLoop.Exceptions.Count;
             ViewManager.HideAllModal();
             ViewManager.TransitionTo("Shop");
-            Until(() => false, 1);
+            Until(() => false, landed ? 0.2f : 1f);
+            landed = true;
             EngineLoop.Exceptions.RemoveRange(before, EngineLoop.Exceptions.Count - before);
         }
         return View<ShopView>();
@@ -265,9 +268,7 @@ public class SocialTests
     [Fact]
     public void SupportChatMessageRoundTrip()
     {
-        var shop = Shop();
-        if (Notifications.Get() == null) { var h = new GameObject("ScratchNotifications"); h.AddComponent<RectTransform>(); var n = h.AddComponent<Notifications>(); n.grid = h.GetComponent<RectTransform>(); }
-        shop.OnButton_Feedback();
+        Shop().OnButton_Feedback();
         Assert.True(Until(() => ViewManager.IsViewVisible("Chat")));
         var chat = View<ChatView>();
         chat.input.text = "My pet ran away";
@@ -298,7 +299,17 @@ public class SocialTests
         friend.Call("PUT", "/user", new JsonObject { ["league_points"] = 44 });
         BecomeFriends(friend);
 
-        Shop().OnButton_Leaderboards();
+        // Locked until the player has run the races the code counts.
+        var analytics = User.Current.analytics;
+        int played = analytics.games_played;
+        analytics.games_played = Globals.RACES_TO_UNLOCK_LEAGUES - 1;
+        ViewManager.Hide("Shop");
+        var leaderboards = Shop().GetButton("Button_Leaderboards");
+        Assert.False(leaderboards.interactable);
+        Assert.True(leaderboards.transform.Find("Locked").gameObject.activeSelf);
+        analytics.games_played = Math.Max(played, Globals.RACES_TO_UNLOCK_LEAGUES);
+        ViewManager.Hide("Shop");
+        Press(Shop(), "Button_Leaderboards");
         Assert.True(Until(() => ViewManager.IsViewVisible("Leaderboards")));
         var boards = View<LeaderboardsView>();
         var ranks = boards.GetComponentInChildren<RanksTableView>();

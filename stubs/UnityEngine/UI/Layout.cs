@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        [System.Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI selectables (Selectable, Button, Toggle, Slider, InputField): they hold
-// their values and raise their events when the values change. The events are serializable, as in the engine,
-// so a copy made by Instantiate has events (and listeners) of its own.
+// their values and raise their events when the values change.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -21,13 +20,13 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        [System.Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
     {
-        [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
     }
 
@@ -44,8 +43,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [System.Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [System.Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
