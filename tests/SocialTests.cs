@@ -112,6 +112,11 @@ public class SocialTests
             ViewManager.TransitionTo("Shop");
             Until(() => false, landed ? 0.2f : 1f);
             landed = true;
+            if (ViewManager.IsViewVisible("GenericDialog"))   // the shop's one-time gift, claimed
+            {
+                Press(View<GenericDialogView>(), "Button_Action");
+                Until(() => !ViewManager.IsViewVisible("GenericDialog"));
+            }
             EngineLoop.Exceptions.RemoveRange(before, EngineLoop.Exceptions.Count - before);
         }
         return View<ShopView>();
@@ -351,7 +356,8 @@ public class SocialTests
         string free = "Free" + new System.Random().Next(100000, 999999);
         Shop();
 
-        // The policy offers the change (the lobby tutorial's last step sets it); the offer keeps a free name.
+        // The policy offers the change (the lobby tutorial's last step sets it), which the characters screen shows as
+        // below; the offer keeps a free name.
         UserPolicy.OfferUsernameChange = true;
         ViewManager.Show("ChangeUsernameOffer");
         Assert.True(Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
