@@ -376,15 +376,18 @@ public class HTTP
     /// </summary>
     private static void REQUEST_LIMITER(HTTPRequest request)
     {
-        DateTime now = DateTime.UtcNow;
         DateTime sendTime = lastSentRequestTime.AddSeconds(HTTP.ALLOWED_SEND_RATE_THRESHOLD);
-        if (sendTime < now) sendTime = now;
+        if (sendTime < DateTime.UtcNow) sendTime = DateTime.UtcNow;
         lastSentRequestTime = sendTime;
+        SEND_AT(request, sendTime);
+    }
 
-        double diff = (sendTime - now).TotalSeconds;
+    private static void SEND_AT(HTTPRequest request, DateTime sendTime)
+    {
+        double diff = (sendTime - DateTime.UtcNow).TotalSeconds;
         if (diff > 0f)
         {
-            Timer.Wait((float)diff).OnComplete(()=> request.Send()).Start();
+            Timer.Wait((float)diff).OnComplete(()=> SEND_AT(request, sendTime)).Start();
             return;
         }
 

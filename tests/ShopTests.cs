@@ -15,7 +15,10 @@ public class ShopTests
 
     JsonObject ServerUser => game.Server.State.UserDocument(User.Current.id);
 
-    /// <summary>Frames until the condition holds; past 10 s the job fails, naming the views shown and the errors caught.</summary>
+    /// <summary>
+    /// Frames at about the player's pace (the game spaces its requests in real time) until the
+    /// condition holds; past 10 s the job fails, naming the views shown and the errors caught.
+    /// </summary>
     static void Until(System.Func<bool> condition, string what)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -25,7 +28,7 @@ public class ShopTests
                 Assert.Fail(what + "; shown: " + string.Join(", ", Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name))
                     + "; " + string.Join("; ", EngineLoop.Exceptions));
             EngineLoop.Step();
-            System.Threading.Thread.Sleep(1);
+            System.Threading.Thread.Sleep(15);
         }
     }
 
@@ -290,7 +293,10 @@ public class ShopTests
     [Fact]
     public void StarterPackOfferShowsAfterThreeGamesWithItsTimerAndIsNeverPaid()
     {
+        // A player who has not seen the offer yet (other jobs' races may have shown it).
         string pack = PlayerPrefs.GetString(Globals.STARTER_PACK_ID_KEY, Globals.STARTER_PACK_MEN);
+        PlayerPrefs.DeleteKey(User.Current.id + "_" + pack + "_seen");
+        PlayerPrefs.DeleteKey("timer_" + pack);
         User.Current.analytics.games_played = 2;
         var shop = OnShop(again: true);
         Assert.False(Child<StarterPackButton>(shop, b => true).gameObject.activeSelf);
