@@ -74,7 +74,7 @@ namespace UnityEngine
 
         public static Type FindType(string name) =>
             AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null)
-            ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name);
+            ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name && typeof(Object).IsAssignableFrom(t));
 
         internal static IEnumerable<Type> SafeTypes(Assembly a)
         {
