@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        [System.Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
