@@ -25,11 +25,31 @@ public class ScreensTests
         ViewManager.TransitionTo(view);
         Assert.True(Harness.Until(() => ViewManager.IsViewVisible(view), 5));
         Harness.Seconds(1);
+        // Notices the screen opens on arrival (Shop's first-gear gift) are put away too.
+        ViewManager.HideAllModal();
+        Harness.Seconds(1);
         EngineLoop.Exceptions.Clear();
         return ViewManager.Get().GetView<T>();
     }
 
     static T View<T>() => ViewManager.Get().GetView<T>();
+
+    /// <summary>
+    /// Frames at the device's pace until a server round trip has happened: the game spaces its
+    /// requests half a second apart in real time and polls on its own clock meanwhile, so frames
+    /// run faster than that would starve the requests.
+    /// </summary>
+    static bool Paced(System.Func<bool> done)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > 10) return false;
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(16);
+        }
+        return true;
+    }
 
     JsonObject ServerAchievement(string id) =>
         game.Server.State.UserDocument(User.Current.id)["achievements"].AsArray().OfType<JsonObject>().FirstOrDefault(a => (string)a["id"] == id);
@@ -79,7 +99,7 @@ public class ScreensTests
         Assert.Equal(level.GetTitle() + " " + level.id, popup.GetLabel("Text_Description").text);
         Assert.True(level.claimed);
         Assert.Equal(coins + int.Parse(level.rewards[0].reward), Store.GetItemBalance("coins"));
-        Assert.True(Harness.Until(() => (int?)ServerAchievement("play_races")?["last_claimed_level"] == level.id, 5));
+        Assert.True(Paced(() => (int?)ServerAchievement("play_races")?["last_claimed_level"] == level.id));
 
         popup.OnClickAnywhere();
         Harness.Seconds(1);
@@ -106,7 +126,7 @@ public class ScreensTests
         Assert.Equal(Achievements.ClaimedLevelCount + " / " + Achievements.TotalLevelCount, View<AchievementsView>().GetLabel("Text_Completed").text);
 
         View<AchievementsView>().GetButton("Button_Close").onClick.Invoke();
-        Assert.True(Harness.Until(() => (int?)ServerAchievement("first_place")?["last_claimed_level"] == level.id, 5));
+        Assert.True(Paced(() => (int?)ServerAchievement("first_place")?["last_claimed_level"] == level.id));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -120,6 +140,9 @@ public class ScreensTests
         PlayerPrefs.SetString(key, RestTime.Now.AddHours(-hours).ToString());
         DailyQuestMap.UseLocalSource();
         DailyQuestMap.Ready();
+        // The controller syncs the server time first when it is not known, then hands out or restores.
+        Assert.True(Paced(() => DailyQuestController.activeQuests.Count > 0 &&
+            DailyQuestController.activeQuests.All(q => DailyQuestMap.PACK[q.type].Contains(q))));
     }
 
     static string SavedQuests() => PlayerPrefs.GetString(User.Current.id + "_activeQuests");
@@ -193,6 +216,83 @@ public class ScreensTests
         Assert.Equal(hard.target - 1, restored.progress);
         Assert.True(restored.active);
         Assert.InRange((int)DailyQuestController.SecondsToNextQuests, 3590, 3600);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    static UI_Button FlagButton(string language) => View<LanguageSwitchView>().GetComponentsInChildren<UI_Button>()
+        .First(b => b.transform.Find("Mask/Flag")?.GetComponent<UnityEngine.UI.Image>().sprite?.name == language + "-flag");
+
+    [Fact]
+    public void TheLanguageSwitchSetsSavesAndShowsTheLanguage()
+    {
+        var home = Land<HomeView>("Home");
+        Assert.Equal("Button play".ToUpper(), home.GetLabel("Text_Play").text);
+        home.GetButton("LanguageButton").onClick.Invoke();
+        Harness.Frames(5);
+        Assert.Equal(2, View<LanguageSwitchView>().GetComponentsInChildren<UI_Button>().Count(b => b.name == "LanguageButton"));
+
+        FlagButton("Bulgarian").onClick.Invoke();
+        Assert.Equal(SystemLanguage.Bulgarian, L.CurrentLanguage);
+        Assert.Equal("Bulgarian", PlayerPrefs.GetString("user_langauge"));
+        Assert.Equal("Език", View<LanguageSwitchView>().GetLabel("Text_Header").text);
+        Assert.Equal("ИГРАЙ", home.GetLabel("Text_Play").text);
+        Assert.Equal("Bulgarian-flag", home.GetButton("LanguageButton").transform.Find("Mask/Flag").GetComponent<UnityEngine.UI.Image>().sprite.name);
+
+        FlagButton("English").onClick.Invoke();
+        Assert.Equal("English", PlayerPrefs.GetString("user_langauge"));
+        Assert.Equal("BUTTON PLAY", home.GetLabel("Text_Play").text);
+        View<LanguageSwitchView>().OnButton_Close();
+        Harness.Seconds(1);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BackHidesTheLastViewShownAndOnShopAloneAsksToQuit()
+    {
+        var shop = Land<ShopView>("Shop");
+        shop.OnButton_Quests();
+        Harness.Frames(5);
+        UIEvent.Emit("BACK_BUTTON");
+        Harness.Seconds(1);
+        Assert.False(ViewManager.IsViewVisible("DailyQuests"));
+        Assert.False(ViewManager.IsViewVisible("GenericDialog"));
+        Assert.True(ViewManager.IsViewVisible("Shop"));
+
+        UIEvent.Emit("BACK_BUTTON");
+        Harness.Frames(5);
+        Assert.True(ViewManager.IsViewVisible("GenericDialog"));
+        Assert.Equal(L.T("quit_prompt"), View<GenericDialogView>().GetLabel("Text_Message").text);
+        Assert.Equal(L.T("button_quit", "Quit"), View<GenericDialogView>().GetLabel("Text_Action").text);
+
+        UIEvent.Emit("BACK_BUTTON");
+        Harness.Seconds(1);
+        Assert.False(ViewManager.IsViewVisible("GenericDialog"));
+        Assert.True(ViewManager.IsViewVisible("Shop"));
+        Assert.False(EngineLoop.QuitRequested);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void RateUsShowsByThePolicyAndTheRatingIsKeptAndSent()
+    {
+        Land<ShopView>("Shop");
+        UserPolicy.ForceRateUs();
+        ViewManager.TransitionTo("Home");
+        Harness.Frames(5);
+        Assert.True(ViewManager.IsViewVisible("RatePopup"));
+
+        View<RatePopupView>().GetButton("Button_Rate").onClick.Invoke();
+        Assert.True(UserPolicy.HasRated());
+        Assert.True(View<RatePopupView>().thankYouRect.gameObject.activeSelf);
+        // The store page takes the player out of the game and back.
+        foreach (bool paused in new[] { true, false })
+            foreach (var behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+                behaviour.gameObject.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
+        Assert.True(User.Current.rated);
+        Assert.True(Paced(() => (bool)game.Server.State.UserDocument(User.Current.id)["rated"]));
+        Assert.False(UserPolicy.ShouldShowRateUs());
+        View<RatePopupView>().OnButton_Close();
+        Harness.Seconds(1);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
