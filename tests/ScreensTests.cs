@@ -125,6 +125,8 @@ public class ScreensTests
         Assert.Equal(coins + int.Parse(level.rewards[0].reward), Store.GetItemBalance("coins"));
         Assert.Equal(Achievements.ClaimedLevelCount + " / " + Achievements.TotalLevelCount, View<AchievementsView>().GetLabel("Text_Completed").text);
 
+        // The platform's own achievements screen opens from here.
+        View<AchievementsView>().GetButton("Button_Social").onClick.Invoke();
         View<AchievementsView>().GetButton("Button_Close").onClick.Invoke();
         Assert.True(Paced(() => (int?)ServerAchievement("first_place")?["last_claimed_level"] == level.id));
         Assert.Empty(EngineLoop.Exceptions);
