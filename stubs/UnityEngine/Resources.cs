@@ -4,8 +4,8 @@
 // named after the path's last part carrying the project's component of that name ("Prefabs/Views/X" carries
 // XView), whose unset serialized engine-object fields hold blank objects of their type. An optional
 // "<path>.prefab.json" (or "_folder.prefab.json" for every prefab of its folder) lists further components,
-// children and field values for a placeholder. An untyped load of "<path>.json" reads the data asset whose
-// class its "$type" names. Art is a blank object.
+// children, tags, layers and field values for a placeholder (a field described as null stays null). An
+// untyped load of "<path>.json" reads the data asset whose class its "$type" names. Art is a blank object.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,9 +96,11 @@ namespace UnityEngine
             return go;
         }
 
-        // {"components": {"Type": {"field": value}}, "children": {"name": {...}}}
+        // {"tag": "T", "layer": "L", "components": {"Type": {"field": value}}, "children": {"name": {...}}}
         static void Describe(GameObject go, JsonElement e)
         {
+            if (e.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
+            if (e.TryGetProperty("layer", out var layer)) go.layer = LayerMask.NameToLayer(layer.GetString());
             if (e.TryGetProperty("components", out var comps))
                 foreach (var p in comps.EnumerateObject())
                 {
