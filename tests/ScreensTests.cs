@@ -248,10 +248,28 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    /// <summary>
+    /// Shop as the only view on the back stack, as after a fresh start. The stack is the session's:
+    /// a view that other jobs showed twice keeps a second entry, which stays for good once the view
+    /// is destroyed on its hide (Cards, PromoCodeDialog), so it is emptied first.
+    /// </summary>
+    static ShopView ShopAloneOnTheBackStack()
+    {
+        Land<HomeView>("Home");
+        var back = GameEvent.Observers["BACK_BUTTON"].First(o => o.observer is ViewManager).callbacks[0].Target;
+        ((System.Collections.Generic.List<string>)back.GetType().GetField("viewStack").GetValue(back)).Clear();
+        ViewManager.TransitionTo("Shop");
+        Harness.Seconds(1);
+        ViewManager.HideAllModal();
+        Harness.Seconds(1);
+        EngineLoop.Exceptions.Clear();
+        return View<ShopView>();
+    }
+
     [Fact]
     public void BackHidesTheLastViewShownAndOnShopAloneAsksToQuit()
     {
-        var shop = Land<ShopView>("Shop");
+        var shop = ShopAloneOnTheBackStack();
         shop.OnButton_Quests();
         Harness.Frames(5);
         UIEvent.Emit("BACK_BUTTON");
