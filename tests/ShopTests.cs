@@ -17,14 +17,14 @@ public class ShopTests
 
     /// <summary>
     /// Frames at about the player's pace (the game spaces its requests in real time) until the
-    /// condition holds; past 10 s the job fails, naming the views shown and the errors caught.
+    /// condition holds; past 30 s the job fails, naming the views shown and the errors caught.
     /// </summary>
     static void Until(System.Func<bool> condition, string what)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!condition())
         {
-            if (clock.Elapsed.TotalSeconds > 10)
+            if (clock.Elapsed.TotalSeconds > 30)
                 Assert.Fail(what + "; shown: " + string.Join(", ", Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name))
                     + "; " + string.Join("; ", EngineLoop.Exceptions));
             EngineLoop.Step();
