@@ -370,28 +370,28 @@ public class HTTP
 
 
     /// <summary>
-    /// Spaces sends at least ALLOWED_SEND_RATE_THRESHOLD seconds apart. Example: 0.2 s after the
-    /// last send, it waits 0.3 s and checks again.
+    /// Spaces sends at least ALLOWED_SEND_RATE_THRESHOLD seconds apart, in the order they were
+    /// made: each request takes the next free send time. Example: 0.2 s after the last send, it
+    /// waits 0.3 s.
     /// </summary>
     private static void REQUEST_LIMITER(HTTPRequest request)
     {
-        TimeSpan ts = DateTime.UtcNow - lastSentRequestTime;
-        double diff = HTTP.ALLOWED_SEND_RATE_THRESHOLD - ts.TotalSeconds;
+        DateTime sendTime = lastSentRequestTime.AddSeconds(HTTP.ALLOWED_SEND_RATE_THRESHOLD);
+        if (sendTime < DateTime.UtcNow) sendTime = DateTime.UtcNow;
+        lastSentRequestTime = sendTime;
+        SEND_AT(request, sendTime);
+    }
+
+    private static void SEND_AT(HTTPRequest request, DateTime sendTime)
+    {
+        double diff = (sendTime - DateTime.UtcNow).TotalSeconds;
         if (diff > 0f)
         {
-            Timer.Wait((float)diff).OnComplete(()=> 
-            {
-                HTTP.REQUEST_LIMITER(request);
-                return;
-
-            }).Start();
+            Timer.Wait((float)diff).OnComplete(()=> SEND_AT(request, sendTime)).Start();
             return;
         }
-       
+
         request.Send();
-        // The time is stamped only on an actual send, so several waiting requests can all pass at
-        // the same later check and go out together.
-        lastSentRequestTime = DateTime.UtcNow;
     }
 
 
