@@ -53,12 +53,13 @@ public class RaceTests
             Paced(() => Globals.IsOnline && !ViewManager.IsViewVisible("Loading") && (ViewManager.IsViewVisible("Shop") || ViewManager.IsViewVisible("HeroSelect")), "no login");
         }
         LeaveAnyRace();
-        UserPolicy.HasPassedLobbyTutorial = true;
-        if (User.Current.analytics.games_played == 0) User.Current.analytics.games_played = 1;
         ViewManager.HideAllModal();
         Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
         BackOnShop();
+        // Set once HeroSelect, whose hiding sets the tutorial again, is gone.
+        UserPolicy.HasPassedLobbyTutorial = true;
+        if (User.Current.analytics.games_played == 0) User.Current.analytics.games_played = 1;
         EngineLoop.Exceptions.Clear();
         return Find<ShopView>();
     }
@@ -152,7 +153,7 @@ public class RaceTests
         Assert.DoesNotContain(bots, b => b.Bot.ShouldUseSkill == BotShouldUseSkill.NOTSET);
         Assert.All(bots.Where(b => b.Bot.ShouldUseSkill == BotShouldUseSkill.NO), b => Assert.All(b.Weapon.CardsInRace, Assert.Null));
 
-        // Tap: a jump, and in the air a double jump.
+        // A tap sends a jump (CharacterInput's call; the Input stand-in has no touches), a second in the air a double jump.
         Frames(() => Local.Controller.isGrounded && !Local.IsDead, 5, "not on the ground");
         Local.Network.SendRPC_Jump();
         Assert.Equal(1, Local.Physics.JumpCount);
@@ -163,7 +164,7 @@ public class RaceTests
 
         // A weapon orb picked up goes to the weapon button, which throws it.
         var weaponButton = Find<UI_WeaponButton>();
-        Frames(() => Local.Weapon.CurrentWeapon != string.Empty, 40, "no weapon picked up");
+        Frames(() => Local.Weapon.CurrentWeapon != string.Empty && !Local.IsLocked, 40, "no weapon picked up");
         string weapon = Local.Weapon.CurrentWeapon;
         weaponButton.GetButton("Button_Weapon").onClick.Invoke();
         Assert.Contains(weapon, weapons);
@@ -171,8 +172,8 @@ public class RaceTests
 
         // Enough stars fill the bar and bring the pet button, which mounts the pet.
         var petButton = Find<UI_PetButton>().GetButton("Button_Pet");
-        Frames(() => petButton.interactable || Local.IsFinished, 60, "the race ended");
-        Assert.True(petButton.interactable, "the star bar never filled: " + Local.StarsCollected + " stars, " + string.Join(",", RaceWorld.Players.Select(p => p.CharacterController().StarsCollected)) + " x=" + Local.transform.position.x);
+        Frames(() => petButton.interactable && !Local.IsLocked || Local.IsFinished, 60, "the race ended");
+        Assert.True(petButton.interactable, "the star bar never filled: " + Local.StarsCollected + " stars");
         petButton.onClick.Invoke();
         Assert.True(Local.IsMounted);
 
@@ -201,28 +202,32 @@ public class RaceTests
         string data = null;
         RestAPI.GetCurrentAccountData(json => data = json);
         Paced(() => data != null, "no GET /user/data");
-        var read = JsonNode.Parse(data);
-        Assert.Equal((int)user.xp, (int)(read["user"] ?? read)["xp"]);
+        Assert.Equal((int)user.xp, (int)JsonNode.Parse(data)["xp"]);
 
         Home(results);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
-    public void OfflinePracticeRacesThreeBotsWithoutRewardOrServer()
+    public void OfflinePracticeWhenTheConnectionIsLostRacesThreeBotsWithoutRewardOrServer()
     {
         var shop = OnShopAsReturningPlayer();
         int xp = User.Current.xp, points = User.Current.league_points, coins = Store.GetItemBalance("coins");
         Func<string> stored = () => { var u = game.Server.State.UserDocument(User.Current.id); return string.Join(",", new[] { "xp", "league_points", "level", "analytics" }.Select(k => u[k]?.ToJsonString())); };
         string before = stored();
 
-        shop.OnButton_OfflinePractice();
+        // The connection is lost: the race button falls back to offline practice, which tells so.
+        Globals.IsOnline = false;
+        shop.OnButton_Race();
+        Assert.Equal(RaceType.OFFLINE_PRACTICE, NetworkManager.raceType);
+        Assert.True(ConnectionIntegrity.RevertToOffline);
         Frames(() => ViewManager.IsViewVisible("Race") && Local != null, 10, "no race");
+        Assert.False(ConnectionIntegrity.RevertToOffline);
         Assert.True(PhotonNetwork.offlineMode);
         Assert.Equal(new[] { "DashBot1", "DashBot2", "DashBot3" }, RaceWorld.Players.Where(p => p.CharacterController().IsBot).Select(p => p.CharacterController().Username).OrderBy(n => n));
 
-        // The finish timeout: a bot held back by a frozen controller is brought to the finish line
-        // after the first runner's time is up, in the last place.
+        // The finish timeout: a bot held back (paused) is brought to the finish line once the first
+        // runner's time is up.
         var times = new Dictionary<Character, float>();
         var observer = new Observer();
         observer.On<RaceEvent>(RaceEvent.PLAYER_FINISHED_TIME, e => times[e.character] = e.time);
@@ -255,8 +260,7 @@ public class RaceTests
         EngineLoop.Exceptions.Clear();
         if (heroSelect != null && heroSelect.IsVisible)
         {
-            Harness.Until(() => false, 2);
-            heroSelect.UpdateSelection(0);
+            Frames(() => { heroSelect.UpdateSelection(0); return heroSelect.GetButton("Button_Play").gameObject.activeSelf; }, 5, "no hero to pick");
             heroSelect.GetButton("Button_Play").onClick.Invoke();
         }
         else
@@ -272,24 +276,31 @@ public class RaceTests
         Assert.Equal(RaceType.SINGLE_USER, NetworkManager.raceType);
         Assert.Contains("1/1", PhotonNetwork.room.ToString());
 
-        // The tutorial's dialogs: tapped on, then a booster pack bought and a card drawn when asked.
-        var dialog = View<ActorDialogView>();
+        // The tutorial's dialogs, each read to its end: tapped on, or answered by buying a booster
+        // pack and drawing a card when they ask for it.
+        var steps = new[] { "tutorial_lobby_player_join", "tutorial_lobby_skills", "tutorial_lobby_buy_cards", "tutorial_lobby_tap_cards", "tutorial_lobby_ready_for_race" };
         var roll = View<LobbyView>().skillsRollPanel.GetComponent<UI_SkillRoll>();
         var shown = new List<string>();
         Paced(() =>
         {
             if (ViewManager.IsViewVisible("Race")) return true;
-            if (dialog == null) dialog = View<ActorDialogView>();
-            if (dialog == null || !dialog.IsVisible) return false;
-            string message = dialog.GetLabel("Text_Message").text;
-            if (shown.LastOrDefault() != message) shown.Add(message);
-            if (message == "tutorial_lobby_buy_cards") roll.GetButton("Button_BuyCards").onClick.Invoke();
-            else if (message == "tutorial_lobby_tap_cards") roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
-            else { dialog.OnClickAnywhere(); Harness.Frames(30); }
+            var dialog = View<ActorDialogView>();
+            string message = dialog != null && dialog.IsVisible ? dialog.GetLabel("Text_Message").text : null;
+            if (!steps.Contains(message)) return false;
+            if (shown.LastOrDefault() != message)
+            {
+                shown.Add(message);
+                if (message == "tutorial_lobby_buy_cards") roll.GetButton("Button_BuyCards").onClick.Invoke();
+                if (message == "tutorial_lobby_tap_cards") roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+            }
+            else if (message != "tutorial_lobby_buy_cards" && message != "tutorial_lobby_tap_cards")
+            {
+                dialog.OnClickAnywhere();
+                Harness.Frames(30);
+            }
             return false;
         }, "the tutorial did not lead to the race");
-        Assert.Equal(new[] { "tutorial_lobby_player_join", "tutorial_lobby_skills", "tutorial_lobby_buy_cards", "tutorial_lobby_tap_cards", "tutorial_lobby_ready_for_race" },
-            shown.Where(m => m.StartsWith("tutorial_lobby") && !shown.Any(o => o != m && o.StartsWith(m))).Distinct());
+        Assert.Equal(steps, shown);
         Assert.True(UserPolicy.HasPassedLobbyTutorial);
         Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
         Assert.NotNull(Local.Weapon.CardsInRace[0]);
