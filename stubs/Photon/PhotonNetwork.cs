@@ -193,8 +193,9 @@ public static class PhotonNetwork
     {
         r.Add(player);
         room = r;
-        if (created) Post("OnCreatedRoom");
-        Post("OnJoinedRoom");
+        // A room left before its callbacks go out (a quick Disconnect) no longer reports joining.
+        if (created) callbacks.Enqueue(() => { if (room == r) Send("OnCreatedRoom", null); });
+        callbacks.Enqueue(() => { if (room == r) Send("OnJoinedRoom", null); });
     }
 
     static void LeaveRoom(bool callback)
