@@ -97,7 +97,7 @@ public class PromoCodeDialogView : ModalView, IGameEvent {
             ht["rewards"] = rewards;
 
             ViewManager.Show("PromoCodeRewards", ht);
-            Hide();
+            ViewManager.Hide(Name);
 
             Analytics.SendActionEvent("PromoCode_Success");
         } else {

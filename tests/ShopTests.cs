@@ -8,10 +8,27 @@ using Object = UnityEngine.Object;
 
 /// <summary>The shop and economy jobs, run on the booted game from the Shop screen, where every race ends.</summary>
 [Collection("Booted game")]
-public class ShopTests
+public class ShopTests : System.IDisposable
 {
     readonly BootFixture game;
+    readonly System.Collections.Generic.Dictionary<string, int> cards = UserCards.CardsInventory.ToDictionary(c => c.Key, c => c.Value);
+    readonly string hero = User.Current.inventory, pet = User.Current.pet_id;
     public ShopTests(BootFixture game) { this.game = game; }
+
+    /// <summary>
+    /// Other jobs race with this player: the cards a job dealt, and the hero and pet it picked, go
+    /// back as they were, on the server too.
+    /// </summary>
+    public void Dispose()
+    {
+        foreach (var id in UserCards.CardsInventory.Keys.ToList()) UserCards.SetCount(id, cards.TryGetValue(id, out int n) ? n : 0);
+        UserEconomy.SyncCardsPurchases();
+        if (User.Current.inventory == hero && User.Current.pet_id == pet) return;
+        User.Current.inventory = hero;
+        User.Current.pet_id = pet;
+        User.SyncLocal();
+        User.SyncRemoteInventory();
+    }
 
     JsonObject ServerUser => game.Server.State.UserDocument(User.Current.id);
 
@@ -42,8 +59,11 @@ public class ShopTests
     {
         ViewManager.HideAllModal();
         Until(() => !Object.FindObjectsOfType<ModalView>().Any(v => v.IsVisible), "a dialog stays");
-        if (again && ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Cards");
-        Until(() => !again || !ViewManager.IsViewVisible("Shop"), "the Shop stays");
+        if (again && ViewManager.IsViewVisible("Shop"))
+        {
+            ViewManager.TransitionTo("Cards");
+            Until(() => ViewManager.IsViewVisible("Cards"), "no Cards screen");
+        }
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
         Until(() => ViewManager.IsViewVisible("Shop") && !ViewManager.IsViewVisible("Loading"), "no Shop");
         Harness.Frames(2);
@@ -183,17 +203,7 @@ public class ShopTests
         Assert.Same(helm, ShopView.FindGearSlot("Head").GetItem());
         ServerKeeps(u => (string)Kept(u, helm)["equiped"] == hero && (string)Kept(u, cap)["equiped"] == "");
 
-        // Unequip the helm, sell the cap.
-        GearAction(shop, helm, "equipButton");
-        ServerKeeps(u => (string)Kept(u, helm)["equiped"] == "");
-        GearAction(shop, cap, "sellButton", "YesButton");
-        Assert.DoesNotContain(cap, Gear.inventory);
-        Assert.Equal(coins + cap.sellPrice, Balance("coins"));
-        ServerKeeps(u => Kept(u, cap) == null && Item(u, "coins") == coins + cap.sellPrice);
-
         // With the hero's slots all taken, a locked slot sells another for diamonds.
-        GearAction(shop, helm, "equipButton");
-        ServerKeeps(u => (string)Kept(u, helm)["equiped"] == hero);
         Assert.True(ShopView.FindGearSlot("Feet").IsLocked);
         ShopView.FindGearSlot("Feet").GetComponent<UI_Button>().onClick.Invoke();
         Harness.Frames(3);
@@ -201,6 +211,14 @@ public class ShopTests
         Assert.Equal(slots + 1, Gear.GetAvailableSlotsForCharacter(hero));
         Assert.Equal(diamonds - slots * 20, Balance("diamonds"));
         ServerKeeps(u => (int?)u["gear"]["availableSlots"]?[hero] == slots + 1 && Item(u, "diamonds") == diamonds - slots * 20);
+
+        // Unequip the helm, sell the cap.
+        GearAction(shop, helm, "equipButton");
+        ServerKeeps(u => (string)Kept(u, helm)["equiped"] == "");
+        GearAction(shop, cap, "sellButton", "YesButton");
+        Assert.DoesNotContain(cap, Gear.inventory);
+        Assert.Equal(coins + cap.sellPrice, Balance("coins"));
+        ServerKeeps(u => Kept(u, cap) == null && Item(u, "coins") == coins + cap.sellPrice);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -297,6 +315,7 @@ public class ShopTests
         string pack = PlayerPrefs.GetString(Globals.STARTER_PACK_ID_KEY, Globals.STARTER_PACK_MEN);
         PlayerPrefs.DeleteKey(User.Current.id + "_" + pack + "_seen");
         PlayerPrefs.DeleteKey("timer_" + pack);
+        int played = User.Current.analytics.games_played;
         User.Current.analytics.games_played = 2;
         var shop = OnShop(again: true);
         Assert.False(Child<StarterPackButton>(shop, b => true).gameObject.activeSelf);
@@ -327,6 +346,7 @@ public class ShopTests
         button.showOfferButton.onClick.Invoke();
         Until(() => ViewManager.IsViewVisible("Offer"), "the button opens no offer");
         Assert.Empty(EngineLoop.Exceptions);
+        User.Current.analytics.games_played = played;
     }
 
     [Fact]
