@@ -8,27 +8,10 @@ using Object = UnityEngine.Object;
 
 /// <summary>The shop and economy jobs, run on the booted game from the Shop screen, where every race ends.</summary>
 [Collection("Booted game")]
-public class ShopTests : System.IDisposable
+public class ShopTests
 {
     readonly BootFixture game;
-    readonly System.Collections.Generic.Dictionary<string, int> cards = UserCards.CardsInventory.ToDictionary(c => c.Key, c => c.Value);
-    readonly string hero = User.Current.inventory, pet = User.Current.pet_id;
     public ShopTests(BootFixture game) { this.game = game; }
-
-    /// <summary>
-    /// Other jobs race with this player: the cards a job dealt, and the hero and pet it picked, go
-    /// back as they were, on the server too.
-    /// </summary>
-    public void Dispose()
-    {
-        foreach (var id in UserCards.CardsInventory.Keys.ToList()) UserCards.SetCount(id, cards.TryGetValue(id, out int n) ? n : 0);
-        UserEconomy.SyncCardsPurchases();
-        if (User.Current.inventory == hero && User.Current.pet_id == pet) return;
-        User.Current.inventory = hero;
-        User.Current.pet_id = pet;
-        User.SyncLocal();
-        User.SyncRemoteInventory();
-    }
 
     JsonObject ServerUser => game.Server.State.UserDocument(User.Current.id);
 
