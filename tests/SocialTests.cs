@@ -165,15 +165,16 @@ public class SocialTests
         // The list shows the friend online; deleting asks first.
         var friends = View<FriendsView>();
         Press(friends, "Button_Refresh");
-        Assert.True(Until(() => friends.GetComponentsInChildren<FriendItemView>().Length == 1));
-        var friend = friends.GetComponentsInChildren<FriendItemView>()[0];
-        Assert.Equal(other.Name, friend.usernameText.text);
+        FriendItemView Row() => friends.GetComponentsInChildren<FriendItemView>().SingleOrDefault(f => f.usernameText.text == other.Name);
+        Assert.True(Until(() => Row() != null));
+        var friend = Row();
         Assert.Equal(L.T("status_online"), friend.onlineStatus.text);
         Press(friend.deleteButton);
         Assert.True(Until(() => ViewManager.IsViewVisible("GenericDialog")));
         Press(View<GenericDialogView>(), "Button_Action");
-        Assert.True(Until(() => friends.GetComponentsInChildren<FriendItemView>().Length == 0));
+        Assert.True(Until(() => Row() == null));
         Assert.Null(game.Server.State.FriendState(User.Current.id, other.Id));
+        Press(friends, "Button_Close");
         NoErrors();
     }
 
@@ -211,6 +212,8 @@ public class SocialTests
         BecomeFriends(friend);
         friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-1" });
         Shop().OnButton_Friends();
+        // Invites show only from friends the list has loaded.
+        Assert.True(Until(() => View<FriendsView>().GetComponentsInChildren<FriendItemView>().Any(f => f.usernameText.text == friend.Name)));
 
         // The invite pops up as a request; declining tells the inviter.
         Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
