@@ -1,0 +1,414 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using DashLegends;
+using EltaDex.Economy;
+using EltaDex.Utils;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The ways into a race, each run from the start on the booted game: the lobby (a Photon room of
+/// this process, the empty places filled by the lobby's bots), the race on stepped frames, the
+/// results and what the server stand-in keeps of them.
+/// </summary>
+[Collection("Booted game")]
+public class RaceTests
+{
+    class Observer : IGameEvent { }
+
+    readonly BootFixture game;
+    public RaceTests(BootFixture game) { this.game = game; }
+
+    // ---- stepping ----
+
+    /// <summary>Steps frames (1/60 s each, without waiting) until the condition holds.</summary>
+    static void Frames(Func<bool> condition, float gameSeconds, string what)
+    {
+        float end = Time.time + gameSeconds;
+        while (!condition())
+        {
+            Assert.True(Time.time < end, what);
+            EngineLoop.Step();
+        }
+    }
+
+    /// <summary>Steps frames at the player's pace: for the server's answers and the dialogs timed in real seconds.</summary>
+    static void Paced(Func<bool> condition, string what) => Assert.True(Harness.Until(condition, 15), what);
+
+    static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+    static T View<T>() => ViewManager.Get().GetView<T>();
+    static Character Local => RaceWorld.LocalCharacter;
+
+    /// <summary>The Shop, where every race starts and ends; a returning player (the lobby tutorial and a race behind).</summary>
+    static ShopView OnShopAsReturningPlayer()
+    {
+        UserPolicy.HasPassedLobbyTutorial = true;
+        if (User.Current.analytics.games_played == 0) User.Current.analytics.games_played = 1;
+        ViewManager.HideAllModal();
+        Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
+        if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
+        Frames(() => ViewManager.IsViewVisible("Shop") && Find<ShopView>() != null, 5, "no Shop");
+        // The Shop's one-off gifts come in a dialog of their own.
+        Harness.Frames(60);
+        ViewManager.CloseAnyGenericDialog();
+        Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
+        EngineLoop.Exceptions.Clear();
+        return Find<ShopView>();
+    }
+
+    /// <summary>From the lobby to the results: the race view, every runner at the finish, the progress popups tapped away.</summary>
+    static RaceResults RaceToResults(List<string> popups, bool everyRunner = true)
+    {
+        Frames(() => ViewManager.IsViewVisible("Race") && Local != null, 60, "the race did not start");
+        var results = View<RaceView>().GetComponentInChildren<RaceResults>(true);
+        Frames(() =>
+        {
+            if (Time.frameCount % 10 != 0) return false;
+            foreach (var popup in new BaseView[] { View<ProgressView>(), View<ProgressSettingView>(), View<ProgressQuestView>(), View<AchievementUnlockedView>() })
+                if (popup != null && popup.IsVisible)
+                {
+                    if (popups.LastOrDefault() != popup.Name) popups.Add(popup.Name);
+                    popup.OnClickAnywhere();
+                }
+            return results.GetButton("Button_Home").interactable;
+        }, 150, "no results");
+        if (everyRunner) Frames(() => RaceWorld.FinishedPlayers.Count == RaceWorld.Players.Count, 20, "a runner never reached the finish");
+        return results;
+    }
+
+    static void Home(RaceResults results)
+    {
+        results.GetButton("Button_Home").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "Home did not lead to the Shop");
+    }
+
+    static int Place => RaceWorld.FinishedPlayers.IndexOf(RaceWorld.LocalPlayer);
+
+    // ---- the ways in ----
+
+    [Fact]
+    public void QuickRaceFromTheShopRunsWithBotsToResultsThatTheServerKeeps()
+    {
+        var shop = OnShopAsReturningPlayer();
+        // A player one step from a level (3, which opens the Egypt theme) and a league.
+        var user = User.Current;
+        user.level = 2;
+        user.xp = GameBalance.GetXPForLevelAdditive(2) - 1;
+        user.league_points = GameBalance.GetLPForLeagueIDAdditive(user.league_id) - 1;
+        int xp = user.xp, points = user.league_points, league = user.league_id;
+        Store.Give("coins", 300);
+
+        // No room is open: the lobby creates one, visible, for four.
+        shop.OnButton_Race();
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        Assert.Equal(RaceType.RACE, NetworkManager.raceType);
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.Contains("visible,open 1/4", PhotonNetwork.room.ToString());
+
+        // Race cards: a booster pack bought in the lobby, a card drawn into the first slot and shown to the room.
+        var roll = Find<UI_SkillRoll>();
+        int owned = UserCards.AvailableCards();
+        roll.GetButton("Button_BuyCards").onClick.Invoke();
+        Assert.Equal(owned + 3, UserCards.AvailableCards());
+        roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+        var card = Local.Weapon.CardsInRace[0];
+        Assert.NotNull(card);
+        int copies = UserCards.GetCount(card.CardID);
+        Assert.StartsWith(card.CardID, (string)PhotonNetwork.room.customProperties[RaceWorld.LocalPlayer.viewID + "_cards"]);
+
+        var weapons = new List<string>();
+        var observer = new Observer();
+        observer.On<SkillEvent>(SkillEvent.ON_LOCAL_PLAYER_USE_SKILL, e => weapons.Add(e.skill));
+        Frames(() => Local.IsRaceRunning, 60, "the race did not start");
+        Assert.Equal(4, RaceWorld.Players.Count);
+        var bots = RaceWorld.Players.Select(p => p.CharacterController()).Where(c => c.IsBot).ToList();
+        Assert.Equal(3, bots.Count);
+        // Each bot decided once in the lobby whether it plays cards; one that does not holds none.
+        Assert.DoesNotContain(bots, b => b.Bot.ShouldUseSkill == BotShouldUseSkill.NOTSET);
+        Assert.All(bots.Where(b => b.Bot.ShouldUseSkill == BotShouldUseSkill.NO), b => Assert.All(b.Weapon.CardsInRace, Assert.Null));
+
+        // Tap: a jump, and in the air a double jump.
+        Frames(() => Local.Controller.isGrounded && !Local.IsDead, 5, "not on the ground");
+        Local.Network.SendRPC_Jump();
+        Assert.Equal(1, Local.Physics.JumpCount);
+        Harness.Frames(10);
+        Assert.False(Local.Controller.isGrounded);
+        Local.Network.SendRPC_Jump();
+        Assert.Equal(2, Local.Physics.JumpCount);
+
+        // A weapon orb picked up goes to the weapon button, which throws it.
+        var weaponButton = Find<UI_WeaponButton>();
+        Frames(() => Local.Weapon.CurrentWeapon != string.Empty, 40, "no weapon picked up");
+        string weapon = Local.Weapon.CurrentWeapon;
+        weaponButton.GetButton("Button_Weapon").onClick.Invoke();
+        Assert.Contains(weapon, weapons);
+        Assert.Equal(string.Empty, Local.Weapon.CurrentWeapon);
+
+        // Enough stars fill the bar and bring the pet button, which mounts the pet.
+        var petButton = Find<UI_PetButton>().GetButton("Button_Pet");
+        Frames(() => petButton.interactable || Local.IsFinished, 60, "the race ended");
+        Assert.True(petButton.interactable, "the star bar never filled: " + Local.StarsCollected + " stars, " + string.Join(",", RaceWorld.Players.Select(p => p.CharacterController().StarsCollected)) + " x=" + Local.transform.position.x);
+        petButton.onClick.Invoke();
+        Assert.True(Local.IsMounted);
+
+        var popups = new List<string>();
+        var results = RaceToResults(popups);
+        observer.UnsubscribeAll();
+
+        // The place's XP and league points; the level and the league they reach, each shown, then
+        // the theme the new level opens, which the next race is set to.
+        int place = Place;
+        Assert.InRange(place, 0, 3);
+        Assert.Equal(xp + GameBalance.XPForRacePlace(place), (int)user.xp);
+        Assert.Equal(points + GameBalance.GetLeagePointsForRacePlace(place), (int)user.league_points);
+        Assert.Equal(3, (int)user.level);
+        Assert.Equal(league + 1, (int)user.league_id);
+        Assert.Equal(new[] { "Progress", "ProgressSetting" }, popups.Where(p => p == "Progress" || p == "ProgressSetting"));
+        Assert.True(RaceWorld.ForceSinglePlayer);
+        Assert.Equal(LevelTheme.EGYPT, RaceWorld.overwriteTheme);
+        Assert.Equal(copies - 1, UserCards.GetCount(card.CardID));   // a card raced is spent
+
+        // PUT /user reached the server stand-in, and the next GET /user/data gives it back.
+        Paced(() => (int?)game.Server.State.UserDocument(user.id)?["xp"] == user.xp, "the server did not get the race");
+        var kept = game.Server.State.UserDocument(user.id);
+        Assert.Equal((int)user.league_points, (int)kept["league_points"]);
+        Assert.Equal(3, (int)kept["level"]);
+        string data = null;
+        RestAPI.GetCurrentAccountData(json => data = json);
+        Paced(() => data != null, "no GET /user/data");
+        var read = JsonNode.Parse(data);
+        Assert.Equal((int)user.xp, (int)(read["user"] ?? read)["xp"]);
+
+        Home(results);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void OfflinePracticeRacesThreeBotsWithoutRewardOrServer()
+    {
+        var shop = OnShopAsReturningPlayer();
+        int xp = User.Current.xp, points = User.Current.league_points, coins = Store.GetItemBalance("coins");
+        Func<string> stored = () => { var u = game.Server.State.UserDocument(User.Current.id); return string.Join(",", new[] { "xp", "league_points", "level", "analytics" }.Select(k => u[k]?.ToJsonString())); };
+        string before = stored();
+
+        shop.OnButton_OfflinePractice();
+        Frames(() => ViewManager.IsViewVisible("Race") && Local != null, 10, "no race");
+        Assert.True(PhotonNetwork.offlineMode);
+        Assert.Equal(new[] { "DashBot1", "DashBot2", "DashBot3" }, RaceWorld.Players.Where(p => p.CharacterController().IsBot).Select(p => p.CharacterController().Username).OrderBy(n => n));
+
+        // The finish timeout: a bot held back by a frozen controller is brought to the finish line
+        // after the first runner's time is up, in the last place.
+        var times = new Dictionary<Character, float>();
+        var observer = new Observer();
+        observer.On<RaceEvent>(RaceEvent.PLAYER_FINISHED_TIME, e => times[e.character] = e.time);
+        Frames(() => RaceWorld.FinishedPlayers.Count > 0, 90, "nobody finished");
+        var straggler = RaceWorld.Players.Select(p => p.CharacterController()).First(c => c.IsBot && !c.IsFinished);
+        straggler.IsPaused = true;
+        var results = RaceToResults(new List<string>());
+        observer.UnsubscribeAll();
+        Assert.InRange(times[straggler] - times.Values.Min(), Globals.RACE_TIMEOUT_AFTER_FINISH, Globals.RACE_TIMEOUT_AFTER_FINISH + 2.5f);
+        Assert.True(straggler.IsCrossedFinishLine);
+
+        Assert.True(results.offlinePanel.gameObject.activeSelf);
+        Assert.False(results.rewardsPanel.gameObject.activeSelf);
+        Assert.Equal(xp, (int)User.Current.xp);
+        Assert.Equal(points, (int)User.Current.league_points);
+        Assert.Equal(coins, Store.GetItemBalance("coins"));
+        Harness.Until(() => false, 0.5f);
+        Assert.Equal(before, stored());
+
+        Home(results);
+        Assert.False(PhotonNetwork.offlineMode);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheFirstRaceAfterHeroSelectIsTheLobbyTutorial()
+    {
+        // HeroSelect's Play leads a new player to the lobby; a player past it is one who has not raced yet.
+        var heroSelect = View<HeroSelectView>();
+        EngineLoop.Exceptions.Clear();
+        if (heroSelect != null && heroSelect.IsVisible)
+        {
+            Harness.Until(() => false, 2);
+            heroSelect.UpdateSelection(0);
+            heroSelect.GetButton("Button_Play").onClick.Invoke();
+        }
+        else
+        {
+            ViewManager.HideAllModal();
+            UserPolicy.HasPassedLobbyTutorial = false;
+            User.Current.analytics.games_played = 0;
+            ViewManager.TransitionTo("Lobby");
+        }
+        Store.Give("coins", 300);
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        Assert.Equal(RaceType.SINGLE_USER, NetworkManager.raceType);
+        Assert.Contains("1/1", PhotonNetwork.room.ToString());
+
+        // The tutorial's dialogs: tapped on, then a booster pack bought and a card drawn when asked.
+        var dialog = View<ActorDialogView>();
+        var roll = View<LobbyView>().skillsRollPanel.GetComponent<UI_SkillRoll>();
+        var shown = new List<string>();
+        Paced(() =>
+        {
+            if (ViewManager.IsViewVisible("Race")) return true;
+            if (dialog == null) dialog = View<ActorDialogView>();
+            if (dialog == null || !dialog.IsVisible) return false;
+            string message = dialog.GetLabel("Text_Message").text;
+            if (shown.LastOrDefault() != message) shown.Add(message);
+            if (message == "tutorial_lobby_buy_cards") roll.GetButton("Button_BuyCards").onClick.Invoke();
+            else if (message == "tutorial_lobby_tap_cards") roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+            else { dialog.OnClickAnywhere(); Harness.Frames(30); }
+            return false;
+        }, "the tutorial did not lead to the race");
+        Assert.Equal(new[] { "tutorial_lobby_player_join", "tutorial_lobby_skills", "tutorial_lobby_buy_cards", "tutorial_lobby_tap_cards", "tutorial_lobby_ready_for_race" },
+            shown.Where(m => m.StartsWith("tutorial_lobby") && !shown.Any(o => o != m && o.StartsWith(m))).Distinct());
+        Assert.True(UserPolicy.HasPassedLobbyTutorial);
+        Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
+        Assert.NotNull(Local.Weapon.CardsInRace[0]);
+
+        // The race runs; leaving it from its settings spends the card drawn and goes back to the Shop.
+        var drawn = Local.Weapon.CardsInRace[0];
+        int copies = UserCards.GetCount(drawn.CardID);
+        Frames(() => Local.IsRaceRunning, 20, "the race did not start");
+        View<RaceView>().GetButton("Button_Close").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Assert.Equal(copies - 1, UserCards.GetCount(drawn.CardID));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void FriendRaceInAPrivateRoomByPasswordEndsInARematch()
+    {
+        var shop = OnShopAsReturningPlayer();
+        shop.OnButton_FriendRace();
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        string password = NetworkManager.FriendRacePassword;
+        Assert.Equal(RaceType.FRIEND_RACE, NetworkManager.raceType);
+        Assert.Contains("'" + password + "' hidden,open 1/4", PhotonNetwork.room.ToString());
+        var lobby = View<LobbyView>();
+        Assert.True(lobby.GetButton("Button_StartRace").gameObject.activeSelf);
+
+        // Leaving asks first; the same password leads back to a room of that name, as an invite's accept does.
+        lobby.GetButton("Button_Close").onClick.Invoke();
+        var dialog = View<GenericDialogView>();
+        Assert.True(dialog.IsVisible);
+        dialog.GetButton("Button_Action").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop") && PhotonNetwork.room == null, 5, "still in the room");
+        ViewManager.TransitionTo("Lobby", password);
+        Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
+        Assert.Contains("'" + password + "' hidden", PhotonNetwork.room.ToString());
+
+        // The host starts; the lobby's bots take the free places.
+        Frames(() => lobby.GetButton("Button_StartRace").gameObject.activeSelf, 5, "no start button");
+        lobby.GetButton("Button_StartRace").onClick.Invoke();
+        var results = RaceToResults(new List<string>(), false);
+        Assert.Equal(3, RaceWorld.Players.Count(p => p.CharacterController().IsBot));
+
+        // Rematch: a new room whose password keeps the old one but for its end, the level's seed.
+        string seed = RaceWorld.LevelSeed.ToString();
+        Assert.Equal(L.T("button_rematch", "REMATCH"), results.GetLabel("Text_Race").text);
+        results.GetButton("Button_Race").onClick.Invoke();
+        Frames(() => PhotonNetwork.room != null && ViewManager.IsViewVisible("Lobby") && RaceWorld.LocalPlayer != null, 10, "no rematch room");
+        Assert.Equal(password.Substring(0, password.Length - seed.Length) + seed, NetworkManager.FriendRacePassword);
+        Assert.Contains("'" + NetworkManager.FriendRacePassword + "' hidden", PhotonNetwork.room.ToString());
+
+        View<LobbyView>().GetButton("Button_Close").onClick.Invoke();
+        View<GenericDialogView>().GetButton("Button_Action").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AThrownWeaponKillsTheRunnerAheadWhoComesBack()
+    {
+        OnShopAsReturningPlayer().OnButton_OfflinePractice();
+        Frames(() => ViewManager.IsViewVisible("Race") && Local != null && Local.IsRaceRunning, 30, "the race did not start");
+        Harness.Frames(30);
+
+        // A bot throws a glaive at the bot running just ahead of it.
+        var runners = RaceWorld.Players.Select(p => p.CharacterController()).OrderBy(c => c.transform.position.x).ToList();
+        int i = Enumerable.Range(0, 3).First(k => runners[k].IsBot && runners[k + 1].IsBot);
+        Character thrower = runners[i], target = runners[i + 1];
+        var deaths = new List<string>();
+        var observer = new Observer();
+        observer.On<PlayerEvent>("PLAYER_DIED", e => { if (e.character == target) deaths.Add(e.DeathCause); });
+        thrower.Weapon.UseWeaponOfType("skill_glaive");
+        Frames(() => deaths.Count > 0, 3, "the glaive missed");
+        Assert.Equal(new[] { SkillConstants.WEAPON_GLAIVE }, deaths);
+        Assert.True(target.IsDead);
+        Frames(() => !target.IsDead, 5, "the runner did not come back");
+        Assert.False(thrower.IsDead);
+        observer.UnsubscribeAll();
+
+        View<RaceView>().GetButton("Button_Close").onClick.Invoke();
+        Frames(() => ViewManager.IsViewVisible("Shop"), 5, "no Shop");
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    // ---- the rules the race rests on ----
+
+    [Fact]
+    public void TheLevelJoinsTheThemesSegmentsUntilItsLengthBetweenStartAndEnd()
+    {
+        // A theme comes with the level its first segments need: Egypt at 3, Snow at 5.
+        Assert.Equal(new[] { LevelTheme.JUNGLE }, LevelGenerator.GetSupportedThemes(1));
+        Assert.Equal(new[] { LevelTheme.JUNGLE, LevelTheme.EGYPT }, LevelGenerator.GetSupportedThemes(3));
+        Assert.Equal(3, LevelGenerator.GetSupportedThemes(5).Count);
+
+        string Build(int seed)
+        {
+            LevelGenerator.GenerateLevel(seed, 5, Globals.LEVEL_LENGTH, LevelTheme.SNOW);
+            var map = RaceWorld.RaceSegmentsMap;
+            Assert.Equal("StartSegment", map.First().segmentName);
+            Assert.Equal("EndSegment", map.Last().segmentName);
+            for (int k = 1; k < map.Count; k++) Assert.Equal(map[k - 1].endX, map[k].startX, 3);
+            var middle = map.Skip(1).Take(map.Count - 2).ToList();
+            Assert.All(middle, m => Assert.StartsWith("Snow_", m.segmentName));
+            float length = middle.Sum(m => m.endX - m.startX);
+            Assert.True(length > Globals.LEVEL_LENGTH && length - (middle.Last().endX - middle.Last().startX) <= Globals.LEVEL_LENGTH);
+            string names = string.Join(",", map.Select(m => m.segmentName));
+            LevelGenerator.DestroyCurrentLevel();
+            return names;
+        }
+        Assert.Equal(Build(7), Build(7));
+    }
+
+    [Fact]
+    public void RunnersAreRankedByHowFarTheyRan()
+    {
+        var saved = RaceWorld.Players.ToList();
+        var runners = new[] { 10f, 30f, 30f, 20f }.Select((x, k) =>
+        {
+            var view = new GameObject("runner" + k).AddComponent<PhotonView>();
+            view.viewID = 900 + k;
+            view.transform.position = new Vector3(x, 0, 0);
+            return view;
+        }).ToList();
+        try
+        {
+            RaceWorld.Players.Clear();
+            RaceWorld.Players.AddRange(runners);
+            // Standing during the race: ties share the better place.
+            Assert.Equal(new[] { 4, 1, 1, 3 }, runners.Select(RaceWorld.GetCurrentRaceStanding));
+
+            // Places given at the finish timeout: a tie is broken, each runner gets its own.
+            var race = Resources.Load<GameObject>("Prefabs/Views/Race").GetComponent<RaceView>();
+            var xs = runners.Select(r => r.transform.position).ToList();
+            var places = Enumerable.Range(0, 4).Select(k => race.ResolveFinalPositionFromX(ref xs, k)).ToList();
+            Assert.Equal(3, places[0]);
+            Assert.Equal(2, places[3]);
+            Assert.Equal(new[] { 0, 1 }, new[] { places[1], places[2] }.OrderBy(p => p));
+        }
+        finally
+        {
+            RaceWorld.Players.Clear();
+            RaceWorld.Players.AddRange(saved);
+            foreach (var r in runners) Object.Destroy(r.gameObject);
+        }
+    }
+}
