@@ -42,8 +42,11 @@ public class ShopTests
     {
         ViewManager.HideAllModal();
         Until(() => !Object.FindObjectsOfType<ModalView>().Any(v => v.IsVisible), "a dialog stays");
-        if (again && ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Cards");
-        Until(() => !again || !ViewManager.IsViewVisible("Shop"), "the Shop stays");
+        if (again && ViewManager.IsViewVisible("Shop"))
+        {
+            ViewManager.TransitionTo("Cards");
+            Until(() => ViewManager.IsViewVisible("Cards"), "no Cards screen");
+        }
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
         Until(() => ViewManager.IsViewVisible("Shop") && !ViewManager.IsViewVisible("Loading"), "no Shop");
         Harness.Frames(2);
@@ -183,17 +186,7 @@ public class ShopTests
         Assert.Same(helm, ShopView.FindGearSlot("Head").GetItem());
         ServerKeeps(u => (string)Kept(u, helm)["equiped"] == hero && (string)Kept(u, cap)["equiped"] == "");
 
-        // Unequip the helm, sell the cap.
-        GearAction(shop, helm, "equipButton");
-        ServerKeeps(u => (string)Kept(u, helm)["equiped"] == "");
-        GearAction(shop, cap, "sellButton", "YesButton");
-        Assert.DoesNotContain(cap, Gear.inventory);
-        Assert.Equal(coins + cap.sellPrice, Balance("coins"));
-        ServerKeeps(u => Kept(u, cap) == null && Item(u, "coins") == coins + cap.sellPrice);
-
         // With the hero's slots all taken, a locked slot sells another for diamonds.
-        GearAction(shop, helm, "equipButton");
-        ServerKeeps(u => (string)Kept(u, helm)["equiped"] == hero);
         Assert.True(ShopView.FindGearSlot("Feet").IsLocked);
         ShopView.FindGearSlot("Feet").GetComponent<UI_Button>().onClick.Invoke();
         Harness.Frames(3);
@@ -201,6 +194,14 @@ public class ShopTests
         Assert.Equal(slots + 1, Gear.GetAvailableSlotsForCharacter(hero));
         Assert.Equal(diamonds - slots * 20, Balance("diamonds"));
         ServerKeeps(u => (int?)u["gear"]["availableSlots"]?[hero] == slots + 1 && Item(u, "diamonds") == diamonds - slots * 20);
+
+        // Unequip the helm, sell the cap.
+        GearAction(shop, helm, "equipButton");
+        ServerKeeps(u => (string)Kept(u, helm)["equiped"] == "");
+        GearAction(shop, cap, "sellButton", "YesButton");
+        Assert.DoesNotContain(cap, Gear.inventory);
+        Assert.Equal(coins + cap.sellPrice, Balance("coins"));
+        ServerKeeps(u => Kept(u, cap) == null && Item(u, "coins") == coins + cap.sellPrice);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -297,6 +298,7 @@ public class ShopTests
         string pack = PlayerPrefs.GetString(Globals.STARTER_PACK_ID_KEY, Globals.STARTER_PACK_MEN);
         PlayerPrefs.DeleteKey(User.Current.id + "_" + pack + "_seen");
         PlayerPrefs.DeleteKey("timer_" + pack);
+        int played = User.Current.analytics.games_played;
         User.Current.analytics.games_played = 2;
         var shop = OnShop(again: true);
         Assert.False(Child<StarterPackButton>(shop, b => true).gameObject.activeSelf);
@@ -327,6 +329,7 @@ public class ShopTests
         button.showOfferButton.onClick.Invoke();
         Until(() => ViewManager.IsViewVisible("Offer"), "the button opens no offer");
         Assert.Empty(EngineLoop.Exceptions);
+        User.Current.analytics.games_played = played;
     }
 
     [Fact]
