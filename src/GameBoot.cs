@@ -57,6 +57,7 @@ public class GameBoot : Photon.MonoBehaviour, IGameEvent
 		RestAPI.Init(DEPLOYMENT_TYPE.PRODUCTION);
 
 		Developer.Init();
+		Globals.RATE_GAME_URL = Developer.StoreURL();
 		L.SetLanguage(Globals.ISDEVELOPER ? Developer.Language().ToString() : PlayerPrefs.GetString("user_langauge", "English"));
 
 		ViewManager.Show("Loading");

@@ -297,7 +297,7 @@ public class HomeView : BaseView {
 
     public void OnButton_UserProfile()
     {
-        ViewManager.Show("UserStats");
+        ViewManager.Show("UserCard", User.Current.username);
     }
 
     public void OnButton_Leaderboards()

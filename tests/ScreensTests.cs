@@ -301,7 +301,12 @@ public class ScreensTests
         Harness.Frames(5);
         Assert.True(ViewManager.IsViewVisible("RatePopup"));
 
-        View<RatePopupView>().GetButton("Button_Rate").onClick.Invoke();
+        // The engine stand-in logs the address it opens.
+        var console = System.Console.Out;
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try { View<RatePopupView>().GetButton("Button_Rate").onClick.Invoke(); } finally { System.Console.SetOut(console); }
+        Assert.Contains("Application.OpenURL: " + Developer.StoreURL() + System.Environment.NewLine, log.ToString());
         Assert.True(UserPolicy.HasRated());
         Assert.True(View<RatePopupView>().thankYouRect.gameObject.activeSelf);
         // The store page takes the player out of the game and back.

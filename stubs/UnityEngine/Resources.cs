@@ -5,7 +5,8 @@
 // XView), whose unset serialized engine-object fields hold blank objects of their type. An optional
 // "<path>.prefab.json" (or "_folder.prefab.json" for every prefab of its folder) lists further components,
 // children, tags, layers and field values for a placeholder (a field described as null stays null). An
-// untyped load of "<path>.json" reads the data asset whose class its "$type" names. Art is a blank object.
+// untyped load of "<path>.json" reads the data asset whose class its "$type" names. Art is a blank object;
+// another engine asset is one too, with the fields a "<path>.json" beside it gives (a mixer's group paths).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -80,6 +81,8 @@ namespace UnityEngine
             }
             var blank = (Object)Activator.CreateInstance(type, true);
             blank.name = last;
+            var d = FindFile(path, ".json");
+            if (d != null) Fill(blank, JsonDocument.Parse(File.ReadAllText(d)).RootElement);
             return blank;
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for the engine's audio (UnityEngine, UnityEngine.Audio): sources keep their settings and
 // play on the frame clock (Time.unscaledTime), ending when their clip's length has elapsed unless looping;
-// mixers keep their parameters and groups. No sound is made.
+// mixers keep their parameters and the groups their asset's description lists. No sound is made.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -74,16 +75,16 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    /// <summary>A mixer: its groups by path ("Master", "Master/Characters", ...) and its exposed float parameters.</summary>
+    /// <summary>
+    /// A mixer: its groups by path ("Master", "Master/Characters", ...), as the asset's description lists
+    /// them (a blank mixer has "Master" only), and its exposed float parameters.
+    /// </summary>
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> m_parameters = new Dictionary<string, float>();
-        internal readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
-
-        public AudioMixer()
-        {
-            groups.Add(new AudioMixerGroup { name = "Master", path = "Master" });
-        }
+        string[] groupPaths = { "Master" };
+        List<AudioMixerGroup> m_groups;
+        List<AudioMixerGroup> groups => m_groups ?? (m_groups = groupPaths.Select(p => new AudioMixerGroup { name = p.Split('/').Last(), path = p }).ToList());
 
         public bool SetFloat(string name, float value)
         {
