@@ -29,12 +29,13 @@ public class FriendInviteTableViewItem : BaseFriendTableViewItem
             }
 
             EltaDex.Statistics.Analytics.SendActionEvent("InviteFriend");
+            // The cooldown is keyed by the username shown at the tap: by the server's answer the
+            // list may be rebuilt and this pooled row show another friend, so the list redraws.
+            string username = usernameText.text;
             RestAPI.GameInviteFriend(NetworkManager.FriendRacePassword, userId, (string payload) =>
             {
-                // The cooldown is keyed by the shown username text, which must match the usernames
-                // used elsewhere in this list.
-                FriendInviteTableView.AddInvite(usernameText.text);
-                inviteButton.interactable = false;
+                FriendInviteTableView.AddInvite(username);
+                TableView.Updated<FriendInviteTableView>();
             });
         });
     }

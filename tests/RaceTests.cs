@@ -108,6 +108,14 @@ public class RaceTests
         Frames(() => !GenericDialogView.IsOpen, 1, "a dialog stays open");
     }
 
+    /// <summary>A friend race's lobby is left as its close button leaves it: asked, then quit to the Shop.</summary>
+    static void QuitTheFriendLobby()
+    {
+        View<LobbyView>().GetButton("Button_Close").onClick.Invoke();
+        View<GenericDialogView>().GetButton("Button_Action").onClick.Invoke();
+        BackOnShop();
+    }
+
     static int Place => RaceWorld.FinishedPlayers.IndexOf(RaceWorld.LocalPlayer);
 
     // ---- the ways in ----
@@ -315,9 +323,24 @@ public class RaceTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    /// <summary>Two friends of the player online on their devices (the server stand-in), the second on another client version.</summary>
+    SocialTests.Player[] TwoFriendsOnline() => new[] { VersionManager.GetLocalManifest().version, "0.9.0" }.Select(version =>
+    {
+        var friend = new SocialTests.Player(game.Server);
+        friend.Call("PUT", "/user", new JsonObject { ["last_client_version"] = version });
+        friend.BecomeFriendsOfTheGame();
+        return friend;
+    }).ToArray();
+
+    /// <summary>The lobby's invite panel, and a friend's row in its list.</summary>
+    static UI_InviteFriends InvitePanel => View<LobbyView>().GetComponentInChildren<UI_InviteFriends>(true);
+    static FriendInviteTableViewItem Row(SocialTests.Player friend) =>
+        InvitePanel.GetComponentsInChildren<FriendInviteTableViewItem>().SingleOrDefault(r => r.usernameText.text == friend.Name);
+
     [Fact]
     public void FriendRaceInAPrivateRoomByPasswordEndsInARematch()
     {
+        var friends = TwoFriendsOnline();
         var shop = OnShopAsReturningPlayer();
         shop.OnButton_FriendRace();
         Frames(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null, 10, "no room");
@@ -326,6 +349,16 @@ public class RaceTests
         Assert.Contains("'" + password + "' hidden,open 1/4", PhotonNetwork.room.ToString());
         var lobby = View<LobbyView>();
         Assert.True(lobby.GetButton("Button_StartRace").gameObject.activeSelf);
+
+        // The invite panel lists the friends online; one invited, its device's status poll brings the invite.
+        Assert.True(InvitePanel.gameObject.activeInHierarchy);
+        Paced(() => friends.All(f => Row(f) != null), "the friends are not listed");
+        Assert.Equal(L.T("status_online"), Row(friends[0]).onlineStatus.text);
+        Row(friends[0]).inviteButton.onClick.Invoke();
+        Paced(() => !Row(friends[0]).inviteButton.interactable, "no invite sent");
+        var invite = friends[0].Call("GET", "/status")["requests"].AsArray().Single();
+        Assert.Equal(("gameinvite", User.Current.id, User.Current.username, password),
+            ((string)invite["type"], (string)invite["userId"], (string)invite["username"], (string)invite["racePassword"]));
 
         // Leaving asks first; the same password leads back to a room of that name, as an invite's accept does.
         lobby.GetButton("Button_Close").onClick.Invoke();
@@ -352,9 +385,83 @@ public class RaceTests
         Assert.Equal(password.Substring(0, password.Length - seed.Length) + seed, NetworkManager.FriendRacePassword);
         Assert.Contains("'" + NetworkManager.FriendRacePassword + "' hidden", PhotonNetwork.room.ToString());
 
-        View<LobbyView>().GetButton("Button_Close").onClick.Invoke();
-        View<GenericDialogView>().GetButton("Button_Action").onClick.Invoke();
-        BackOnShop();
+        QuitTheFriendLobby();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AFriendRaceInviteNeedsTheSameClientVersionAndADeclineFreesTheFriend()
+    {
+        var friends = TwoFriendsOnline();
+        OnShopAsReturningPlayer().OnButton_FriendRace();
+        Paced(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null && friends.All(f => Row(f) != null), "the friends are not listed");
+
+        // A friend on another client version: the incompatible-version notice, with both versions, and no invite goes out.
+        Row(friends[1]).inviteButton.onClick.Invoke();
+        var dialog = View<GenericDialogView>();
+        Assert.True(dialog.IsVisible);
+        Assert.Equal(string.Format(L.T("friend_incompatible_version", "You friend has a different client version ({0}) than yours ({1})"),
+            "0.9.0", VersionManager.GetLocalManifest().version), dialog.GetLabel("Text_Message").text);
+        dialog.GetButton("Button_Action").onClick.Invoke();
+        Assert.Empty(friends[1].Call("GET", "/status")["requests"].AsArray());
+        Assert.True(Row(friends[1]).inviteButton.interactable);
+
+        // The invited friend declines: the next status poll frees its row before the invite's own 25 s are up.
+        Row(friends[0]).inviteButton.onClick.Invoke();
+        Paced(() => !Row(friends[0]).inviteButton.interactable, "no invite sent");
+        float invited = Time.time;
+        var invite = friends[0].Call("GET", "/status")["requests"].AsArray().Single();
+        friends[0].Call("POST", "/gamedecline", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = (string)invite["racePassword"] });
+        UserRequests.PollForRequests();
+        Paced(() => Row(friends[0]).inviteButton.interactable, "the decline did not reach the list");
+        Assert.InRange(Time.time - invited, 0, 25);
+
+        QuitTheFriendLobby();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LobbyChatGoesThroughTheRoomAndCountsWhatComesWhileClosed()
+    {
+        OnShopAsReturningPlayer().OnButton_FriendRace();
+        var lobby = View<LobbyView>();
+        var chat = lobby.GetComponentInChildren<UI_Chat>(true);
+        var open = chat.GetButton("Button_OpenChat");
+        Paced(() => PhotonNetwork.room != null && RaceWorld.LocalPlayer != null && open.gameObject.activeSelf, "no chat in the friend race's lobby");
+        var heard = new List<string>();
+        var observer = new Observer();
+        observer.On<LobbyEvent>(LobbyEvent.ROOM_CHAT_MESSAGE, e => heard.Add(e.username + ": " + e.message));
+
+        // Opened, a typed line ended as the keyboard ends it goes to the room (the LobbyChat RPC) and back into the chat.
+        open.onClick.Invoke();
+        Assert.True(chat.container.gameObject.activeSelf);
+        chat.input.text = "Ready?";
+        chat.input.onEndEdit.Invoke(chat.input.text);
+        string me = User.Current.username;
+        Assert.Equal(new[] { me + ": Ready?" }, heard);
+        Assert.Equal("<b><color=#8A7326FF>" + me + "</color></b> Ready?", chat.chatField.text);
+        Assert.Equal("", chat.input.text);
+        // An empty line is not sent.
+        chat.input.onEndEdit.Invoke("");
+        Assert.Single(heard);
+
+        // Closed, the chat counts what others say: the host starts, a runner joins and speaks.
+        chat.GetButton("Button_CloseChat").onClick.Invoke();
+        var unread = chat.GetLabel("Text_Unread");
+        Assert.False(unread.transform.parent.gameObject.activeSelf);
+        lobby.GetButton("Button_StartRace").onClick.Invoke();
+        Paced(() => RaceWorld.Players.Count > 1, "nobody joined");
+        var runner = RaceWorld.Players.Select(p => p.CharacterController()).First(c => c.IsBot);
+        runner.Network.SendChatMessage("Good luck");
+        Assert.True(unread.transform.parent.gameObject.activeSelf);
+        Assert.Equal("1", unread.text);
+        Assert.Equal(2, heard.Count);
+        open.onClick.Invoke();
+        Assert.False(unread.transform.parent.gameObject.activeSelf);
+        Assert.EndsWith(runner.Username + "</color></b> Good luck", chat.chatField.text);
+        observer.UnsubscribeAll();
+
+        QuitTheFriendLobby();
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -31,7 +31,7 @@ public class SocialTests
     }
 
     /// <summary>Another player's device: an account of its own on the server stand-in.</summary>
-    sealed class Player
+    internal sealed class Player
     {
         static readonly HttpClient http = new HttpClient();
         readonly string url, token;
@@ -58,6 +58,16 @@ public class SocialTests
             string text = http.Send(rq).Content.ReadAsStringAsync().Result;
             return text.Length == 0 ? null : JsonNode.Parse(text);
         }
+
+        /// <summary>Friends already, set over HTTP with the game's own account; neither side is left a request to answer.</summary>
+        public void BecomeFriendsOfTheGame()
+        {
+            var me = new Player(url, RestAPI.AccessToken);
+            Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+            me.Call("PUT", "/friends", new JsonObject { ["friendUserId"] = Id });
+            me.Call("GET", "/status");
+            Call("GET", "/status");
+        }
     }
 
     /// <summary>
@@ -76,16 +86,6 @@ public class SocialTests
             if (ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
         }
         return true;
-    }
-
-    /// <summary>Friends already, set over HTTP with the game's own account; neither side is left a request to answer.</summary>
-    void BecomeFriends(Player other)
-    {
-        var me = new Player(game.Server.Url, RestAPI.AccessToken);
-        other.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
-        me.Call("PUT", "/friends", new JsonObject { ["friendUserId"] = other.Id });
-        me.Call("GET", "/status");
-        other.Call("GET", "/status");
     }
 
     static T View<T>() where T : BaseView => ViewManager.Get().GetView<T>();
@@ -209,7 +209,7 @@ public class SocialTests
     public void GameInviteBecomesARequestUntilItExpires()
     {
         var friend = new Player(game.Server);
-        BecomeFriends(friend);
+        friend.BecomeFriendsOfTheGame();
         friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-1" });
         Shop().OnButton_Friends();
         // Invites show only from friends the list has loaded.
@@ -305,7 +305,7 @@ public class SocialTests
             ["analytics"] = new JsonObject { ["games_played"] = 4, ["place_finished_1"] = 3, ["place_finished_2"] = 1 } });
         var friend = new Player(game.Server);
         friend.Call("PUT", "/user", new JsonObject { ["league_points"] = 44 });
-        BecomeFriends(friend);
+        friend.BecomeFriendsOfTheGame();
 
         // Locked until the player has run the races the code counts.
         var analytics = User.Current.analytics;
