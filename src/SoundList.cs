@@ -81,6 +81,7 @@ public class SoundList {
 		"UserNotification",
 		"WaterfallLoop",
 		"WeaponBolas",
-		"Whistle"
+		"Whistle",
+		"Egypt_Ambience_Loop"
 	};
 }

@@ -278,7 +278,9 @@ public class RaceTests
 
         // The tutorial's dialogs, each read to its end: tapped on, or answered by buying a booster
         // pack and drawing a card when they ask for it.
-        var steps = new[] { "tutorial_lobby_player_join", "tutorial_lobby_skills", "tutorial_lobby_buy_cards", "tutorial_lobby_tap_cards", "tutorial_lobby_ready_for_race" };
+        var steps = new[] { "tutorial_lobby_player_join", "tutorial_lobby_skills", "tutorial_lobby_buy_cards", "tutorial_lobby_tap_cards", "tutorial_lobby_ready_for_race" }
+            .Select(key => L.T(key)).ToArray();
+        Assert.DoesNotContain(steps, text => text.StartsWith("tutorial_"));
         var roll = View<LobbyView>().skillsRollPanel.GetComponent<UI_SkillRoll>();
         var shown = new List<string>();
         Paced(() =>
@@ -290,10 +292,10 @@ public class RaceTests
             if (shown.LastOrDefault() != message)
             {
                 shown.Add(message);
-                if (message == "tutorial_lobby_buy_cards") roll.GetButton("Button_BuyCards").onClick.Invoke();
-                if (message == "tutorial_lobby_tap_cards") roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+                if (message == steps[2]) roll.GetButton("Button_BuyCards").onClick.Invoke();
+                if (message == steps[3]) roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
             }
-            else if (message != "tutorial_lobby_buy_cards" && message != "tutorial_lobby_tap_cards")
+            else if (message != steps[2] && message != steps[3])
             {
                 dialog.OnClickAnywhere();
                 Harness.Frames(30);

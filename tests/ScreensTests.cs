@@ -228,7 +228,7 @@ public class ScreensTests
     public void TheLanguageSwitchSetsSavesAndShowsTheLanguage()
     {
         var home = Land<HomeView>("Home");
-        Assert.Equal("Button play".ToUpper(), home.GetLabel("Text_Play").text);
+        Assert.Equal("PLAY", home.GetLabel("Text_Play").text);
         home.GetButton("LanguageButton").onClick.Invoke();
         Harness.Frames(5);
         Assert.Equal(2, View<LanguageSwitchView>().GetComponentsInChildren<UI_Button>().Count(b => b.name == "LanguageButton"));
@@ -242,7 +242,7 @@ public class ScreensTests
 
         FlagButton("English").onClick.Invoke();
         Assert.Equal("English", PlayerPrefs.GetString("user_langauge"));
-        Assert.Equal("BUTTON PLAY", home.GetLabel("Text_Play").text);
+        Assert.Equal("PLAY", home.GetLabel("Text_Play").text);
         View<LanguageSwitchView>().OnButton_Close();
         Harness.Seconds(1);
         Assert.Empty(EngineLoop.Exceptions);

@@ -370,6 +370,7 @@ public class ShopTests
         UserCards.SetCount("card_magnetism", 2);
         UserCards.SyncRemote();
         ServerKeeps(u => (int?)u["cards"]?["card_magnetism"] == 2 && (int?)u["economy"]["rewards"]["first_gear"] == 0);
+        UserCards.CardsInventory.Remove("card_magnetism");   // this version deals none: only the server holds them
 
         // Back from a long time away the game logs in again: the retired cards are paid in coins.
         GameBoot.ReloadApp();

@@ -3,8 +3,5 @@
 SkillCard { CardID = "card_speed_boost", CardType = 0, Rarety = 0, SkillID = "skill_speed_boost" }
 SkillCard { CardID = "card_jump", CardType = 0, Rarety = 0, SkillID = "skill_jump" }
 SkillCard { CardID = "card_lucky_stars", CardType = 1, Rarety = 0, SkillID = "skill_lucky_stars" }
-SkillCard { CardID = "card_be_prepared", CardType = 1, Rarety = 0, SkillID = "skill_be_prepared" }
 SkillCard { CardID = "card_shield", CardType = 0, Rarety = 1, SkillID = "skill_shield" }
-SkillCard { CardID = "card_magnetism", CardType = 1, Rarety = 1, SkillID = "skill_magnetism" }
-SkillCard { CardID = "card_pickpocket", CardType = 2, Rarety = 1, SkillID = "skill_pickpocket" }
 SkillCard { CardID = "card_golden_fleece", CardType = 1, Rarety = 2, SkillID = "skill_golden_fleece" }

@@ -356,8 +356,8 @@ namespace EltaDex.Economy
         public static void GiveRewardForLevel(string rewardID, string level)
         {
             var reward = GetRewardById(rewardID);
-            // Only rewards whose ItemID is "level" carry per-level gifts.
-            if (reward == null || reward.ItemID != "level")
+            // Per-level gifts ("level", "league"); a reward without a gift for this level gives nothing.
+            if (reward == null)
                 return;
 
             var gift = reward.GetGiftForLevel(level);
