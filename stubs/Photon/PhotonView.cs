@@ -35,11 +35,6 @@ public class PhotonStream
     readonly List<object> values = new List<object>();
     int read;
 
-    public PhotonStream(bool write)
-    {
-        isWriting = write;
-    }
-
     public bool isWriting { get; }
     public bool isReading => !isWriting;
     public void SendNext(object obj) => values.Add(obj);

@@ -41,14 +41,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
@@ -97,7 +90,6 @@ namespace UnityEngine
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => !destroyed && selfActive && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
         internal bool InPrefab => tr.root.gameObject.isPrefabAsset;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -112,8 +104,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             if (type == typeof(RectTransform) || type == typeof(Transform))
             {
                 if (type == typeof(RectTransform) && !(tr is RectTransform)) ReplaceTransform(new RectTransform());
@@ -141,30 +132,17 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
         public T GetComponentInChildren<T>() => tr.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => tr.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type t) => tr.GetComponentInChildren(t);
         public T[] GetComponentsInChildren<T>() => tr.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => tr.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => tr.GetComponentsInChildren(includeInactive, result);
-        public T GetComponentInParent<T>() => tr.GetComponentInParent<T>();
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => tr.GetComponentsInChildren(t, includeInactive);
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             foreach (var c in components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed) EngineLoop.Message(mb, methodName, value);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, options);
-            foreach (var ch in tr.children.ToArray()) ch.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         public static GameObject Find(string name)
@@ -182,9 +160,6 @@ namespace UnityEngine
             }
             return EngineLoop.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => EngineLoop.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -197,12 +172,9 @@ namespace UnityEngine
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public Component GetComponent(string type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public Component[] GetComponents(Type type) => go.GetComponents(type);
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type t) => GetComponentInChildren(t, false);
         public Component GetComponentInChildren(Type t, bool includeInactive)
         {
             foreach (var c in Walk(transform, includeInactive)) if (t.IsInstanceOfType(c)) return c;
@@ -210,8 +182,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Walk(transform, includeInactive).OfType<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> result) => GetComponentsInChildren(false, result);
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => Walk(transform, includeInactive).Where(t.IsInstanceOfType).ToArray();
         public T GetComponentInParent<T>()
         {
@@ -223,13 +193,6 @@ namespace UnityEngine
                 }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         static IEnumerable<Component> Walk(Transform t, bool includeInactive)
         {
@@ -238,10 +201,6 @@ namespace UnityEngine
             foreach (var ch in t.children.ToArray())
                 foreach (var c in Walk(ch, includeInactive)) yield return c;
         }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -264,7 +223,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -274,24 +232,13 @@ namespace UnityEngine
             var r = m?.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }) as IEnumerator;
             return r == null ? null : StartCoroutine(r);
         }
-        public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(this, routine, null, null);
-        public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, null, routine, null);
         public void StopCoroutine(string methodName) => EngineLoop.StopCoroutine(this, null, null, methodName);
         public void StopAllCoroutines() => EngineLoop.StopCoroutine(this, null, null, null, true);
-
-        public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(string className) => CreateInstance(EngineLoop.FindType(className));
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -307,62 +254,22 @@ namespace UnityEngine
     {
         public int width { get; set; } = 1;
         public int height { get; set; } = 1;
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public class Texture2D : Texture
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-        public void SetPixel(int x, int y, Color c) { }
-        public void Apply() { }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
-        public byte[] EncodeToPNG() => Convert.FromBase64String(Application.BlankPng);
     }
     public class Sprite : Object
     {
         public Texture2D texture { get; internal set; } = new Texture2D();
-        public Rect rect => new Rect(0, 0, texture.width, texture.height);
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(texture.width, texture.height, 0) / pixelsPerUnit);
         public float pixelsPerUnit { get; internal set; } = 100f;
-        public Vector2 pivot { get; internal set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
-    public class Material : Object
-    {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public Material() { }
-        public Material(Material source) { if (source != null) foreach (var kv in source.props) props[kv.Key] = kv.Value; shader = source?.shader; }
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader;
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => props.TryGetValue("_MainTex", out var t) ? (Texture)t : null; set => props["_MainTex"] = value; }
-        public void SetColor(string n, Color c) => props[n] = c;
-        public Color GetColor(string n) => props.TryGetValue(n, out var c) ? (Color)c : Color.white;
-        public void SetFloat(string n, float f) => props[n] = f;
-        public float GetFloat(string n) => props.TryGetValue(n, out var f) ? (float)f : 0f;
-        public void SetTexture(string n, Texture t) => props[n] = t;
-        public bool HasProperty(string n) => props.ContainsKey(n);
-    }
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) => name.GetHashCode();
-    }
-    public class Font : Object { }
-    public class Mesh : Object { }
     public class AudioClip : Object
     {
         public float length { get; internal set; }
-        public int samples { get; internal set; }
-        public int frequency { get; internal set; } = 44100;
         public bool UnloadAudioData() => true;
-        public bool LoadAudioData() => true;
     }
     public class TextAsset : Object
     {

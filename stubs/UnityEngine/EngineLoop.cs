@@ -1,5 +1,5 @@
 // Stand-in for the game engine's player loop (UnityEngine): message methods by reflection, the component
-// lifecycle, coroutines, Invoke, deferred Destroy, and a frame loop that the start runs paced and tests step.
+// lifecycle, coroutines, deferred Destroy, and a frame loop that the start runs paced and tests step.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -21,20 +21,10 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; protected internal set; } = true;
-        public float progress => isDone ? 1f : 0f;
         protected internal override bool keepWaiting => !isDone;
     }
 
@@ -43,7 +33,6 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal IEnumerator routine;
-        internal string methodName;
         internal object waitingOn;
         internal float resumeAt;
         internal bool atEndOfFrame, done;
@@ -55,11 +44,8 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-
-        class Invocation { public MonoBehaviour mb; public string name; public float at, repeat; }
 
         /// <summary>Raised once per frame after every Update, before LateUpdate (tweens, network pumps).</summary>
         public static event Action OnUpdate;
@@ -185,7 +171,6 @@ namespace UnityEngine
             {
                 if (active && mb.enabled) Message(mb, "OnDisable", null);
                 StopCoroutine(mb, null, null, null, true);
-                CancelInvoke(mb, null);
                 Message(mb, "OnDestroy", null);
             }
             c.destroyed = true;
@@ -250,23 +235,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float repeat) =>
-            invokes.Add(new Invocation { mb = mb, name = name, at = Time.time + delay, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => i.mb == (object)mb && (name == null || i.name == name));
-
-        static void RunInvokes()
-        {
-            foreach (var i in invokes.ToArray())
-            {
-                if (Time.time < i.at || !invokes.Contains(i)) continue;
-                if (i.mb.destroyed) { invokes.Remove(i); continue; }
-                if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
-                if (i.mb.isActiveAndEnabled || i.repeat <= 0) Message(i.mb, i.name, null);
-            }
-        }
-
         // ---- the frame ----
         static MonoBehaviour[] Behaviours() =>
             objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && !g.InPrefab)
@@ -298,24 +266,12 @@ namespace UnityEngine
                 try { Each("FixedUpdate"); } finally { Time.inFixedStep = false; }
             }
             Each("Update");
-            RunInvokes();
             RunCoroutines(false);
             try { OnUpdate?.Invoke(); } catch (Exception e) { Report(e); }
             Each("LateUpdate");
             RunCoroutines(true);
             foreach (var d in pendingDestroy.ToArray())
                 if (d.at <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.obj); }
-        }
-
-        /// <summary>Runs frames until the condition holds (true) or the frame budget is spent (false).</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 100000)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition()) return true;
-                Step();
-            }
-            return condition();
         }
 
         /// <summary>Runs frames paced to the target frame rate until Application.Quit.</summary>
@@ -337,7 +293,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in objects.ToArray()) if (go.tr.parentTr == null) DestroyNow(go);
-            objects.Clear(); coroutines.Clear(); pendingDestroy.Clear(); invokes.Clear();
+            objects.Clear(); coroutines.Clear(); pendingDestroy.Clear();
             while (posted.TryDequeue(out _)) { }
             Exceptions.Clear();
             QuitRequested = false;

@@ -48,7 +48,6 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object asset) { }
 
         static string FindFile(string path, params string[] exts) =>
             exts.Select(e => Path.Combine(Root, path + e)).FirstOrDefault(File.Exists);

@@ -187,7 +187,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
@@ -318,7 +317,6 @@ namespace UnityEngine
         }
 
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
 
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
