@@ -88,7 +88,7 @@ public sealed class GameServer
         {
             case "GET /": return null;
             case "GET /servertime": return new JsonObject { ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
-            case "POST /deployment" or "POST /platform-manifest" or "GET /platform-manifest":
+            case "POST /deployment":
                 return new JsonObject { ["platform"] = Str(b, "platform") ?? "ANDROID", ["version"] = State.ClientVersion, ["changes"] = "none", ["updateURL"] = "" };
             case "POST /user": return CreateUser(b);
             case "POST /oauth/token": return Login(b);
@@ -134,12 +134,7 @@ public sealed class GameServer
             case "PUT /gear/item": return GearUpdate(Me(), b);
             case "DELETE /gear/item": return GearSell(Me(), b);
             case "PUT /gear/slot": return GearSlot(Me(), b);
-            case "PUT /admin/heatmap": State.Heatmaps.Add(b.DeepClone().AsObject()); return Ok();
-            case "POST /error_report": State.ErrorReports.Add(b.DeepClone().AsObject()); return Ok();
-            case "PUT /economy" or "POST /economy":
-                Me().Doc["economy"] = (b["economy"] ?? b).DeepClone();
-                State.Stored(Me());
-                return Ok();
+            case "PUT /admin/heatmap" or "POST /error_report": return Ok();
         }
         if (method == "GET" && p.Length == 3 && first == "user" && p[1] == "data") { Me(); return Public(State.Get(p[2])); }
         if (method == "PUT" && p.Length == 3 && first == "user" && p[2] == "fblink") return FacebookLink(Me(), p[1], b);
@@ -151,7 +146,6 @@ public sealed class GameServer
                 case "user": return Public(State.Linked(svc, Str(b, "service_userid")) ?? throw new ApiError(ErrorCode.USER_NOT_FOUND));
                 case "link":
                     State.Link(Me(), svc, Str(b, "service_userid") ?? throw new ApiError(ErrorCode.SERVER_ERROR));
-                    State.Stored(Me());
                     return Me().Doc.DeepClone();
                 case "authorizeclient":
                     var u = State.Linked(svc, Str(b, "service_userid")) ?? throw new ApiError(ErrorCode.USER_NOT_FOUND);
@@ -179,7 +173,6 @@ public sealed class GameServer
         State.Users[id] = u;
         if (Str(b, "googlePlayId") is { Length: > 0 } gp) State.Link(u, "googleplay", gp);
         if (Str(b, "gameCenterId") is { Length: > 0 } gc) State.Link(u, "gamecenter", gc);
-        State.Stored(u);
         return u.Doc.DeepClone();
     }
 
@@ -217,7 +210,6 @@ public sealed class GameServer
             if (name.Length == 0 || (other != null && other != me)) throw new ApiError(ErrorCode.USERNAME_ALREDY_REGISTERED);
         }
         Merge(me.Doc, b);
-        State.Stored(me);
         return Ok();
     }
 
@@ -226,7 +218,6 @@ public sealed class GameServer
         if (id != me.Id) throw new ApiError(ErrorCode.UNAUTHORIZED_ACCESS);
         State.Link(me, "facebook", Str(b, "fbId") ?? throw new ApiError(ErrorCode.SERVER_ERROR));
         me.Doc["registered"] = true;
-        State.Stored(me);
         return Ok();
     }
 
@@ -261,7 +252,7 @@ public sealed class GameServer
     JsonNode Place(UserRecord me, JsonObject b)
     {
         var who = State.Find(Str(b, "id")) ?? me;
-        return new JsonObject { ["place"] = 1 + InLeague(b).Count(u => u != who && u.Int("league_points") > who.Int("league_points")) };
+        return new JsonObject { ["place"] = 1 + InLeague(b).TakeWhile(u => u != who).Count() };
     }
 
     // --- friends, statuses, requests ---
@@ -368,7 +359,6 @@ public sealed class GameServer
             Gear(me, "inventory", new JsonArray()).Add(item);
             made.Add(item.DeepClone());
         }
-        State.Stored(me);
         return new JsonObject { ["gear"] = made };
     }
 
@@ -384,7 +374,6 @@ public sealed class GameServer
             if (g.ContainsKey("bypassTierGate")) item["bypassTierGate"] = Str(g, "bypassTierGate") == "true";
             changed.Add(item.DeepClone());
         }
-        State.Stored(me);
         return new JsonObject { ["gear"] = changed };
     }
 
@@ -394,7 +383,6 @@ public sealed class GameServer
         var inv = Gear(me, "inventory", new JsonArray());
         var sold = inv.OfType<JsonObject>().Where(i => hashes.Contains(Str(i, "hash"))).ToList();
         foreach (var i in sold) inv.Remove(i);
-        State.Stored(me);
         return new JsonObject { ["gear"] = new JsonArray(sold.ToArray<JsonNode>()) };
     }
 
@@ -403,7 +391,6 @@ public sealed class GameServer
         string character = Str(b, "character") ?? throw new ApiError(ErrorCode.SERVER_ERROR);
         var slots = Gear(me, "availableSlots", new JsonObject());
         slots[character] = Int(b, "slots") ?? (Int(slots, character) ?? 0) + 1;
-        State.Stored(me);
         return new JsonObject { ["availableSlots"] = slots.DeepClone() };
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game's REST server: the state it keeps in memory (users and their documents, tokens,
-// service links, friendships, requests waiting for /status, messages, promo codes, heatmaps).
+// service links, friendships, requests waiting for /status, messages, promo codes from the --promo-codes file).
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -36,8 +36,6 @@ public sealed class ServerState
     internal readonly Dictionary<string, string> Links = new();    // "service:serviceUserId" -> user id
     internal readonly List<Friendship> Friendships = new();
     internal readonly List<JsonObject> Messages = new();
-    internal readonly List<JsonObject> Heatmaps = new(), ErrorReports = new();
-    internal JsonObject? LastStored;
 
     public string ClientVersion { get; set; }
     /// <summary>Promo codes and their rewards, [{resource, value}]; resources are the client's item ids ("coins", "diamonds").</summary>
@@ -46,21 +44,13 @@ public sealed class ServerState
     public ServerState(string clientVersion, string? promoFile)
     {
         ClientVersion = clientVersion;
-        var codes = promoFile != null ? JsonNode.Parse(File.ReadAllText(promoFile))!.AsObject()
-            : new JsonObject {
-                ["WELCOME"] = new JsonArray(new JsonObject { ["resource"] = "coins", ["value"] = 100 }),
-                ["LEGENDS"] = new JsonArray(new JsonObject { ["resource"] = "diamonds", ["value"] = 10 },
-                                            new JsonObject { ["resource"] = "coins", ["value"] = 250 }) };
-        foreach (var (code, rewards) in codes) PromoCodes[code] = rewards!.AsArray();
+        if (promoFile != null)
+            foreach (var (code, rewards) in JsonNode.Parse(File.ReadAllText(promoFile))!.AsObject()) PromoCodes[code] = rewards!.AsArray();
     }
 
     // --- read access for tests (copies, taken under the lock) ---
     public JsonObject? UserDocument(string idOrName) { lock (Gate) return Find(idOrName)?.Doc.DeepClone().AsObject(); }
-    public JsonObject? LastStoredDocument { get { lock (Gate) return LastStored?.DeepClone().AsObject(); } }
-    public List<string> Usernames() { lock (Gate) return Users.Values.Select(u => u.Username).ToList(); }
     public List<JsonObject> MessagesTo(string recipient) { lock (Gate) return Messages.Where(m => Str(m, "to") == recipient).Select(m => m.DeepClone().AsObject()).ToList(); }
-    public List<JsonObject> HeatmapsKept() { lock (Gate) return Heatmaps.Select(h => h.DeepClone().AsObject()).ToList(); }
-    public List<JsonObject> ErrorReportsKept() { lock (Gate) return ErrorReports.Select(h => h.DeepClone().AsObject()).ToList(); }
     public string? FriendState(string a, string b) { lock (Gate) { var f = Friendship(a, b); return f == null ? null : f.Accepted ? "friends" : $"requested by {f.From}"; } }
 
     /// <summary>The support desk's answer to a player (its staff work outside the game): a message from "support_agent".</summary>
@@ -214,6 +204,4 @@ public sealed class ServerState
         u.Doc["clientSecret"] = c.Item2;
         return c;
     }
-
-    internal void Stored(UserRecord u) => LastStored = u.Doc;
 }
