@@ -44,12 +44,6 @@ public class CharacterBot : CharacterBehaviour, IGameEvent
 		BotDifficulty difficulty = GameBalance.GetBotDifficultyFromKillDeathRatio(m_character.GameAnalytics.KillDeathRatio());
 		m_preset = GameBalance.GetBotDiffPreset(difficulty);
 
-		// Without balance data the bot plays at full strength.
-		if (m_preset == null)
-		{
-			m_preset = new BotDifficultyPreset() { difficulty = difficulty, waitStuckTime = 1f, jumpChance = 1f, mountChance = 1f, thrownWeaponChance = 1f };
-		}
-
 		m_decisionTime = DECISION_TIME;
 		m_stuckTime = 0f;
 		m_lastX = m_transform.position.x;

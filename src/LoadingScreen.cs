@@ -26,8 +26,6 @@ public static class LoadingScreen
 			go.name = "LoadingScreen";
 			Object.DontDestroyOnLoad(go);
 			cover = go.GetComponent<CanvasGroup>();
-			if (cover == null)
-				cover = go.AddComponent<CanvasGroup>();
 		}
 
 		if (fadeTween != null)

@@ -18,8 +18,7 @@ public static class VersionManager
 	static PlatformManifest localManifest;
 
 	/// <summary>
-	/// Read once from this platform's manifest file. Without the file the empty manifest,
-	/// version 0.0.0, is used.
+	/// Read once from this platform's manifest file.
 	/// </summary>
 	public static PlatformManifest GetLocalManifest()
 	{
@@ -28,12 +27,6 @@ public static class VersionManager
 
 		PlatformTarget platform = Application.platform == RuntimePlatform.IPhonePlayer ? PlatformTarget.IOS : PlatformTarget.ANDROID;
 		string json = Helpers.OpenFileSync(VERSIONS_PATH + platform.ToString() + ".txt");
-		if (json == string.Empty)
-		{
-			Debug.LogError("VersionManager: no manifest for " + platform + " in " + VERSIONS_PATH);
-			return PlatformManifest.EmptyManifest;
-		}
-
 		localManifest = new PlatformManifest().FromJSON(json);
 		return localManifest;
 	}

@@ -214,6 +214,7 @@ public class RulesTests
         bool wasOffline = PhotonNetwork.offlineMode;
         GameObject localPlayer = Character.LocalPlayer;
         PhotonNetwork.offlineMode = true; // a single-player race: this client owns every racer
+        GameBalance.Init(Resources.Load<GameBalanceData>("Data/GameBalanceData")); // as the boot hands it over
         var scene = new List<GameObject>();
         var jumps = new List<Character>();
         var observer = new object();
