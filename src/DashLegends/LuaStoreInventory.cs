@@ -22,6 +22,7 @@ namespace DashLegends {
 			
 			LuaMap.Register("LifetimeItem", AddItem<LifetimePI>);
 			LuaMap.Register("ConsumableItem", AddItem<ConsumablePI>);
+			LuaMap.Register("OfferPack", AddItem<OfferPack>);
 			LuaMap.Register("Reward", AddReward<Reward>);
 		}
 

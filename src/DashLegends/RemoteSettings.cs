@@ -1,7 +1,4 @@
 using System.IO;
-using EltaDex.Economy;
-using LuaFramework;
-using MoonSharp.Interpreter;
 using UnityEngine;
 
 namespace DashLegends
@@ -30,20 +27,18 @@ namespace DashLegends
 			dailyQuestsSource = Read("daily-quests");
 
 			// Gear.Init has read the local copy already; without one the shipped source is used.
-			if (Gear.map.Count == 0 && gearSource != null)
+			if (Gear.map.Count == 0)
 				Gear.LoadRemoteSource(gearSource);
 
 			// The economy's Lua functions are set up by its Init, which only runs once.
 			UserEconomy.Init();
-			OfferPacks.Init();
 			if (File.Exists(Path.Combine(UserEconomy.LOCAL_PATH, UserEconomy.FILENAME)))
 				UserEconomy.CompileLocal();
-			else if (economySource != null)
+			else
 				UserEconomy.FromRemoteSource(economySource);
 
 			// Quests compile when login has set the player's quest parameters.
-			if (dailyQuestsSource != null)
-				DailyQuestMap.SetSource(dailyQuestsSource);
+			DailyQuestMap.SetSource(dailyQuestsSource);
 		}
 
 		/// <summary>
@@ -52,56 +47,18 @@ namespace DashLegends
 		/// </summary>
 		public static void BootComplete()
 		{
-			if (gearSource != null)
-				Gear.LoadRemoteSource(gearSource);
-
-			if (skillsSource != null)
-				SkillSystem.LoadRemoteSource(skillsSource);
-
-			if (economySource != null)
-				UserEconomy.FromRemoteSource(economySource);
-
+			Gear.LoadRemoteSource(gearSource);
+			SkillSystem.LoadRemoteSource(skillsSource);
+			UserEconomy.FromRemoteSource(economySource);
 			UserEconomy.Ready();
 		}
 
 		/// <summary>
-		/// The text of Resources/Definitions/name, or null when the game ships no such file.
+		/// The text of Resources/Definitions/name.
 		/// </summary>
 		static string Read(string name)
 		{
-			TextAsset asset = Resources.Load<TextAsset>(DEFINITIONS_PATH + name);
-			if (asset == null)
-			{
-				Debug.LogError("RemoteSettings: no definitions for " + name);
-				return null;
-			}
-			return asset.text;
-		}
-	}
-
-	/// <summary>
-	/// Offers in the economy source: OfferPack { ItemID, ProductID, HoursUntilExpire, Gifts = { ... } }
-	/// adds an OfferPack to the store, the item the starter offer and its view look up. The store's
-	/// own Lua functions have no offer, so it is registered here, before the economy compiles.
-	/// </summary>
-	public static class OfferPacks
-	{
-		public static void Init()
-		{
-			LuaMap.Init();
-			LuaMap.Register("OfferPack", new System.Action<DynValue>(Add));
-		}
-
-		static void Add(DynValue luaTable)
-		{
-			OfferPack pack = LuaReader.Read<OfferPack>(luaTable);
-			DynValue gifts = luaTable.Table.Get("Gifts");
-			if (gifts.IsNotNil())
-			{
-				foreach (TablePair gift in gifts.Table.Pairs)
-					pack.gifts.Add(LuaReader.Read<RewardGift>(gift.Value));
-			}
-			Store.Inventory.Add(pack);
+			return Resources.Load<TextAsset>(DEFINITIONS_PATH + name).text;
 		}
 	}
 }

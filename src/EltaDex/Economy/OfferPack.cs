@@ -10,7 +10,7 @@ namespace EltaDex.Economy
 	{
 		public string ProductID { get; set; }
 		public int HoursUntilExpire { get; set; }
-		public List<RewardGift> gifts = new List<RewardGift>();
+		public List<RewardGift> gifts { get; set; }
 		public string CustomImage = string.Empty;
 	}
 }
