@@ -379,9 +379,9 @@ public class ShopView : BaseView, IGameEvent
 	}
 
 	/// <summary>
-	/// Opens the shop on a tab. "Cardpacks" leads to the cards view, where card packs are sold; a
-	/// currency in any case ("coins", "Diamonds") opens the shop overlay on its tab, and no tab
-	/// opens the overlay on its first one.
+	/// Opens the shop on a tab. "Cardpacks" leads to the cards view, which offers a free card pack
+	/// after an ad; a currency in any case ("coins", "Diamonds") opens the shop overlay on its tab,
+	/// and no tab opens the overlay on its first one.
 	/// </summary>
 	public static void ShopTab(string tab = null)
 	{
