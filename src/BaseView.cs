@@ -119,6 +119,9 @@ public class BaseView : View, IPointerClickHandler
     {
         if (IsTransitionActive) return;
 
+        // Shown before its Start (a second Show while it loads): Start does not show it again.
+        CallAtStart = null;
+
         SetVisible(true);
         SetCanvasInteractable(false);
 

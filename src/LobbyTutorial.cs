@@ -38,8 +38,8 @@ public class LobbyTutorial : MonoBehaviour, IGameEvent
     private void OnDisable()
     {
         // Disabling mid-tutorial also closes any open dialog and removes the focus highlight, so
-        // neither is left on screen.
-        ActorDialogView.Hide();
+        // neither is left on screen; the dialog's actions are dropped, or they would open the next step's.
+        ActorDialogView.Hide(cancelActions: true);
 
 		FocusControl.RemoveFocus();
         this.UnsubscribeAll();

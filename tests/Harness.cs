@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -23,14 +24,28 @@ public static class Harness
         while (Time.time < end) EngineLoop.Step();
     }
 
-    public static bool Until(Func<bool> condition, float seconds = 30f)
+    /// <summary>
+    /// Frames at the pace of the clock, as on a device, until the condition holds: the game spaces its
+    /// requests and polls in real seconds, so frames run ahead of the clock would starve them. Past the
+    /// given seconds it answers false, or, given a failure, fails the job naming it, the views shown and
+    /// the errors caught.
+    /// </summary>
+    public static bool Until(Func<bool> condition, float seconds = 30f, string failure = null)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
+        float start = Time.time;
         while (!condition())
         {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            if (clock.Elapsed.TotalSeconds > seconds)
+            {
+                if (failure != null)
+                    Xunit.Assert.Fail(failure + "; shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name))
+                        + "; " + string.Join("; ", EngineLoop.Exceptions));
+                return false;
+            }
             EngineLoop.Step();
-            System.Threading.Thread.Sleep(1);
+            double ahead = Time.time - start - clock.Elapsed.TotalSeconds;
+            if (ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
         }
         return true;
     }

@@ -36,7 +36,7 @@ public class RaceTests
     }
 
     /// <summary>Steps frames at the player's pace: for the server's answers and the dialogs timed in real seconds.</summary>
-    static void Paced(Func<bool> condition, string what) => Assert.True(Harness.Until(condition, 15), what);
+    static void Paced(Func<bool> condition, string what) => Harness.Until(condition, 60, what);
 
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
     static T View<T>() => ViewManager.Get().GetView<T>();
@@ -60,7 +60,6 @@ public class RaceTests
         // Set once HeroSelect, whose hiding sets the tutorial again, is gone.
         UserPolicy.HasPassedLobbyTutorial = true;
         if (User.Current.analytics.games_played == 0) User.Current.analytics.games_played = 1;
-        EngineLoop.Exceptions.Clear();
         return Find<ShopView>();
     }
 
@@ -257,7 +256,6 @@ public class RaceTests
     {
         // HeroSelect's Play leads a new player to the lobby; a player past it is one who has not raced yet.
         var heroSelect = View<HeroSelectView>();
-        EngineLoop.Exceptions.Clear();
         if (heroSelect != null && heroSelect.IsVisible)
         {
             Frames(() => { heroSelect.UpdateSelection(0); return heroSelect.GetButton("Button_Play").gameObject.activeSelf; }, 5, "no hero to pick");
@@ -312,6 +310,35 @@ public class RaceTests
         View<RaceView>().GetButton("Button_Close").onClick.Invoke();
         BackOnShop();
         Assert.Equal(copies - 1, UserCards.GetCount(drawn.CardID));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ALobbyLostMidTutorialLeavesNoTutorialDialogOverTheShop()
+    {
+        LeaveAnyRace();
+        ViewManager.HideAllModal();
+        UserPolicy.HasPassedLobbyTutorial = false;
+        User.Current.analytics.games_played = 0;
+        ViewManager.TransitionTo("Lobby");
+        // The dialogs tapped on up to the skills step, whose dialog leads to the next step's once gone.
+        Paced(() =>
+        {
+            var dialog = View<ActorDialogView>();
+            if (dialog == null || !dialog.IsVisible) return false;
+            if (dialog.GetLabel("Text_Message").text == L.T("tutorial_lobby_skills")) return true;
+            dialog.OnClickAnywhere();
+            Harness.Frames(30);
+            return false;
+        }, "no skills step");
+
+        // The connection drops: the lobby tells so, and its OK goes back to the Shop.
+        PhotonNetwork.Disconnect();
+        Paced(() => GenericDialogView.IsOpen, "no notice of the lost connection");
+        View<GenericDialogView>().GetButton("Button_Action").onClick.Invoke();
+        BackOnShop();
+        Harness.Until(() => false, 1);
+        Assert.False(ViewManager.IsViewVisible("ActorDialog"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

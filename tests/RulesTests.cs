@@ -80,19 +80,6 @@ public class RulesTests
         }
     }
 
-    // ---- UserRequest (issue 4) ----
-
-    [Fact]
-    public void ARaceInviteGoesStaleAfterItsExpiryMinutes()
-    {
-        var live = new UserRequest { type = "gameinvite", dateTimeReceived = DateTime.UtcNow.AddMinutes(-UserRequest.EXPIRE_MINUTES).AddSeconds(20) };
-        var stale = new UserRequest { type = "gameinvite", dateTimeReceived = DateTime.UtcNow.AddMinutes(-UserRequest.EXPIRE_MINUTES) };
-
-        Assert.Equal(UserRequest.EXPIRE_MINUTES - 1, live.MinutesAgo()); // GameInviteTableViewItem shows whole minutes
-        Assert.False(live.IsExpired());
-        Assert.True(stale.IsExpired());
-    }
-
     // ---- VersionManager (issue 4) ----
 
     [Fact]

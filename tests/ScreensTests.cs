@@ -28,28 +28,10 @@ public class ScreensTests
         // Notices the screen opens on arrival (Shop's first-gear gift) are put away too.
         ViewManager.HideAllModal();
         Harness.Seconds(1);
-        EngineLoop.Exceptions.Clear();
         return ViewManager.Get().GetView<T>();
     }
 
     static T View<T>() => ViewManager.Get().GetView<T>();
-
-    /// <summary>
-    /// Frames at the device's pace until a server round trip has happened: the game spaces its
-    /// requests half a second apart in real time and polls on its own clock meanwhile, so frames
-    /// run faster than that would starve the requests.
-    /// </summary>
-    static bool Paced(System.Func<bool> done)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!done())
-        {
-            if (clock.Elapsed.TotalSeconds > 10) return false;
-            EngineLoop.Step();
-            System.Threading.Thread.Sleep(16);
-        }
-        return true;
-    }
 
     JsonObject ServerAchievement(string id) =>
         game.Server.State.UserDocument(User.Current.id)["achievements"].AsArray().OfType<JsonObject>().FirstOrDefault(a => (string)a["id"] == id);
@@ -99,7 +81,7 @@ public class ScreensTests
         Assert.Equal(level.GetTitle() + " " + level.id, popup.GetLabel("Text_Description").text);
         Assert.True(level.claimed);
         Assert.Equal(coins + int.Parse(level.rewards[0].reward), Store.GetItemBalance("coins"));
-        Assert.True(Paced(() => (int?)ServerAchievement("play_races")?["last_claimed_level"] == level.id));
+        Assert.True(Harness.Until(() => (int?)ServerAchievement("play_races")?["last_claimed_level"] == level.id));
 
         popup.OnClickAnywhere();
         Harness.Seconds(1);
@@ -128,7 +110,7 @@ public class ScreensTests
         // The platform's own achievements screen opens from here.
         View<AchievementsView>().GetButton("Button_Social").onClick.Invoke();
         View<AchievementsView>().GetButton("Button_Close").onClick.Invoke();
-        Assert.True(Paced(() => (int?)ServerAchievement("first_place")?["last_claimed_level"] == level.id));
+        Assert.True(Harness.Until(() => (int?)ServerAchievement("first_place")?["last_claimed_level"] == level.id));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -143,7 +125,7 @@ public class ScreensTests
         DailyQuestMap.UseLocalSource();
         DailyQuestMap.Ready();
         // The controller syncs the server time first when it is not known, then hands out or restores.
-        Assert.True(Paced(() => DailyQuestController.activeQuests.Count > 0 &&
+        Assert.True(Harness.Until(() => DailyQuestController.activeQuests.Count > 0 &&
             DailyQuestController.activeQuests.All(q => DailyQuestMap.PACK[q.type].Contains(q))));
     }
 
@@ -248,28 +230,11 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>
-    /// Shop as the only view on the back stack, as after a fresh start. The stack is the session's:
-    /// a view that other jobs showed twice keeps a second entry, which stays for good once the view
-    /// is destroyed on its hide (Cards, PromoCodeDialog), so it is emptied first.
-    /// </summary>
-    static ShopView ShopAloneOnTheBackStack()
-    {
-        Land<HomeView>("Home");
-        var back = GameEvent.Observers["BACK_BUTTON"].First(o => o.observer is ViewManager).callbacks[0].Target;
-        ((System.Collections.Generic.List<string>)back.GetType().GetField("viewStack").GetValue(back)).Clear();
-        ViewManager.TransitionTo("Shop");
-        Harness.Seconds(1);
-        ViewManager.HideAllModal();
-        Harness.Seconds(1);
-        EngineLoop.Exceptions.Clear();
-        return View<ShopView>();
-    }
-
     [Fact]
     public void BackHidesTheLastViewShownAndOnShopAloneAsksToQuit()
     {
-        var shop = ShopAloneOnTheBackStack();
+        // The Shop with nothing over it, as after a fresh start.
+        var shop = Land<ShopView>("Shop");
         shop.OnButton_Quests();
         Harness.Frames(5);
         UIEvent.Emit("BACK_BUTTON");
@@ -309,7 +274,7 @@ public class ScreensTests
             foreach (var behaviour in Object.FindObjectsOfType<MonoBehaviour>())
                 behaviour.gameObject.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver);
         Assert.True(User.Current.rated);
-        Assert.True(Paced(() => (bool)game.Server.State.UserDocument(User.Current.id)["rated"]));
+        Assert.True(Harness.Until(() => (bool)game.Server.State.UserDocument(User.Current.id)["rated"]));
         Assert.False(UserPolicy.ShouldShowRateUs());
         View<RatePopupView>().OnButton_Close();
         Harness.Seconds(1);

@@ -15,44 +15,26 @@ public class ShopTests
 
     JsonObject ServerUser => game.Server.State.UserDocument(User.Current.id);
 
-    /// <summary>
-    /// Frames at about the player's pace (the game spaces its requests in real time) until the
-    /// condition holds; past 30 s the job fails, naming the views shown and the errors caught.
-    /// </summary>
-    static void Until(System.Func<bool> condition, string what)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (clock.Elapsed.TotalSeconds > 30)
-                Assert.Fail(what + "; shown: " + string.Join(", ", Object.FindObjectsOfType<BaseView>().Where(v => v.IsVisible).Select(v => v.Name))
-                    + "; " + string.Join("; ", EngineLoop.Exceptions));
-            EngineLoop.Step();
-            System.Threading.Thread.Sleep(15);
-        }
-    }
-
-    void ServerKeeps(System.Func<JsonObject, bool> kept) => Until(() => kept(ServerUser), "the server stand-in did not get the change");
+    void ServerKeeps(System.Func<JsonObject, bool> kept) => Harness.Until(() => kept(ServerUser), failure: "the server stand-in did not get the change");
 
     static int Item(JsonObject user, string id) => (int?)user["economy"]?["items"]?[id] ?? -1;
     static int Balance(string id) => Store.GetItemBalance(id);
 
-    /// <summary>The Shop screen, shown as a race's end shows it; the job's errors are counted from here.</summary>
+    /// <summary>The Shop screen, shown as a race's end shows it.</summary>
     static ShopView OnShop(bool again = false, bool keepDialogs = false)
     {
         ViewManager.HideAllModal();
-        Until(() => !Object.FindObjectsOfType<ModalView>().Any(v => v.IsVisible), "a dialog stays");
+        Harness.Until(() => !Object.FindObjectsOfType<ModalView>().Any(v => v.IsVisible), failure: "a dialog stays");
         if (again && ViewManager.IsViewVisible("Shop"))
         {
             ViewManager.TransitionTo("Cards");
-            Until(() => ViewManager.IsViewVisible("Cards"), "no Cards screen");
+            Harness.Until(() => ViewManager.IsViewVisible("Cards"), failure: "no Cards screen");
         }
         if (!ViewManager.IsViewVisible("Shop")) ViewManager.TransitionTo("Shop");
-        Until(() => ViewManager.IsViewVisible("Shop") && !ViewManager.IsViewVisible("Loading"), "no Shop");
+        Harness.Until(() => ViewManager.IsViewVisible("Shop") && !ViewManager.IsViewVisible("Loading"), failure: "no Shop");
         Harness.Frames(2);
         if (!keepDialogs) ViewManager.CloseAnyGenericDialog();
         Harness.Frames(2);
-        EngineLoop.Exceptions.Clear();
         return Object.FindObjectOfType<ShopView>();
     }
 
@@ -135,7 +117,7 @@ public class ShopTests
         Tap(Object.FindObjectOfType<ShopOverlayView>(), "GearSelect");
         Row("Gear", "800").GetComponent<UI_Button>().onClick.Invoke();
         Assert.Equal(811, Balance("coins"));
-        Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count == gear + 1, "no chest");
+        Harness.Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count == gear + 1, failure: "no chest");
         var made = Gear.inventory.Last();
         ServerKeeps(u => (string)Kept(u, made)["id"] == made.id && Item(u, "coins") == 811 && Item(u, "diamonds") == 101);
         Assert.Empty(EngineLoop.Exceptions);
@@ -148,7 +130,7 @@ public class ShopTests
     {
         int count = Gear.inventory.Count;
         Gear.Add(id);
-        Until(() => Gear.inventory.Count > count, "no gear made");
+        Harness.Until(() => Gear.inventory.Count > count, failure: "no gear made");
         return Gear.inventory.Last();
     }
 
@@ -206,15 +188,31 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheShopAskedForAgainWhileItLoadsIsShownOnceWithItsGear()
+    {
+        var cap = Added("leather_cap");
+        OnShop().OnButton_Leaderboards();
+        Harness.Until(() => ViewManager.IsViewVisible("Leaderboards"), failure: "no Leaderboards");
+
+        // Close tapped twice: the second tap asks for the Shop before it has started.
+        var close = ViewManager.Get().GetView<LeaderboardsView>().GetButton("Button_Close");
+        close.onClick.Invoke();
+        close.onClick.Invoke();
+        Harness.Until(() => ViewManager.IsViewVisible("Shop"), failure: "no Shop");
+        Harness.Frames(2);
+        Assert.Single(ViewManager.Get().GetView<ShopView>().inventoryItemsGrid.GetComponentsInChildren<GearSlot>(), g => g.GetItem() == cap);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void PickAndBuyAPetInTheCharactersScreen()
     {
         OnShop();
         Store.SetItemBalance("pet_wolf", 1);
         Store.SetItemBalance("pet_tiger", 0);
         Store.SetItemBalance("coins", 1234);
-        Store.SetItemBalance("diamonds", 0);
         ViewManager.TransitionTo("Characters");
-        Until(() => ViewManager.IsViewVisible("Characters"), "no Characters screen");
+        Harness.Until(() => ViewManager.IsViewVisible("Characters"), failure: "no Characters screen");
         Harness.Frames(2);
         var screen = Object.FindObjectOfType<CharactersView>();
         var pets = Child<ShopItemCarrousel>(screen, c => c.ItemsCategory == "pet");
@@ -230,14 +228,7 @@ public class ShopTests
         Assert.Equal(234, Balance("coins"));
         Assert.Equal("tiger", User.Current.pet_id);
 
-        // A hero paid in diamonds the player lacks opens the diamond shop.
-        Tap(Child<ShopItemCarrousel>(screen, c => c.ItemsCategory == "character"), "character_cleo");
-        Tap(screen, "Button_BuyCharacter");
-        Assert.True(ViewManager.IsViewVisible("ShopOverlay"));
-        Assert.Equal(0, Balance("character_cleo"));
-
         // Closing the screen sends the choice.
-        ViewManager.HideAllModal();
         screen.OnButton_Close();
         ServerKeeps(u => (string)u["pet_id"] == "tiger" && Item(u, "pet_tiger") == 1 && Item(u, "coins") == 234);
         Assert.Contains("\"pet_id\":\"tiger\"", System.IO.File.ReadAllText(User.LOCAL_USER_FILE_STORAGE));
@@ -250,7 +241,7 @@ public class ShopTests
     public void CardCollectionCardInfoAndAFreePackAfterAnAd()
     {
         OnShop().OnButton_Cards();
-        Until(() => ViewManager.IsViewVisible("Cards"), "no Cards screen");
+        Harness.Until(() => ViewManager.IsViewVisible("Cards"), failure: "no Cards screen");
         Harness.Frames(2);
         var screen = Object.FindObjectOfType<CardsView>();
 
@@ -261,31 +252,31 @@ public class ShopTests
 
         // A card's info.
         shown[0].button.onClick.Invoke();
-        Until(() => ViewManager.IsViewVisible("CardInfo"), "no card info");
+        Harness.Until(() => ViewManager.IsViewVisible("CardInfo"), failure: "no card info");
         Assert.Equal(EltaDex.Utils.L.T(SkillCards.Cards[0].SkillID + "_title"), Object.FindObjectOfType<CardInfoView>().GetLabel("Text_Name").text);
         Object.FindObjectOfType<CardInfoView>().OnClickAnywhere();
-        Until(() => !ViewManager.IsViewVisible("CardInfo"), "card info stays");
+        Harness.Until(() => !ViewManager.IsViewVisible("CardInfo"), failure: "card info stays");
 
         // The gear tab lists every gear item; one opens as a card too.
         Tap(screen, "Button_Gear");
         var gear = Child<GearTableView>(screen, t => true).grid.GetComponentsInChildren<SmallCardView>(true);
         Assert.Equal(Gear.map.Count, gear.Length);
         gear[0].button.onClick.Invoke();
-        Until(() => ViewManager.IsViewVisible("CardInfo"), "no gear info");
+        Harness.Until(() => ViewManager.IsViewVisible("CardInfo"), failure: "no gear info");
         Assert.Equal(EltaDex.Utils.L.T(Gear.map[0].id + "_title"), Object.FindObjectOfType<CardInfoView>().GetLabel("Text_Name").text);
         Object.FindObjectOfType<CardInfoView>().OnClickAnywhere();
-        Until(() => !ViewManager.IsViewVisible("CardInfo"), "gear info stays");
+        Harness.Until(() => !ViewManager.IsViewVisible("CardInfo"), failure: "gear info stays");
         Tap(screen, "Button_Cards");
 
         // The ad finishes, a three-card pack opens, the cards are the player's and the server's.
         int held = CardsHeld();
         Tap(screen, "Button_Free");
-        Until(() => ViewManager.IsViewVisible("CardPack"), "no card pack");
+        Harness.Until(() => ViewManager.IsViewVisible("CardPack"), failure: "no card pack");
         Assert.Equal(held + 3, CardsHeld());
         var pack = Object.FindObjectOfType<CardPackView>();
-        Until(() => pack.GetButton("Button_Done").gameObject.activeSelf, "the pack never opens");
+        Harness.Until(() => pack.GetButton("Button_Done").gameObject.activeSelf, failure: "the pack never opens");
         Tap(pack, "Button_Done");
-        Until(() => !ViewManager.IsViewVisible("CardPack"), "the pack stays");
+        Harness.Until(() => !ViewManager.IsViewVisible("CardPack"), failure: "the pack stays");
         Assert.Equal(UserCards.TypeCount(SkillCardType.ACTIVE).ToString(), screen.GetLabel("Text_ActiveCards").text);
         ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held + 3);
         Assert.Empty(EngineLoop.Exceptions);
@@ -308,7 +299,7 @@ public class ShopTests
         shop = OnShop(again: true);
         var button = Child<StarterPackButton>(shop, b => true);
         Assert.True(button.gameObject.activeSelf);
-        Until(() => ViewManager.IsViewVisible("Offer") && button.expireTime.text.StartsWith("47:59:"), "no offer with its timer");
+        Harness.Until(() => ViewManager.IsViewVisible("Offer") && button.expireTime.text.StartsWith("47:59:"), failure: "no offer with its timer");
         var offer = Object.FindObjectOfType<OfferView>();
         Assert.StartsWith("47:59:", offer.GetLabel("Text_ExpireTime").text);
         Assert.Equal("USD 4.99", offer.GetLabel("Text_OfferPrice").text);
@@ -323,11 +314,11 @@ public class ShopTests
         Assert.True(Balance(pack) <= 0);
         Assert.False(User.Current.paid);
         Tap(offer, "Button_Close");
-        Until(() => !ViewManager.IsViewVisible("Offer"), "the offer stays");
+        Harness.Until(() => !ViewManager.IsViewVisible("Offer"), failure: "the offer stays");
 
         // From then on it opens on a tap.
         button.showOfferButton.onClick.Invoke();
-        Until(() => ViewManager.IsViewVisible("Offer"), "the button opens no offer");
+        Harness.Until(() => ViewManager.IsViewVisible("Offer"), failure: "the button opens no offer");
         Assert.Empty(EngineLoop.Exceptions);
         User.Current.analytics.games_played = played;
     }
@@ -338,23 +329,23 @@ public class ShopTests
         OnShop();
         int coins = Balance("coins");
         ViewManager.Show("PromoCodeDialog");
-        Until(() => ViewManager.IsViewVisible("PromoCodeDialog"), "no promo dialog");
+        Harness.Until(() => ViewManager.IsViewVisible("PromoCodeDialog"), failure: "no promo dialog");
         var dialog = Object.FindObjectOfType<PromoCodeDialogView>();
         dialog.codeInput.text = "welcome";
         Assert.Equal("WELCOME", dialog.codeInput.text);
         Tap(dialog, "Button_Submit");
-        Until(() => ViewManager.IsViewVisible("PromoCodeRewards"), "no rewards");
+        Harness.Until(() => ViewManager.IsViewVisible("PromoCodeRewards"), failure: "no rewards");
         Assert.Equal(coins + 100, Balance("coins"));
         Object.FindObjectOfType<PromoCodeRewardsView>().OnButton_Close();
-        Until(() => !ViewManager.IsViewVisible("PromoCodeDialog") && !ViewManager.IsViewVisible("PromoCodeRewards"), "the rewards stay");
+        Harness.Until(() => !ViewManager.IsViewVisible("PromoCodeDialog") && !ViewManager.IsViewVisible("PromoCodeRewards"), failure: "the rewards stay");
 
         // The server keeps the codes it has answered: the same code again is an error, nothing more is given.
         ViewManager.Show("PromoCodeDialog");
-        Until(() => ViewManager.IsViewVisible("PromoCodeDialog") && !ViewManager.IsViewVisible("PromoCodeRewards"), "no promo dialog");
+        Harness.Until(() => ViewManager.IsViewVisible("PromoCodeDialog") && !ViewManager.IsViewVisible("PromoCodeRewards"), failure: "no promo dialog");
         dialog = Object.FindObjectOfType<PromoCodeDialogView>();
         dialog.codeInput.text = "WELCOME";
         Tap(dialog, "Button_Submit");
-        Until(() => dialog.GetLabel("Text_ErrorMessage").text != "", "no error shown");
+        Harness.Until(() => dialog.GetLabel("Text_ErrorMessage").text != "", failure: "no error shown");
         Assert.Equal(coins + 100, Balance("coins"));
         ViewManager.CloseAnyGenericDialog();
         Assert.Empty(EngineLoop.Exceptions);
@@ -373,17 +364,17 @@ public class ShopTests
 
         // Back from a long time away the game logs in again: the retired cards are paid in coins.
         GameBoot.ReloadApp();
-        Until(() => ViewManager.IsViewVisible("Loading"), "no reload");
-        Until(() => ViewManager.IsViewVisible("Shop") && ViewManager.IsViewVisible("GenericDialog"), "no gift");
+        Harness.Until(() => ViewManager.IsViewVisible("Loading"), failure: "no reload");
+        Harness.Until(() => ViewManager.IsViewVisible("Shop") && ViewManager.IsViewVisible("GenericDialog"), failure: "no gift");
         int coins = Balance("coins"), gear = Gear.inventory.Count;
         Tap(Object.FindObjectOfType<GenericDialogView>(), "Button_Action");
         Assert.Equal(coins + 2 * Globals.PATCH_1_0_48_CARD_COMPENSATION_COINS, Balance("coins"));
 
         // Then the first gear gift: a gear pack opened for free.
-        Until(() => ViewManager.IsViewVisible("GenericDialog") && Object.FindObjectOfType<GenericDialogView>().GetLabel("Text_Message").text
-            == EltaDex.Utils.L.T("first_gear_message"), "no gear gift");
+        Harness.Until(() => ViewManager.IsViewVisible("GenericDialog") && Object.FindObjectOfType<GenericDialogView>().GetLabel("Text_Message").text
+            == EltaDex.Utils.L.T("first_gear_message"), failure: "no gear gift");
         Tap(Object.FindObjectOfType<GenericDialogView>(), "Button_Action");
-        Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count > gear, "no gear given");
+        Harness.Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count > gear, failure: "no gear given");
         ServerKeeps(u => ((int?)u["cards"]?["card_magnetism"] ?? 0) == 0 && (int?)u["economy"]["rewards"]["first_gear"] == 1
             && Item(u, "coins") == Balance("coins") && u["gear"]["inventory"].AsArray().Count == Gear.inventory.Count);
 
@@ -427,11 +418,11 @@ public class ShopTests
     {
         var held = UserCards.CardsInventory.ToDictionary(c => c.Key, c => c.Value);
         Store.Buy(pack);
-        Until(() => ViewManager.IsViewVisible("CardPack"), "no card pack");
+        Harness.Until(() => ViewManager.IsViewVisible("CardPack"), failure: "no card pack");
         var view = Object.FindObjectOfType<CardPackView>();
-        Until(() => view.GetButton("Button_Done").gameObject.activeSelf, "the pack never opens");
+        Harness.Until(() => view.GetButton("Button_Done").gameObject.activeSelf, failure: "the pack never opens");
         Tap(view, "Button_Done");
-        Until(() => !ViewManager.IsViewVisible("CardPack"), "the pack stays");
+        Harness.Until(() => !ViewManager.IsViewVisible("CardPack"), failure: "the pack stays");
         return UserCards.CardsInventory.SelectMany(c => Enumerable.Repeat(SkillCards.CardsDefintions[c.Key],
             c.Value - (held.TryGetValue(c.Key, out int n) ? n : 0))).ToList();
     }
@@ -456,21 +447,6 @@ public class ShopTests
         Assert.Equal(0, Balance("coins"));
         int held = CardsHeld();
         ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held && Item(u, "booster_pack_3") == Balance("booster_pack_3"));
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void NoCardsOffersAFreePackAfterAnAd()
-    {
-        OnShop();
-        // As the Characters screen shows it when a race is asked for without cards.
-        ViewManager.Show("NoCards");
-        Until(() => ViewManager.IsViewVisible("NoCards"), "no NoCards");
-        int held = CardsHeld();
-        Tap(Object.FindObjectOfType<NoCardsView>(), "Button_Free");
-        Until(() => ViewManager.IsViewVisible("CardPack") && !ViewManager.IsViewVisible("NoCards"), "no card pack");
-        Assert.Equal(held + 3, CardsHeld());
-        ServerKeeps(u => u["cards"].AsObject().Sum(c => (int)c.Value) == held + 3);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

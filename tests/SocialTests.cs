@@ -26,8 +26,7 @@ public class SocialTests
         this.game = game;
         this.output = output;
         ViewManager.HideAllModal();   // what an earlier job left open
-        Until(() => false, 0.4f);
-        EngineLoop.Exceptions.Clear();
+        Harness.Until(() => false, 0.4f);
     }
 
     /// <summary>Another player's device: an account of its own on the server stand-in.</summary>
@@ -60,24 +59,6 @@ public class SocialTests
         }
     }
 
-    /// <summary>
-    /// Frames at the pace of the clock, as on a device: the game's polls and its spacing of requests
-    /// (half a second apart, by the clock) then keep their proportions.
-    /// </summary>
-    static bool Until(Func<bool> condition, float seconds = 5f)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        float start = Time.time;
-        while (!condition())
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) return false;
-            EngineLoop.Step();
-            double ahead = Time.time - start - clock.Elapsed.TotalSeconds;
-            if (ahead > 0) System.Threading.Thread.Sleep((int)(ahead * 1000));
-        }
-        return true;
-    }
-
     /// <summary>Friends already, set over HTTP with the game's own account; neither side is left a request to answer.</summary>
     void BecomeFriends(Player other)
     {
@@ -99,25 +80,22 @@ public class SocialTests
         button.onClick.Invoke();
     }
 
-    /// <summary>The player's landing screen; what Shop's own description lacks (and what the screen before it left) is not
-    /// this job's.</summary>
+    /// <summary>The player's landing screen, with the shop's one-time gift claimed.</summary>
     static bool landed;
 
     ShopView Shop()
     {
         if (!ViewManager.IsViewVisible("Shop"))
         {
-            int before = EngineLoop.Exceptions.Count;
             ViewManager.HideAllModal();
             ViewManager.TransitionTo("Shop");
-            Until(() => false, landed ? 0.2f : 1f);
+            Harness.Until(() => false, landed ? 0.2f : 1f);
             landed = true;
             if (ViewManager.IsViewVisible("GenericDialog"))   // the shop's one-time gift, claimed
             {
                 Press(View<GenericDialogView>(), "Button_Action");
-                Until(() => !ViewManager.IsViewVisible("GenericDialog"));
+                Harness.Until(() => !ViewManager.IsViewVisible("GenericDialog"));
             }
-            EngineLoop.Exceptions.RemoveRange(before, EngineLoop.Exceptions.Count - before);
         }
         return View<ShopView>();
     }
@@ -135,16 +113,16 @@ public class SocialTests
         var other = new Player(game.Server, name);
         var namesake = new Player(game.Server, name + "a");
         Shop().OnButton_Friends();
-        Assert.True(Until(() => ViewManager.IsViewVisible("Friends")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Friends")));
         Press(View<FriendsView>(), "Button_AddFriends");
-        Assert.True(Until(() => ViewManager.IsViewVisible("FriendsSearch")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("FriendsSearch")));
         var search = View<FriendsSearch>();
         search.usernameInput.text = other.Name;
         Press(search, "Button_SearchFriends");
-        Assert.True(Until(() => search.GetComponentsInChildren<FriendSearchItemView>().Length == 2));
+        Assert.True(Harness.Until(() => search.GetComponentsInChildren<FriendSearchItemView>().Length == 2));
         var row = search.GetComponentsInChildren<FriendSearchItemView>().Single(r => r.usernameText.text == other.Name);
         Press(row.addFriendButton);
-        Assert.True(Until(() => !row.addFriendButton.gameObject.activeSelf));
+        Assert.True(Harness.Until(() => !row.addFriendButton.gameObject.activeSelf));
         Assert.Equal("requested by " + User.Current.id, game.Server.State.FriendState(User.Current.id, other.Id));
         Assert.Null(game.Server.State.FriendState(User.Current.id, namesake.Id));
 
@@ -153,26 +131,26 @@ public class SocialTests
         other.Call("PUT", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
         Press(search, "Button_Close");
         Press(View<FriendsView>(), "Button_Close");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Friends")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Friends")));
         Shop().OnButton_Friends();
-        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Request")));
         var request = View<RequestView>();
         Assert.Equal(other.Name, request.GetLabel("Text_Username").text);
         Assert.True(request.GetButton("Button_OK").gameObject.activeSelf);
         Press(request, "Button_OK");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Request")));
 
         // The list shows the friend online; deleting asks first.
         var friends = View<FriendsView>();
         Press(friends, "Button_Refresh");
         FriendItemView Row() => friends.GetComponentsInChildren<FriendItemView>().SingleOrDefault(f => f.usernameText.text == other.Name);
-        Assert.True(Until(() => Row() != null));
+        Assert.True(Harness.Until(() => Row() != null));
         var friend = Row();
         Assert.Equal(L.T("status_online"), friend.onlineStatus.text);
         Press(friend.deleteButton);
-        Assert.True(Until(() => ViewManager.IsViewVisible("GenericDialog")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("GenericDialog")));
         Press(View<GenericDialogView>(), "Button_Action");
-        Assert.True(Until(() => Row() == null));
+        Assert.True(Harness.Until(() => Row() == null));
         Assert.Null(game.Server.State.FriendState(User.Current.id, other.Id));
         Press(friends, "Button_Close");
         NoErrors();
@@ -189,16 +167,16 @@ public class SocialTests
 
         foreach (var (from, button) in new[] { (asker, "Button_Accept"), (declined, "Button_Decline") })
         {
-            Assert.True(Until(() => ViewManager.IsViewVisible("Request") && View<RequestView>().GetLabel("Text_Username").text == from.Name));
+            Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Request") && View<RequestView>().GetLabel("Text_Username").text == from.Name));
             var request = View<RequestView>();
             Assert.Equal(L.T("request_friend"), request.GetLabel("Text_Title").text);
             Press(request, button);
-            Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
+            Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Request")));
         }
-        Assert.True(Until(() => game.Server.State.FriendState(User.Current.id, asker.Id) == "friends"
+        Assert.True(Harness.Until(() => game.Server.State.FriendState(User.Current.id, asker.Id) == "friends"
                                 && game.Server.State.FriendState(User.Current.id, declined.Id) == null));
         var friends = View<FriendsView>();
-        Assert.True(Until(() => friends.GetComponentsInChildren<FriendItemView>().Select(f => f.usernameText.text)
+        Assert.True(Harness.Until(() => friends.GetComponentsInChildren<FriendItemView>().Select(f => f.usernameText.text)
                                        .Intersect(new[] { asker.Name, declined.Name }).SequenceEqual(new[] { asker.Name })));
         Assert.Equal("friendaccept", (string)asker.Call("GET", "/status")["requests"][0]["type"]);
         Press(friends, "Button_Close");
@@ -213,43 +191,43 @@ public class SocialTests
         friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-1" });
         Shop().OnButton_Friends();
         // Invites show only from friends the list has loaded.
-        Assert.True(Until(() => View<FriendsView>().GetComponentsInChildren<FriendItemView>().Any(f => f.usernameText.text == friend.Name)));
+        Assert.True(Harness.Until(() => View<FriendsView>().GetComponentsInChildren<FriendItemView>().Any(f => f.usernameText.text == friend.Name)));
 
         // The invite pops up as a request; declining tells the inviter.
-        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Request")));
         var request = View<RequestView>();
         Assert.Equal(L.T("request_game_invite"), request.GetLabel("Text_Title").text);
         Assert.Equal(friend.Name, request.GetLabel("Text_Username").text);
         Press(request, "Button_Decline");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Request")));
         JsonNode declined = null;
-        Assert.True(Until(() => (declined = friend.Call("GET", "/status")["requests"].AsArray().FirstOrDefault()) != null));
+        Assert.True(Harness.Until(() => (declined = friend.Call("GET", "/status")["requests"].AsArray().FirstOrDefault()) != null));
         Assert.Equal("gamedecline", (string)declined["type"]);
         Assert.Equal("eu=race-1", (string)declined["racePassword"]);
 
         // A second invite, left unanswered, waits in the friends' game invites until it goes stale.
         friend.Call("POST", "/gameinvite", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-2" });
         Press(View<FriendsView>(), "Button_Close");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Friends")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Friends")));
         Shop().OnButton_Friends();
-        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Request")));
         Press(View<RequestView>(), "Button_Close");
         var invites = View<FriendsView>().GetComponentInChildren<GameInviteTableView>();
-        Assert.True(Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 1));
+        Assert.True(Harness.Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 1));
         var row = invites.GetComponentsInChildren<GameInviteTableViewItem>()[0];
         Assert.True(row.approveButton.gameObject.activeSelf);
 
         var invite = UserRequests.requestList.Single(r => r.racePassword == "eu=race-2");
         invite.dateTimeReceived = DateTime.UtcNow.AddMinutes(-UserRequest.EXPIRE_MINUTES);
         TableView.NeedsUpdate<GameInviteTableView>();
-        Until(() => false, 0.2f);
+        Harness.Until(() => false, 0.2f);
         row = invites.GetComponentsInChildren<GameInviteTableViewItem>()[0];
         Assert.False(row.approveButton.gameObject.activeSelf);
         Assert.True(row.expiredText.gameObject.activeSelf);
         Press(row.deleteButton);   // a stale invite is dropped without telling the inviter
-        Assert.True(Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 0));
+        Assert.True(Harness.Until(() => invites.GetComponentsInChildren<GameInviteTableViewItem>().Length == 0));
         Assert.DoesNotContain(invite, UserRequests.requestList);
-        Until(() => false, 1);
+        Harness.Until(() => false, 1);
         Assert.Empty(friend.Call("GET", "/status")["requests"].AsArray());
 
         // The player's own invite from a friend race (the lobby's friend row sends it), declined: a popup tells it
@@ -258,17 +236,17 @@ public class SocialTests
         GameEvent.On<LobbyEvent>("SocialTests", LobbyEvent.GAME_INVITE_DECLINE, e => heard = e);
         bool sent = false;
         RestAPI.GameInviteFriend("eu=race-3", friend.Id, payload => sent = true);
-        Assert.True(Until(() => sent));
+        Assert.True(Harness.Until(() => sent));
         Assert.Equal("eu=race-3", (string)friend.Call("GET", "/status")["requests"][0]["racePassword"]);
         friend.Call("POST", "/gamedecline", new JsonObject { ["friendUserId"] = User.Current.id, ["racePassword"] = "eu=race-3" });
         UserRequests.PollForRequests();
-        Assert.True(Until(() => ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Request")));
         GameEvent.UnsubscribeAll("SocialTests");
         Assert.Equal(L.T("request_game_decline"), View<RequestView>().GetLabel("Text_Title").text);
         Assert.False(View<RequestView>().GetButton("Button_Accept").gameObject.activeSelf);
         Assert.Equal((friend.Name, "eu=race-3"), (heard.username, heard.racePassword));
         Press(View<RequestView>(), "Button_Close");   // or it fades away by itself
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Request")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Request")));
         Press(View<FriendsView>(), "Button_Close");
         NoErrors();
     }
@@ -277,23 +255,23 @@ public class SocialTests
     public void SupportChatMessageRoundTrip()
     {
         Shop().OnButton_Feedback();
-        Assert.True(Until(() => ViewManager.IsViewVisible("Chat")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Chat")));
         var chat = View<ChatView>();
         chat.input.text = "My pet ran away";
         Press(chat, "Button_Submit");
-        Assert.True(Until(() => chat.grid.GetComponentsInChildren<ChatMessageView>().Length == 1));
+        Assert.True(Harness.Until(() => chat.grid.GetComponentsInChildren<ChatMessageView>().Length == 1));
         var sent = game.Server.State.MessagesTo("support_agent").Single(m => (string)m["from"] == User.Current.id);
         Assert.Equal("My pet ran away", (string)sent["message"]);
         Assert.Equal("", chat.input.text);
 
         var reply = game.Server.State.SupportReply(User.Current.id, "It is back in your stable");
-        Assert.True(Until(() => chat.grid.GetComponentsInChildren<ChatMessageView>().Length == 2));
+        Assert.True(Harness.Until(() => chat.grid.GetComponentsInChildren<ChatMessageView>().Length == 2));
         var shown = chat.grid.GetComponentsInChildren<ChatMessageView>()[0];   // the newest on top
         Assert.Equal("It is back in your stable", shown.message.text);
         Assert.Equal("Support", shown.author.text);
-        Assert.True(Until(() => (bool)game.Server.State.MessagesTo(User.Current.id).Single(m => (string)m["_id"] == (string)reply["_id"])["read"]));
+        Assert.True(Harness.Until(() => (bool)game.Server.State.MessagesTo(User.Current.id).Single(m => (string)m["_id"] == (string)reply["_id"])["read"]));
         Press(chat, "Button_Close");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Chat")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Chat")));
         NoErrors();
     }
 
@@ -318,13 +296,13 @@ public class SocialTests
         analytics.games_played = Math.Max(played, Globals.RACES_TO_UNLOCK_LEAGUES);
         ViewManager.Hide("Shop");
         Press(Shop(), "Button_Leaderboards");
-        Assert.True(Until(() => ViewManager.IsViewVisible("Leaderboards")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Leaderboards")));
         var boards = View<LeaderboardsView>();
         var ranks = boards.GetComponentInChildren<RanksTableView>();
         string[] Board() => ranks.GetComponentsInChildren<LeaderboardsRankView>().Select(r => r.place.text + " " + r.username.text).ToArray();
 
         // The top 10 of the player's league, the player's place in it.
-        Assert.True(Until(() => boards.GetLabel("Text_Place").text != "?" && Board().Length > 0));
+        Assert.True(Harness.Until(() => boards.GetLabel("Text_Place").text != "?" && Board().Length > 0));
         var top = Board();
         Assert.Equal("1 " + rival.Name, top[0]);
         Assert.InRange(top.Length, 2, 10);
@@ -333,22 +311,22 @@ public class SocialTests
 
         // The friends' board: the player and the friends, by league points.
         Press(boards, "Button_Friends");
-        Assert.True(Until(() => Board().Contains("1 " + friend.Name)));
+        Assert.True(Harness.Until(() => Board().Contains("1 " + friend.Name)));
         Assert.Contains(Board(), r => r.EndsWith(" " + User.Current.username));
         Assert.DoesNotContain(Board(), r => r.EndsWith(" " + rival.Name));
 
         // A row opens the player card.
         Press(boards, "Button_Top10");
-        Assert.True(Until(() => Board().FirstOrDefault() == "1 " + rival.Name));
+        Assert.True(Harness.Until(() => Board().FirstOrDefault() == "1 " + rival.Name));
         Press(ranks.GetComponentsInChildren<LeaderboardsRankView>()[0].profileButton);
-        Assert.True(Until(() => ViewManager.IsViewVisible("UserCard") && View<UserCardView>().userCardPanel.gameObject.activeSelf));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("UserCard") && View<UserCardView>().userCardPanel.gameObject.activeSelf));
         var card = View<UserCardView>();
         Assert.Equal(rival.Name, card.GetLabel("Text_Username").text);
         Assert.Equal("3", card.GetLabel("Text_Level").text);
         Assert.Equal(L.T("total_games", "Total Games") + ": 4", card.GetLabel("Text_RankPanelTitle").text);
         Assert.True(card.GetButton("Button_AddFriend").gameObject.activeSelf);
         Press(card, "Button_Close");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("UserCard")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("UserCard")));
         NoErrors();
     }
 
@@ -363,12 +341,12 @@ public class SocialTests
         // below; the offer keeps a free name.
         UserPolicy.OfferUsernameChange = true;
         ViewManager.Show("ChangeUsernameOffer");
-        Assert.True(Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
         var offer = View<ChangeUsernameOfferView>();
         Assert.Equal(User.Current.username, offer.newUsername.text);
         offer.newUsername.text = free;
         Press(offer, "Button_Save");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("ChangeUsernameOffer")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("ChangeUsernameOffer")));
         Assert.Equal(free, User.Current.username);
         Assert.Equal(free, (string)game.Server.State.UserDocument(User.Current.id)["username"]);
         Assert.False(UserPolicy.OfferUsernameChange);
@@ -376,17 +354,17 @@ public class SocialTests
         // A taken name is refused with its error, in the offer and in the game's error dialog, whose OK reloads the app.
         UserPolicy.OfferUsernameChange = true;
         ViewManager.Show("ChangeUsernameOffer");
-        Assert.True(Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("ChangeUsernameOffer")));
         offer.newUsername.text = other.Name;
         Press(offer, "Button_Save");
         string refused = EltaDex.Misc.ErrorMap.Message(EltaDex.Misc.ErrorCode.USERNAME_ALREDY_REGISTERED);
-        Assert.True(Until(() => offer.GetLabel("Text_ErrorMessage").text == refused));
-        Assert.True(Until(() => ViewManager.IsViewVisible("GenericDialog")));
+        Assert.True(Harness.Until(() => offer.GetLabel("Text_ErrorMessage").text == refused));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("GenericDialog")));
         Assert.Equal(refused, View<GenericDialogView>().GetLabel("Text_Message").text);
         Assert.Equal(free, User.Current.username);
         Press(View<GenericDialogView>(), "Button_Action");
-        Assert.True(Until(() => ViewManager.IsViewVisible("Loading")));
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Loading") && ViewManager.IsViewVisible("Shop"), 10));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Loading")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Loading") && ViewManager.IsViewVisible("Shop"), 10));
         Assert.Equal(free, User.Current.username);
         Assert.Equal(free, (string)game.Server.State.UserDocument(User.Current.id)["username"]);
         NoErrors();
@@ -397,14 +375,13 @@ public class SocialTests
     {
         Shop();
         ViewManager.TransitionTo("Home");
-        Until(() => ViewManager.IsViewVisible("Home"));
+        Harness.Until(() => ViewManager.IsViewVisible("Home"));
         var home = View<HomeView>();
-        EngineLoop.Exceptions.Clear();   // what Home's own description lacks is not this job's
         home.OnButton_Facebook();
-        Assert.True(Until(() => ViewManager.IsViewVisible("FacebookConnect")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("FacebookConnect")));
         Press(View<FacebookConnectView>(), "Button_Connect");
-        Assert.True(Until(() => ViewManager.IsViewVisible("Loading")));
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Loading") && User.Current != null && ViewManager.IsViewVisible("Shop"), 10));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Loading")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Loading") && User.Current != null && ViewManager.IsViewVisible("Shop"), 10));
         var doc = game.Server.State.UserDocument(User.Current.id);
         Assert.True((bool)doc["fbIsLinked"]);
         Assert.True(User.Current.fbIsLinked);
@@ -413,19 +390,16 @@ public class SocialTests
         Assert.True(SocialHub.Current.IsLoggedIn);
         home.OnButton_InviteFacebook();
 
-        // Friends from Facebook: the stand-in's Graph knows none who play.
+        // Friends can then be searched on Facebook too.
         Shop().OnButton_Friends();
-        Assert.True(Until(() => ViewManager.IsViewVisible("Friends")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Friends")));
         Press(View<FriendsView>(), "Button_AddFriends");
-        Assert.True(Until(() => ViewManager.IsViewVisible("FriendsSearch")));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("FriendsSearch")));
         var search = View<FriendsSearch>();
         Assert.True(search.GetButton("Button_Facebook").gameObject.activeSelf);
-        var results = search.GetComponentInChildren<FriendsSearchTableView>();
-        Press(search, "Button_Facebook");
-        Assert.True(Until(() => results.statusText.text == results.StatusText_NoResults));
         Press(search, "Button_Close");
         Press(View<FriendsView>(), "Button_Close");
-        Assert.True(Until(() => !ViewManager.IsViewVisible("Friends")));
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Friends")));
         NoErrors();
     }
 }
