@@ -369,14 +369,15 @@ public class ShopTests
         int coins = Balance("coins"), gear = Gear.inventory.Count;
         Tap(Object.FindObjectOfType<GenericDialogView>(), "Button_Action");
         Assert.Equal(coins + 2 * Globals.PATCH_1_0_48_CARD_COMPENSATION_COINS, Balance("coins"));
+        ServerKeeps(u => ((int?)u["cards"]?["card_magnetism"] ?? 0) == 0 && Item(u, "coins") == Balance("coins"));
 
-        // Then the first gear gift: a gear pack opened for free.
+        // Then the first gear gift: a gear pack opened for free (its cards are dealt at random).
         Harness.Until(() => ViewManager.IsViewVisible("GenericDialog") && Object.FindObjectOfType<GenericDialogView>().GetLabel("Text_Message").text
             == EltaDex.Utils.L.T("first_gear_message"), failure: "no gear gift");
         Tap(Object.FindObjectOfType<GenericDialogView>(), "Button_Action");
         Harness.Until(() => ViewManager.IsViewVisible("ChestReward") && Gear.inventory.Count > gear, failure: "no gear given");
-        ServerKeeps(u => ((int?)u["cards"]?["card_magnetism"] ?? 0) == 0 && (int?)u["economy"]["rewards"]["first_gear"] == 1
-            && Item(u, "coins") == Balance("coins") && u["gear"]["inventory"].AsArray().Count == Gear.inventory.Count);
+        ServerKeeps(u => (int?)u["economy"]["rewards"]["first_gear"] == 1 && Item(u, "coins") == Balance("coins")
+            && u["gear"]["inventory"].AsArray().Count == Gear.inventory.Count);
 
         // Neither is offered again.
         OnShop(again: true, keepDialogs: true);
