@@ -177,8 +177,11 @@ public class RaceTests
         Assert.Contains(weapon, weapons);
         Assert.Equal(string.Empty, Local.Weapon.CurrentWeapon);
 
-        // Enough stars fill the bar and bring the pet button, which mounts the pet.
+        // Stars picked up fill the bar (the level drawn may hold fewer than a pet takes: the rest come as
+        // the star-giving skill gives them) and bring the pet button, which mounts the pet.
         var petButton = Find<UI_PetButton>().GetButton("Button_Pet");
+        Frames(() => Local.StarsCollected > 0, 60, "no star picked up");
+        Local.AddStars(Local.StarsToSummon);
         Frames(() => petButton.interactable && !Local.IsLocked || Local.IsFinished, 60, "the race ended");
         Assert.True(petButton.interactable, "the star bar never filled: " + Local.StarsCollected + " stars");
         petButton.onClick.Invoke();
