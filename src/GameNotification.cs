@@ -19,7 +19,9 @@ public class GameNotification
         centerNotificationContainer = FindRectTransform("NotificationScreenCenter");
         effectIconContainer = FindRectTransform("NotificationEffects");
         playerEventsContainer = FindRectTransform("NotificationPlayerEvents");
-        topSpeedContainer = FindRectTransform("NotificationTopSpeed");
+        // Found once: the same race view is shown again for each race, and Find misses the banner
+        // that the last race left hidden.
+        if (topSpeedContainer == null) topSpeedContainer = FindRectTransform("NotificationTopSpeed");
 
         // The top-speed banner stays hidden until ShowTopSpeed turns it on.
         if (topSpeedContainer != null) topSpeedContainer.gameObject.SetActive(false); 

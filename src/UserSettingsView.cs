@@ -1,4 +1,5 @@
 using EltaDex;
+using EltaDex.Utils;
 
 /// <summary>
 /// The player's settings: effects and music, each a toggle kept in PlayerPrefs ("Settings_FX",
@@ -18,6 +19,8 @@ public class UserSettingsView : ModalView
 		UserSettingsButton button = new UserSettingsButton();
 		button.name = name;
 		button.isToggle = true;
+		button.labelOnState = L.T("settings_" + name.ToLower() + "_on");
+		button.labelOffState = L.T("settings_" + name.ToLower() + "_off");
 		button.OnEnableAction = () => Audio.UnMuteGroup(audioGroup);
 		button.OnDisableAction = () => Audio.MuteGroup(audioGroup);
 		button.Init(transform.Find(name).gameObject);

@@ -39,6 +39,7 @@ public class ProfileSettingsTests
     }
 
     static UI_Button MusicToggle() => View<UserSettingsView>().transform.Find("Music/ActionButton/ActionBg").GetComponent<UI_Button>();
+    static string Label(string toggle) => View<UserSettingsView>().transform.Find(toggle + "/Description").GetComponent<TMPro.TextMeshProUGUI>().text;
 
     static void CloseSettings()
     {
@@ -47,12 +48,15 @@ public class ProfileSettingsTests
     }
 
     [Fact]
-    public void TheMusicToggleMutesMusicAndKeepsItOffUntilTappedAgain()
+    public void TheMusicToggleMutesMusicAndKeepsItOffUntilTappedAgainAsItsLabelSays()
     {
         GameObject music = SoundBank.GetContainerByMixerGroup("Music");
         Reach<ShopView>("Shop").GetButton("Button_Settings").onClick.Invoke();
         Assert.True(Harness.Until(() => ViewManager.IsViewVisible("UserSettings")));
+        Assert.Equal("Sound effects: On", Label("FX"));
+        Assert.Equal("Music: On", Label("Music"));
         MusicToggle().onClick.Invoke();
+        Assert.Equal("Music: Off", Label("Music"));
         Assert.False(music.activeSelf);
         Assert.True(SoundBank.GetContainerByMixerGroup("SFX").activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("Settings_Music", 1));
@@ -60,7 +64,9 @@ public class ProfileSettingsTests
 
         Reach<HomeView>("Home").GetButton("Button_Settings").onClick.Invoke();
         Assert.True(Harness.Until(() => ViewManager.IsViewVisible("UserSettings")));
+        Assert.Equal("Music: Off", Label("Music"));
         MusicToggle().onClick.Invoke();
+        Assert.Equal("Music: On", Label("Music"));
         Assert.True(music.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("Settings_Music", 1));
         CloseSettings();

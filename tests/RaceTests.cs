@@ -524,6 +524,40 @@ public class RaceTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    [Fact]
+    public void EverySkillTheCardsDealIsCastByTheRunnerAndTheSpeedBoostAtTopSpeedShowsItsBanner()
+    {
+        OnShopAsReturningPlayer().OnButton_OfflinePractice();
+        Frames(() => ViewManager.IsViewVisible("Race") && Local != null && Local.IsRaceRunning, 30, "the race did not start");
+        Func<bool> free = () => !Local.IsLocked && !Local.IsDead && !SkillSystem.HasModifier(Local.gameObject, SkillConstants.MODIFIER_POISON_AURA)
+            && !SkillSystem.HasModifier(Local.gameObject, SkillConstants.MODIFIER_GHOST) && !SkillSystem.HasModifier(Local.gameObject, SkillConstants.MODIFIER_FREEZE);
+
+        // The speed boost (x1.5) cast by a runner whom it takes past the top speed, in a race after another.
+        var banner = View<RaceView>().transform.Find("NotificationTopSpeed").gameObject;
+        Frames(() => free() && Local.SpeedMultiplier == 1 && Local.Physics.Velocity.x * 1.5f >= Globals.GLOBAL_TOP_SPEED, 10, "never fast enough");
+        Local.Weapon.UseWeaponOfType("skill_speed_boost");
+        Assert.True(banner.activeSelf);
+        Assert.Equal(L.T("notification_top_speed"), banner.GetComponent<TMPro.TextMeshProUGUI>().text);
+
+        // Then every skill that a card deals, each once the runner is free to use it.
+        var cast = new List<string>();
+        var observer = new Observer();
+        observer.On<SkillEvent>(SkillEvent.ON_LOCAL_PLAYER_USE_SKILL, e => cast.Add(e.skill));
+        var skills = SkillCards.Cards.Select(c => c.SkillID).Distinct().ToList();
+        foreach (var skill in skills)
+        {
+            Frames(free, 20, "the runner is never free for " + skill);
+            Local.Weapon.UseWeaponOfType(skill);
+            Harness.Frames(20);
+        }
+        observer.UnsubscribeAll();
+        Assert.Equal(skills, cast);
+
+        View<RaceView>().GetButton("Button_Close").onClick.Invoke();
+        BackOnShop();
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     // ---- the rules the race rests on ----
 
     [Fact]
