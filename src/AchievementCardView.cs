@@ -37,7 +37,9 @@ public class AchievementCardView : View
         SetLabel("Text_Completed", string.Empty);
 
         GetLabel("Text_Completed").gameObject.SetActive(false);
+        GetLabel("Text_RewardLabel").gameObject.SetActive(true);
         SetLabel("Text_RewardLabel", "reward".T());
+        GetButton("Button_Claim").gameObject.SetActive(true);
         SetLabel("Claim_Label", "claim".T());
 
         m_progress.fillAmount = 0;
