@@ -168,8 +168,13 @@ public class Ads
     /// </summary>
     public static bool ApplyFilters()
     {
-        // With ads disabled or no active vendor, nothing is filtered and this returns false.
-        if (!Enabled || ActiveVendor == null)
+        // With ads disabled this returns true. With no active vendor, nothing is filtered and this returns false.
+        if (!Enabled)
+        {
+            return true;
+        }
+
+        if (ActiveVendor == null)
         {
             return false;
         }
