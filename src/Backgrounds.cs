@@ -82,7 +82,8 @@ public class Backgrounds : ScriptableObject
                 // Resources.Load takes paths without an extension. Replace removes every
                 // occurrence of the extension text, not only the one at the end.
                 string ext = Path.GetExtension(spritePath);
-                spritePath = spritePath.Replace(ext, string.Empty);
+                if (!string.IsNullOrEmpty(ext))
+                    spritePath = spritePath.Replace(ext, string.Empty);
 
                 Sprite sprite = Resources.Load<Sprite>(spritePath);
 
