@@ -90,26 +90,27 @@ public class CharacterFX : CharacterBehaviour
 				continue;
 			}
 
-			// A cached tweener restarts toward the colour from its first call. A different color
-			// argument is then ignored.
+			// A cached tweener is retargeted to this call's colour and duration, then restarted
+			// from the current colour.
 			if (tweenersColor[i] == null)
 				tweenersColor[i] = parts[i].DOColor(color, duration).SetAutoKill(false).SetId("CharacterFX");
 			else
-				tweenersColor[i].Restart(true);
+				tweenersColor[i].ChangeEndValue(color, duration, true).Restart(true);
 		}
 	}
 
 	void OnDestroy()
 	{
-		// This kills every tween with the "CharacterFX" id, including those of other characters
-		// sharing that id. Kill(true) completes them first.
+		// This kills the tweens with the "CharacterFX" id that target this character's parts.
+		// Kill(true) completes them first.
 		List<Tween> tweens = DOTween.TweensById("CharacterFX");
 
 		if (tweens != null)
 		{
 			for (int i = 0; i < tweens.Count; i++)
 			{
-				tweens[i].Kill(true);
+				if (parts != null && System.Array.IndexOf(parts, tweens[i].target) >= 0)
+					tweens[i].Kill(true);
 			}
 		}
 	}

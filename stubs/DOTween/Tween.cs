@@ -12,7 +12,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public object id;
-        internal object target;
+        public object target;
         internal float delay, duration, position;
         internal int loops = 1;
         internal LoopType loopType;
