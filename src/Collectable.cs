@@ -56,12 +56,18 @@ public class Collectable : MonoBehaviour
 		collectable.transform.rotation = transform.rotation;
 		collectable.transform.position = transform.position;
 		collectable.SetActive(true);
-		// Parenting last means Clear later removes this visual with the other children.
+		// Parenting last keeps this visual under this object until Clear returns it to the pool.
 		collectable.transform.parent = transform;
 	}
 
 	public void Clear()
 	{
+		if (collectable != null)
+		{
+			collectable.transform.parent = null;
+			AssetPool.Recycle(collectable);
+			collectable = null;
+		}
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			// Destroy takes effect at frame end, so the child count is stable during the loop.
@@ -71,9 +77,13 @@ public class Collectable : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		// Destroying the object also destroys its child visual, and this hands that reference back
-		// to the pool.
-		AssetPool.Recycle(collectable);
+		// Detach the child visual so it survives this object, then hand it back to the pool.
+		if (collectable != null)
+		{
+			collectable.transform.parent = null;
+			AssetPool.Recycle(collectable);
+			collectable = null;
+		}
 	}
 
 	public void UpdateColliderSize()
