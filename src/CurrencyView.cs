@@ -96,6 +96,11 @@ public class CurrencyView : ModalView {
 		int currentCoinsBalance = int.Parse(coinsValue.text);
 		int currentDiamondsBalance = int.Parse(diamondsValue.text);
 
+		if (coinsTween != null)
+			coinsTween.Kill();
+		if (diamondsTween != null)
+			diamondsTween.Kill();
+
 		//Coin balance changed
 		if (newCoinsBalance != currentCoinsBalance) {
 			// Only increases count up; a drop, or any change with animate false, jumps straight to
