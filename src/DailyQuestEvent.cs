@@ -37,10 +37,10 @@ public class DailyQuestEvent : GameEvent
 
 
 	/// <summary>
-	/// This holds the same string as DAILY_QUEST_PLAY_RACE, so subscribers to either name get both
-	/// events.
+	/// This holds its own string, distinct from DAILY_QUEST_PLAY_RACE, so subscribers get only
+	/// quest-completed events.
 	/// </summary>
-	public static string DAILY_QUEST_COMPLETED = "DAILY_QUEST_PLAY_RACE";
+	public static string DAILY_QUEST_COMPLETED = "DAILY_QUEST_COMPLETED";
 
 	public static string COMPILE = "COMPILE";
 	public static string DEFINTIONS_COMPILED = "DEFINTIONS_COMPILED";
