@@ -16,19 +16,19 @@ namespace DashLegends {
 		}
 
 		/// <summary>
-		/// Stores the target's world position and this object's localPosition at attach time.
+		/// Stores the target's world position and this object's world position at attach time.
 		/// Update then applies only the target's movement since then.
 		/// </summary>
 		public void AttachTo (Transform target) {
 
 			attachTo = target;
 			attachPosition = target.transform.position;
-			localPosition = transform.localPosition;
+			localPosition = transform.position;
 		}
 
 		void Update () {
 			if (attachTo == null) return;
-			// localPosition is used as a world base. With local (1,0,0), a target moving from
+			// localPosition holds the world position at attach time. With base (1,0,0), a target moving from
 			// (5,0,0) to (7,0,0) places this object at (3,0,0).
 			transform.position = localPosition + (attachTo.transform.position - attachPosition);
 		}
