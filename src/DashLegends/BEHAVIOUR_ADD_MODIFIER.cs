@@ -42,10 +42,10 @@ namespace DashLegends
 
             for (int i = 0; i < addedModifiers.Count; i++)
             {
-                // Removal walks the count of added ids but passes the configured names by the same
-                // index.
-                SkillSystem.RemoveModifier(caster, modifiers[i]);
+                // Removal walks the added ids and passes each id by the same index.
+                SkillSystem.RemoveModifier(caster, addedModifiers[i]);
             }
+            addedModifiers.Clear();
         }
     }
 }
