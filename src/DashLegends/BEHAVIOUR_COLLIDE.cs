@@ -20,8 +20,8 @@ namespace DashLegends
 		public override void OnInit (DynValue data = null)
 		{
 			TargetTags     = SkillParser.ReadTags (data);
-			// Any AddAsTarget value that is not nil or NaN, including false, turns the flag on.
-			AddAsTarget = (data.Table.Get ("AddAsTarget").IsNilOrNan ()) ? false : true;
+			// An AddAsTarget value that is nil, NaN or false leaves the flag off.
+			AddAsTarget = (data.Table.Get ("AddAsTarget").IsNilOrNan ()) ? false : data.Table.Get ("AddAsTarget").CastToBool ();
 		}
 		
 		public override void OnCast ()
