@@ -152,9 +152,10 @@ namespace DashLegends
 		private void KillTarget (GameObject target)
 		{
 			// A zero vector means no position was given, so the target respawns where it died.
-			if(RespawnPosition == Vector3.zero)
+			Vector3 respawnPosition = RespawnPosition;
+			if(respawnPosition == Vector3.zero)
 			{
-				RespawnPosition = target.transform.position;
+				respawnPosition = target.transform.position;
 			}
 						
 			// Looks for a weapon-specific kill type, for example "DashLegends.BEHAVIOUR_FIRE_KILL"
@@ -172,7 +173,7 @@ namespace DashLegends
 				.Set<string>("Die", Die)
 				.Set<string>("Revive", Revive)
 				.Set<float>("RespawnTime", RespawnTime)
-				.Set<Vector3>("RespawnPosition", RespawnPosition)
+				.Set<Vector3>("RespawnPosition", respawnPosition)
 				.Set<GameObject>("killer", caster)
 				.Cast();
 		}
