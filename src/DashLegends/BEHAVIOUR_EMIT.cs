@@ -20,7 +20,7 @@ namespace DashLegends
 			else
 			{
 				Type = data.Table.Get ("Type").CastToString ();
-				Target = data.Table.Get ("Target") != null ? data.Table.Get ("Target").CastToString () : Target;
+				Target = !data.Table.Get ("Target").IsNil () ? data.Table.Get ("Target").CastToString () : Target;
 			}
 		}
 		
