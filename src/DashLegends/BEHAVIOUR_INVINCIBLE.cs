@@ -25,6 +25,7 @@ namespace DashLegends {
             // Checked before adding the modifier, so an already invincible caster keeps the first
             // timer and this cast ends without touching it.
             if (SkillSystem.HasModifier(caster, SkillConstants.MODIFIER_INVINCIBLE) || casterCharacter == null) {
+                IsExpired = true;
                 LateDeactivate();
                 return;
             }
