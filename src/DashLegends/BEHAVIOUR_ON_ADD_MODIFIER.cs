@@ -48,12 +48,13 @@ namespace DashLegends {
                             return;
                         }
 
+                        var matched = new List<GameObject> { target };
                         for (int i = 0; i < Call.Count; i++) {
                             SkillBehaviour.Create(Call[i])
                                 .Caster(caster)
                                 .NetworkStatus(IsLocal)
                                 .Set<bool>("LocalOnly", LocalOnly)
-                                .SetTargets(targets).Cast();
+                                .SetTargets(matched).Cast();
                         }
                     });
                 })
