@@ -24,8 +24,7 @@ namespace DashLegends
 					if (NetworkManager.raceType == RaceType.NONE)
 						return;
 					
-					// newWeapons sets both the saved parameter index and the progress for this
-					// race.
+					// newWeapons sets the progress for this race.
 					newWeapons = 0;
 				}
 			);
@@ -41,14 +40,13 @@ namespace DashLegends
 					if (!weapons.Contains(e.weapon))
 					{
 						weapons.Add(e.weapon);
-						// Saved slots are numbered from newWeapons, which starts at zero every
-						// race, so they begin again at "weapon0" each race.
-						quest.SaveParam<string>("weapon" + newWeapons, e.weapon);
+						// Saved slots are numbered by the weapon's position in the full list,
+						// so earlier slots are kept.
+						quest.SaveParam<string>("weapon" + (weapons.Count - 1), e.weapon);
 
 						newWeapons++;
-						// numSavedWeapons is set to the number of new weapons in this race, not to
-						// the total count.
-						quest.SaveParam<int>("numSavedWeapons", newWeapons);
+						// numSavedWeapons is set to the total count of recorded weapons.
+						quest.SaveParam<int>("numSavedWeapons", weapons.Count);
 					}
 				}
 			);
