@@ -35,6 +35,7 @@ namespace DashLegends
                     return;
                 }
 				quest.AddProgress(survived);
+				survived = 0;
 			});
 		}
 	}
