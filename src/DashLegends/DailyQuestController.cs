@@ -302,6 +302,10 @@ namespace DashLegends
 
 		public static void SaveProgress()
 		{
+			// Progress is stored per user, so nothing is stored while no user is logged in.
+			if (User.Current == null)
+				return;
+
 			//save exisitng quest ids and types
 			string aQuestsStr = string.Empty;
 			for (int i = 0; i < DailyQuestController.activeQuests.Count; i++)
@@ -312,7 +316,6 @@ namespace DashLegends
 				aQuestsStr += q.type.ToString() + '|' + q.id + '@';
 			}
 
-			// Needs User.Current to be set.
 			PlayerPrefs.SetString(User.Current.id + "_activeQuests", aQuestsStr);
 
 			//save used quest ids so far
