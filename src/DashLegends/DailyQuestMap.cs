@@ -85,7 +85,7 @@ namespace DashLegends
 			for (int i = 0; i < quests.Count; i++)
 			{
 				DailyQuest q = quests[i];
-				if (q.questEvent != questEvent && !q.active)
+				if (q.questEvent != questEvent || !q.active)
 					continue;
 
 				return quests[i];
@@ -97,11 +97,11 @@ namespace DashLegends
 		public static DailyQuest FindQuest(string questEvent)
 		{
 			DailyQuest quest = FindQuest(questEvent, DailyQuestType.EASY);
-			if (quest != null)
+			if (quest != null && quest != DailyQuest.EMPTY_QUEST)
 				return quest;
 
 			quest = FindQuest(questEvent, DailyQuestType.MEDIUM);
-			if (quest != null)
+			if (quest != null && quest != DailyQuest.EMPTY_QUEST)
 				return quest;
 
 			quest = FindQuest(questEvent, DailyQuestType.HARD);
