@@ -778,7 +778,8 @@ namespace DashLegends
 		public void SetTrigger(DailyQuestTrigger trigger)
 		{
 			this.trigger = trigger;
-			trigger.quest = this;
+			if (trigger != null)
+				trigger.quest = this;
 		}
 
 		public DailyQuest Activate()

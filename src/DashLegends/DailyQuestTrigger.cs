@@ -16,7 +16,10 @@ namespace DashLegends
 			Type type = Type.GetType("DashLegends." + questEvent);
 
 			if (type == null)
+			{
 				UnityEngine.Debug.Log("Missing quest trigger: " + questEvent);
+				return null;
+			}
 			
 			return Activator.CreateInstance(type) as DailyQuestTrigger;
 		}
