@@ -40,6 +40,7 @@ namespace DashLegends
 		/// </summary>
 		private bool skipAuthenticationResponse = false;
 		private bool passedAuthentication = false;
+		private int loginAttempt = 0;
 
 		public override void Login (Action OnSuccess, Action<ErrorCode> OnError)
 		{
@@ -66,7 +67,11 @@ namespace DashLegends
 			
 			// If authentication has not answered within 10 seconds, Fallback reports an error to
 			// the caller.
-			Timer.Wait (10f).Tag ("GameCenterFallback").OnComplete (Fallback).Start ();
+			int attempt = ++loginAttempt;
+			Timer.Wait (10f).Tag ("GameCenterFallback").OnComplete (() => {
+				if (attempt == loginAttempt)
+					Fallback ();
+			}).Start ();
 			
 			Social.localUser.Authenticate (OnUserAuthenicated);
 		}
