@@ -64,6 +64,7 @@ namespace DashLegends
 
                 NotificationMessage text = notificaiton.GetComponent<NotificationMessage>();
                 L.SetText(text.message, message);
+                text.group.DOKill();
                 // The toast stays fully visible for 2 seconds and then fades over fadeTime.
                 // Example: with the default of 4 it is removed after 6 seconds.
                 text.group.DOFade(0f, fadeTime).SetDelay(2f).OnComplete(() =>
