@@ -70,7 +70,7 @@ namespace DashLegends
                 Set<List<SkillBehaviourDefinition>>("OnDeactivateDefinitions", SkillParser.ReadBehaviours(data.Table.Get("OnDeactivate")));
                 Set<List<SkillBehaviourDefinition>>("OnChanceFail", SkillParser.ReadBehaviours(data.Table.Get("OnChanceFail")));
                 Set<List<SkillBehaviourDefinition>>("OnDeactivateDefinitions", SkillParser.ReadBehaviours(data.Table.Get("OnDeactivate")));
-                Set<List<SkillBehaviourDefinition>>("OnChance", SkillParser.ReadBehaviours(data.Table.Get("OnChance")));
+                Set<List<SkillBehaviourDefinition>>("OnCancel", SkillParser.ReadBehaviours(data.Table.Get("OnCancel")));
                 Set<List<string>>("OnCancelCondition", SkillParser.ReadTags(data.Table.Get("CancelCondition")));
             }
 
