@@ -176,11 +176,14 @@ namespace DashLegends
 				return;
 			}
 
-			account.LinkToService (service);
+			if (service != null)
+				account.LinkToService (service);
 
 			SocialHub.Init (service, (success) => {
-				// Mirrors the result onto Current, which Init has set to this service.
-				Current.IsLoggedIn = success;
+				// Mirrors the result onto Current, which Init has set to this service when one is given.
+				if (service != null) {
+					service.IsLoggedIn = success;
+				}
 				OnSocialServiceLoggedIn.Invoke (success);
 			});
 		}
