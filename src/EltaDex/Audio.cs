@@ -158,9 +158,9 @@ namespace EltaDex
 		public static void FadeInGroup(string id, float time)
 		{
 			float currentVolume = 0;
-			// The current value is read first so the fade can rise from 0 back to that level.
+			// The current value is read first so the fade can rise from silence back to that level.
 			mixer.GetFloat(id + "Volume", out currentVolume);
-			mixer.SetFloat(id+"Volume", 0);
+			mixer.SetFloat(id+"Volume", -80f);
 			mixer.DOSetFloat(id + "Volume", currentVolume, time);
 		}
 
@@ -168,7 +168,7 @@ namespace EltaDex
 		{
 			// This tweens the exposed mixer parameter named id + "Volume", so each group must
 			// expose one under that name.
-			mixer.DOSetFloat(id + "Volume", 0, time);
+			mixer.DOSetFloat(id + "Volume", -80f, time);
 		}
 	}
 }
