@@ -128,10 +128,13 @@ namespace EltaDex.FX
         public bool       IsRecycled;
 
         public List<ParticleFX> findQueryResult;
+        List<int>               findQueryUses;
+        int                     useCount;
 
         public static IParticleFX Create(string id)
         {
             var particleFX = TypePool.Get<ParticleFX>();
+            particleFX.useCount++;
             particleFX.prefab        = AssetPool.Get(id);
             particleFX.id            = id;
             // Each created effect gets a new increasing id; the counter is never reset, so ids are
@@ -152,6 +155,7 @@ namespace EltaDex.FX
             // Clearing the query list keeps a reused instance from acting on effects from an
             // earlier Find.
             findQueryResult= null;
+            findQueryUses  = null;
             IsRecycled     = false;
         }
 
@@ -177,7 +181,7 @@ namespace EltaDex.FX
 
         public IParticleFX Rotation(Transform target)
         {
-            if (target == null)
+            if (target == null || prefab == null)
                 return this;
 
             prefab.transform.rotation = target.rotation;
@@ -239,9 +243,10 @@ namespace EltaDex.FX
 
         public static void CompleteAll()
         {
-            for (int i = 0; i < particleDB.Count; i++)
+            var items = particleDB.ToArray();
+            for (int i = 0; i < items.Length; i++)
             {
-                Timer.CompleteByOwner(particleDB[i]);
+                Timer.CompleteByOwner(items[i]);
             }
         }
 
@@ -276,8 +281,9 @@ namespace EltaDex.FX
             if (result.Count > 0)
             {
                 // The first match carries the full result list, so Recycle or RecycleSmooth on it
-                // also applies to every other match.
+                // also applies to every other match that has not been reused since.
                 result[0].findQueryResult = result;
+                result[0].findQueryUses   = result.ConvertAll(r => r.useCount);
                 return result[0];
             }
 
@@ -375,7 +381,7 @@ namespace EltaDex.FX
                 return;
             for (int i = 0; i < findQueryResult.Count; i++)
             {
-                if(findQueryResult[i] == this)
+                if(findQueryResult[i] == this || findQueryResult[i].useCount != findQueryUses[i])
                     continue;
                 // Calls the named public method on each other match by reflection, which is why
                 // the action strings must match method names exactly.
