@@ -16,16 +16,16 @@ namespace EltaDex.Pool
 
 		public static void RecycleChildren (this GameObject item) {
             Transform target = item.transform;
-			// Recycling keeps children attached when the pool container is inactive, and
-			// childCount is reread on each pass. Reparenting a child away shifts the later ones
-			// down, so some children may be skipped.
-			for (int i = 0; i < target.childCount; i++) {
+			// Recycling keeps children attached when the pool container is inactive. Iterating
+			// from the last child down means reparenting a child away does not shift the ones
+			// still to visit.
+			for (int i = target.childCount - 1; i >= 0; i--) {
 				AssetPool.Recycle(target.GetChild(i).gameObject);
             }
         }
 
 		public static void RecycleChildren (this RectTransform item) {
-			for (int i = 0; i < item.childCount; i++) {
+			for (int i = item.childCount - 1; i >= 0; i--) {
 				AssetPool.Recycle(item.GetChild(i).gameObject);
             }
         }
