@@ -102,6 +102,9 @@ namespace EltaDex.Pool
 
 			GameObject item;
 
+			while (pool.Count > 0 && pool.Peek() == null)
+				pool.Pop();
+
 			if (pool.Count > 0)
 			{
 				item = pool.Pop();
