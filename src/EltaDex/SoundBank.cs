@@ -108,7 +108,7 @@ namespace EltaDex
 		}
 		public static void PlaceInMixerGroup(AudioSource source)
 		{
-			var group = GetContainerByMixerGroup(source.outputAudioMixerGroup.name);
+			var group = GetContainerByMixerGroup(source.outputAudioMixerGroup == null ? null : source.outputAudioMixerGroup.name);
 			source.transform.SetParent(group.transform);
 		}
 		public static ISoundBank Create(SoundID id)
@@ -340,7 +340,7 @@ namespace EltaDex
 		public void Stop()
 		{
 			// Stopping twice returns early so the playing count is decremented once per play.
-			if (m_IsPlaying == false)
+			if (m_IsPlaying == false && (audioSource == null || audioSource.isPlaying == false))
 				return;
 			
 			if (this == EMPTY_SOUND_BANK)
