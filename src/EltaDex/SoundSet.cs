@@ -119,7 +119,7 @@ namespace EltaDex
 		public static void Reload(string id)
 		{
 			var model = Resources.Load<SoundSetModel>(Globals.PATH_SOUND_SETS + id);	
-			if(model != null && !SupportedModels.Contains(model))
+			if(model != null && !GetSupported().Contains(model))
 				SupportedModels.Add(model);
 		}
 		
@@ -163,7 +163,7 @@ namespace EltaDex
 				
 			
 			if(SupportedModels == null)
-				SupportedModels = new List<SoundSetModel>();
+				GetSupported();
 			
 			// Loaded sets are cached, so repeated loads return the same asset.
 			var m = SupportedModels.Find(item => item.id == id);
