@@ -137,7 +137,9 @@ namespace EltaDex.Utils
                 for (int j = 0; j < Callbacks.Count; j++)
                 {
                     T ev = e as T;
-                    (Callbacks[j] as Callback<T>)(ev);
+                    Callback<T> cb = Callbacks[j] as Callback<T>;
+                    if (cb == null) continue;
+                    cb(ev);
                 }
             }
 		}
