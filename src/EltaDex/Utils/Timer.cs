@@ -112,9 +112,9 @@ namespace EltaDex.Utils
             if (StepAction != null)
             {
 
-                // The stored argument decides the call form: no argument calls the Action
-                // directly, otherwise DynamicInvoke passes it.
-                if (StepArg == null)
+                // The delegate type decides the call form: a parameterless Action is called
+                // directly, otherwise DynamicInvoke passes the stored argument.
+                if (StepAction is System.Action)
                 {
                     (StepAction as System.Action)();
                 }             
@@ -142,7 +142,7 @@ namespace EltaDex.Utils
 
             if (CompleteAction == null) return;
 
-            if (CompleteArgs == null)
+            if (CompleteAction is System.Action)
             {
                 (CompleteAction as System.Action)();
             }           
