@@ -32,6 +32,10 @@ public class FocusControl : MonoBehaviour
             MonoProxy.Create(ref instance);
         }
 
+        if (focusedRect != null)
+            GameEvent.UnsubscribeAll(focusedRect);
+        RemoveFocus();
+
         focusedRect = control.GetComponent<RectTransform>();
         // The index is saved so RemoveFocus can put the control back in its place in the draw
         // order.
