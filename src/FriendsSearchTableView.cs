@@ -86,6 +86,7 @@ public class FriendsSearchTableView : TableView
             Updated<FriendsSearchTableView>();
         }, (errorCode) =>
         {
+            Updated<FriendsSearchTableView>();
         });
     }
 
