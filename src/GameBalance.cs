@@ -246,7 +246,7 @@ public class GameBalance
 
     /// <summary>
     /// Returns the last league whose points threshold is at or below league_points; if every
-    /// threshold is at or below it, this gives 0, not the top league.
+    /// threshold is at or below it, this gives the top league.
     /// </summary>
     static public int GetLeagueIdFromPoints(int league_points)
     {
@@ -259,7 +259,7 @@ public class GameBalance
                     return (i - 1);
                 }
             }
-            return 0;
+            return data.leagueDefinitions.Count - 1;
         }
         return 0;
     }
