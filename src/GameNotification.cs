@@ -68,6 +68,7 @@ public class GameNotification
         // away instead of waiting for its fade to finish.
         if (currentView != null)
         {
+            currentView.GetComponent<TextMeshProUGUI>().DOKill();
             Hide(currentView);
         }
     
