@@ -139,12 +139,11 @@ public class Gear
     public static List<GearItem> GetRandomGear(GearDropChance drop)
     {
         List<GearItem> res = new List<GearItem>();
-        // CalculateRarity runs once per item here; if it is random, items in the same call could
-        // be matched against different rarities.
-        List<GearItem> taggedByRarety = map.FindAll(item => item.rarety == drop.CalculateRarity());
-        // FindAll never returns null, so an empty rarity pool goes on to the weighted pick with an
-        // empty list.
-        if (taggedByRarety == null) return res;
+        // CalculateRarity runs once per call, so every item is matched against the same rarity.
+        var rarity = drop.CalculateRarity();
+        List<GearItem> taggedByRarety = map.FindAll(item => item.rarety == rarity);
+        // An empty rarity pool returns an empty result.
+        if (taggedByRarety.Count == 0) return res;
         List<float> weights = new List<float>();
         taggedByRarety.ForEach(item => weights.Add(item.dropWeight));
         // Draws are independent and can repeat, so the same item can appear several times in the
