@@ -109,7 +109,7 @@ public class GearPack : SingleUseVG {
 
 	private static List<GearDropChance> ReadGearDropList(DynValue luaTable) {
 		if (luaTable.IsNil()) {
-			return null;
+			return new List<GearDropChance>();
 		}
 
 		List<GearDropChance> dropList = new List<GearDropChance>();
