@@ -113,7 +113,7 @@ public class HTTP
                 error = (ErrorCode)Convert.ToInt32(json["error"].ToString());
             }
         }
-        catch (FormatException e)
+        catch (Exception e)
         {
             Debug.Log(e.Message);
             error = ErrorCode.SERVER_ERROR;
@@ -272,7 +272,7 @@ public class HTTP
 
             // A response with no headers is treated as a connection failure, even when its status
             // code is a success.
-            if (response == null || (response.IsSuccess == false) ||
+            if (response == null || (response.IsSuccess == false && response.StatusCode != 401) ||
                (response.Headers == null || response.Headers.Count == 0))
             {
                 ErrorEvent.Emit("RETRY_ON_CONNECTION_ERROR", null, ErrorCode.SERVER_ERROR, ErrorCode.SERVER_ERROR.Message(),
@@ -400,9 +400,9 @@ public class HTTP
         ErrorCode code = ErrorCode.SUCCESS;
 
         string message = response.Message;
-        if (!string.IsNullOrEmpty(message))
+        if (response.StatusCode == 401 || !string.IsNullOrEmpty(message))
         {
-            string msg = message.ToLower();
+            string msg = (message ?? string.Empty).ToLower();
 
             if (response.StatusCode == 401 || msg.Contains("401") || msg.Contains("unauthorized"))
             {
