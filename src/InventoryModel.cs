@@ -46,7 +46,7 @@ public class InventoryModel : ScriptableObject
     {
         if (SupportedModels == null)
         {
-            SupportedModels = new List<InventoryModel>();
+            GetSupported();
         }
 
         var model = SupportedModels.Find((item) =>
