@@ -182,13 +182,15 @@ public class LobbyPlayerView : MonoBehaviour, IGameEvent
                 continue;
 
             var value = entry.Value as string;
-            if (value == null || !value.Contains("_"))
+            if (value == null || !key.Contains("_"))
                 continue;
 
-            // Keys look like "<viewID>_cards"; only keys whose value holds "_" are parsed, and a
-            // key without an integer first part throws.
+            // Keys look like "<viewID>_cards"; only keys holding "_" with an integer first part
+            // are parsed.
             var keys = key.Split('_');
-            var viewID = int.Parse(keys[0]);
+            int viewID;
+            if (!int.TryParse(keys[0], out viewID))
+                continue;
             var skillType = keys[1];
 
             if (skillType != "cards")
