@@ -134,7 +134,7 @@ public class LobbyView : BaseView, IGameEvent
         {
             shouldSkipDisconnectMessage = false;
             NetworkManager.Get().Connect();    
-        }).Start();
+        }).Owner(this).Start();
     }
 
     public override void OnHide()
