@@ -35,12 +35,12 @@ public class NetworkTriggeredBehaviour : MonoBehaviour, IGameEvent
 
 	private void Update()
 	{
-		// Starts when the synced start time is at or beyond current network time; the default -1
+		// Starts when current network time reaches the synced start time; the default -1
 		// never qualifies.
-		if (!m_isRunning && this.m_startTime >= PhotonNetwork.time)
+		if (!m_isRunning && this.m_startTime >= 0.0 && PhotonNetwork.time >= this.m_startTime)
 		{
-			// With this condition the difference is zero or negative, so subclasses' elapsed time
-			// starts behind local time.
+			// With this condition the difference is zero or positive, so subclasses' elapsed time
+			// includes any time already passed since the shared start.
 			this.networkStartTimeDiff = (float)(PhotonNetwork.time - this.m_startTime);
 			this.startLocalTime = Time.time;
 			this.m_isRunning = true;
