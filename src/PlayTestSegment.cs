@@ -416,9 +416,12 @@ public class PlayTestSegment : MonoBehaviour, IGameEvent
 
       RaceWorld.AddPlayer(player, e.IsBot);
 
-      for (int i=0; i<this.startSkills.Count; i++)
-        SkillSystem.Cast(this.startSkills[i], this.currentTestPlayer.gameObject);
-      SkillSystem.Cast("skill_" + this.CharacterID, this.currentTestPlayer.gameObject);
+      if (player.gameObject.name != "Bot")
+      {
+        for (int i=0; i<this.startSkills.Count; i++)
+          SkillSystem.Cast(this.startSkills[i], this.currentTestPlayer.gameObject);
+        SkillSystem.Cast("skill_" + this.CharacterID, this.currentTestPlayer.gameObject);
+      }
 
       RaceEvent.Emit("RACE_READY");
     }
