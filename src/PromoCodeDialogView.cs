@@ -75,7 +75,7 @@ public class PromoCodeDialogView : ModalView, IGameEvent {
 
     void ProcessReward(string result) {
         JsonData data_result = JsonMapper.ToObject<JsonData>(result);
-        JsonData data = data_result["result"];
+        JsonData data = (data_result != null && data_result.IsObject && ((IDictionary)data_result).Contains("result")) ? data_result["result"] : null;
 
         // Only an array under "result" counts as success; each entry needs "resource" and an
         // integer "value", or int.Parse throws.
@@ -102,8 +102,8 @@ public class PromoCodeDialogView : ModalView, IGameEvent {
             Analytics.SendActionEvent("PromoCode_Success");
         } else {
             Analytics.SendActionEvent("PromoCode_Error");
-            // Reached also when "result" is missing, where data is null and ToString throws.
-            SetLabel("Text_ErrorMessage", data.ToString());
+            // Reached also when "result" is missing, where data is null and the raw body is shown.
+            SetLabel("Text_ErrorMessage", data != null ? data.ToString() : result);
         }
     }
 
