@@ -70,7 +70,11 @@ public class PromoCodeRewardsView : ModalView {
 		List<RewardGift> rewards = (data as Hashtable)["rewards"] as List<RewardGift>;
 
 		for(int i = 0; i < rewards.Count; i++) {
-			AddReward(rewards[i]);
+			try {
+				AddReward(rewards[i]);
+			} catch (Exception e) {
+				Debug.LogException(e);
+			}
 		}
 	}
 
@@ -79,6 +83,10 @@ public class PromoCodeRewardsView : ModalView {
 		// match in both places.
 		string rewardID = reward.ItemID.ToLower();
 		string rewardAmount = reward.Amount.ToString();
+
+		// Granted before the display is built, so a pool or prefab failure on one reward
+		// does not stop the grant of it or of later rewards.
+		Store.Give(rewardID, int.Parse(rewardAmount));
 
 		string gameObjectName = "ProgressReward_" + rewardID;
 
@@ -95,10 +103,6 @@ public class PromoCodeRewardsView : ModalView {
 
 		rewardCanvasGroup.DOFade (1f, 0.5f);
 		rewardElement.transform.DOScale (new Vector3 (1, 1, 1), 0.5f);
-
-        // Granting happens inside the display loop, so a pool or prefab failure on one reward
-        // stops the grant of it and of all later rewards.
-        Store.Give(rewardID, int.Parse(rewardAmount));
 	}
 
 	public override void OnClickAnywhere ()
