@@ -36,7 +36,7 @@ public class Scarabs : MonoBehaviour, IGameEvent
     {
         // Same start rule as NetworkTriggeredBehaviour; afterwards the cycle runs on local timers
         // only.
-        if(!this.m_isRunning && this.m_startTime >= PhotonNetwork.time)
+        if(!this.m_isRunning && this.m_startTime >= 0.0 && PhotonNetwork.time >= this.m_startTime)
         {
 			this.m_isRunning = true;
 			this.Appear();
