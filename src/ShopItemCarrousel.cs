@@ -129,7 +129,7 @@ public class ShopItemCarrousel : MonoBehaviour, IBeginDragHandler, IEndDragHandl
             button.onClick.AddListener(() =>
             {
                 // Tapping the already selected element does nothing.
-                if (lastSelectedIdx == idx)
+                if (lastSelected == elements[idx])
                 {
                     return;
                 }
