@@ -24,6 +24,7 @@ public class SmallCardView : MonoBehaviour
     bool showOnFront = false;
 
     bool isTurnedFront = true;
+    bool isFlipping = false;
 
     public System.Action overwriteClickAction;
 
@@ -49,11 +50,12 @@ public class SmallCardView : MonoBehaviour
 
     public void ShowFrontAnimated()
     {
-        // Already showing its front, so there is nothing to flip and no flip event is sent.
-        if(isTurnedFront)
+        // Already showing its front or mid-flip, so there is nothing to flip and no flip event is sent.
+        if(isTurnedFront || isFlipping)
         {
             return;
         }
+        isFlipping = true;
         
         // Flip: scale up, turn 90 degrees to edge-on, swap to the front face at that point, turn
         // back to the starting angle, then scale down; each step takes 0.2 s.
@@ -70,6 +72,7 @@ public class SmallCardView : MonoBehaviour
         seq.Append(transform.DORotate(frontRot, 0.2f).OnComplete(() => { ShowFront(); }));
         seq.Append(transform.DORotate(rot, 0.2f));
         seq.Append(transform.DOScale(new Vector3(1f,1f,1f), 0.2f));
+        seq.OnKill(() => { isFlipping = false; });
 
         seq.Play();
 

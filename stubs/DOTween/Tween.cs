@@ -19,7 +19,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool active = true, playing = true, backwards, started, completed, autoKill = true;
         internal Sequence parent;
-        internal TweenCallback onStart, onUpdate, onComplete;
+        internal TweenCallback onStart, onUpdate, onComplete, onKill;
 
         internal Tween() { TweenManager.Add(this); }
 
@@ -83,6 +83,7 @@ namespace DG.Tweening
             if (complete) { Complete(); if (!active) return; }
             active = playing = false;
             TweenManager.Remove(this);
+            if (onKill != null) onKill();
         }
 
         /// <summary>Jumps to the end, raising OnComplete; a tween looping for ever is left alone.</summary>
@@ -234,6 +235,7 @@ namespace DG.Tweening
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
 
         /// <summary>Resumes a paused or stopped tween in the direction it was going.</summary>
         public static T Play<T>(this T t) where T : Tween
