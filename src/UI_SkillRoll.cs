@@ -138,6 +138,8 @@ public class UI_SkillRoll : View, IGameEvent
 		// Free draws are spent first, and the count never drops below zero.
 		if (numRolls[idx] > 0)
 			numRolls[idx]--;
+		else
+			Store.Buy("cards_roll");
 	}
 
 	public void ShowSkill(int idx, SkillCard card)
