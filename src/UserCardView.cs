@@ -138,8 +138,8 @@ public class UserCardView : ModalView, IGameEvent {
 	{
 		JsonData jsonData = JsonMapper.ToObject<JsonData> ( userData );
 
-		// Without a "fake" key the flag from the last card shown is kept.
-		isFake = jsonData.Keys.Contains ("fake") ? jsonData ["fake"].GetBoolean () : isFake;
+		// Without a "fake" key the user is treated as real.
+		isFake = jsonData.Keys.Contains ("fake") ? jsonData ["fake"].GetBoolean () : false;
 
 		User user = User.Create (userData);
 
