@@ -131,11 +131,17 @@ public class ViewManager : MonoBehaviour, IGameEvent
             Timer.Wait(0.1f).OnComplete(() =>
                 {
                     _Show(viewName, data);
+                    if (onComplete != null)
+                        onComplete();
                     LoadingScreen.Hide(); 
                 }).Owner("ViewManager").Start();
         }
         else
+        {
             _Show(viewName, data);
+            if (onComplete != null)
+                onComplete();
+        }
     }
 
     public static void _Show(string viewName, object data = null)
