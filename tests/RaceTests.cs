@@ -144,6 +144,10 @@ public class RaceTests
         roll.GetButton("Button_BuyCards").onClick.Invoke();
         Assert.Equal(owned + 3, UserCards.CardsInventory.Values.Sum());
         roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+        // The slot's free draw is spent, so drawing there again is the paid roll, which takes its price.
+        int coins = Store.GetItemBalance("coins");
+        roll.GetComponentsInChildren<SmallCardView>()[0].button.onClick.Invoke();
+        Assert.Equal(coins - (int)Store.GetItemByID<PurchasableItem>("cards_roll").Price, Store.GetItemBalance("coins"));
         var card = Local.Weapon.CardsInRace[0];
         Assert.NotNull(card);
         int copies = UserCards.GetCount(card.CardID);

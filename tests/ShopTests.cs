@@ -210,7 +210,7 @@ public class ShopTests
         OnShop();
         Store.SetItemBalance("pet_wolf", 1);
         Store.SetItemBalance("pet_tiger", 0);
-        Store.SetItemBalance("coins", 1234);
+        Store.SetItemBalance("coins", 1134);
         ViewManager.TransitionTo("Characters");
         Harness.Until(() => ViewManager.IsViewVisible("Characters"), failure: "no Characters screen");
         Harness.Frames(2);
@@ -221,11 +221,15 @@ public class ShopTests
         Tap(pets, "pet_wolf");
         Assert.Equal("wolf", User.Current.pet_id);
 
-        // An unowned one is bought with the coins its price names.
+        // An unowned one is bought with the coins its price names, while coins just given still count
+        // up on the screen's balance, which then shows what is left.
+        Store.Give("coins", 100);
         Tap(pets, "pet_tiger");
         Tap(screen, "Button_BuyPet");
         Assert.Equal(1, Balance("pet_tiger"));
         Assert.Equal(234, Balance("coins"));
+        Harness.Seconds(3);
+        Assert.Equal("234", Object.FindObjectOfType<CurrencyView>().coinsValue.text);
         Assert.Equal("tiger", User.Current.pet_id);
 
         // Closing the screen sends the choice.
