@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 /// <summary>The rules the added classes carry that the boot, the home screens and the race rest on.</summary>
 public class RulesTests
 {
-    // ---- UserPolicy (issue 4) ----
+    // ---- UserPolicy ----
 
     [Fact]
     public void FirstTimeAndLeaguesFollowTheRacesPlayed()
@@ -80,7 +80,7 @@ public class RulesTests
         }
     }
 
-    // ---- VersionManager (issue 4) ----
+    // ---- VersionManager ----
 
     [Fact]
     public void TheVersionCheckLetsLoginGoOnForTheSameVersionAndOffersANewerOne()
@@ -126,7 +126,7 @@ public class RulesTests
         }
     }
 
-    // ---- LuaMap (issue 4) ----
+    // ---- LuaMap ----
 
     [Fact]
     public void LuaDefinitionsCompileIntoTheSharedScriptAndReadBack()
@@ -146,7 +146,7 @@ public class RulesTests
         Assert.ThrowsAny<InterpreterException>(() => LuaMap.Compile("RulesTestDefinition{ id = "));
     }
 
-    // ---- CameraTrigger (issue 5) ----
+    // ---- CameraTrigger ----
 
     [Fact]
     public void CameraOptionsFollowTheTriggerPointsAsTheRacerRunsRight()
@@ -184,7 +184,7 @@ public class RulesTests
         }
     }
 
-    // ---- CharacterBot (issue 5) ----
+    // ---- CharacterBot ----
 
     [Fact]
     public void ARaceBotsGetDistinctNames()
@@ -232,7 +232,7 @@ public class RulesTests
         }
     }
 
-    // ---- CharacterCollision (issue 5) ----
+    // ---- CharacterCollision ----
 
     [Fact]
     public void ACharacterIsPutOnTheGroundBelowAndStaysGroundedRunningOnIt()
