@@ -39,7 +39,7 @@ namespace DashLegends {
                 // Only the client whose local player is the killer emits PERFORM_KILL.
                 if (RaceWorld.LocalPlayer == pvKiller) {
                     
-                    Character killerCharacter = pvVictim.CharacterController();
+                    Character killedCharacter = pvVictim.CharacterController();
 
                     PlayerEvent.Emit(
                         "PERFORM_KILL",
@@ -47,9 +47,9 @@ namespace DashLegends {
                         null,
                         string.Empty,
                         string.Empty,
-                        killerCharacter.Username,
+                        killedCharacter.Username,
                         character: RaceWorld.LocalCharacter,
-                        targetCharacter: killerCharacter
+                        targetCharacter: killedCharacter
                     );
                 }
             }
