@@ -62,12 +62,7 @@ public class Collectable : MonoBehaviour
 
 	public void Clear()
 	{
-		if (collectable != null)
-		{
-			collectable.transform.parent = null;
-			AssetPool.Recycle(collectable);
-			collectable = null;
-		}
+		RecycleVisual();
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			// Destroy takes effect at frame end, so the child count is stable during the loop.
@@ -77,7 +72,14 @@ public class Collectable : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		// Detach the child visual so it survives this object, then hand it back to the pool.
+		RecycleVisual();
+	}
+
+	/// <summary>
+	/// Detaches the child visual so it survives this object, then hands it back to the pool.
+	/// </summary>
+	private void RecycleVisual()
+	{
 		if (collectable != null)
 		{
 			collectable.transform.parent = null;

@@ -75,7 +75,7 @@ public class PromoCodeDialogView : ModalView, IGameEvent {
 
     void ProcessReward(string result) {
         JsonData data_result = JsonMapper.ToObject<JsonData>(result);
-        JsonData data = (data_result != null && data_result.IsObject && ((IDictionary)data_result).Contains("result")) ? data_result["result"] : null;
+        JsonData data = (data_result != null && data_result.IsObject && data_result.Keys.Contains("result")) ? data_result["result"] : null;
 
         // Only an array under "result" counts as success; each entry needs "resource" and an
         // integer "value", or int.Parse throws.

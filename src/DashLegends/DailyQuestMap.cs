@@ -97,11 +97,11 @@ namespace DashLegends
 		public static DailyQuest FindQuest(string questEvent)
 		{
 			DailyQuest quest = FindQuest(questEvent, DailyQuestType.EASY);
-			if (quest != null && quest != DailyQuest.EMPTY_QUEST)
+			if (!quest.IsEmpty())
 				return quest;
 
 			quest = FindQuest(questEvent, DailyQuestType.MEDIUM);
-			if (quest != null && quest != DailyQuest.EMPTY_QUEST)
+			if (!quest.IsEmpty())
 				return quest;
 
 			quest = FindQuest(questEvent, DailyQuestType.HARD);
