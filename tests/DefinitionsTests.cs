@@ -61,6 +61,13 @@ public class DefinitionsTests : IClassFixture<DefinitionLoaders>
         SkillSystem.DeactivateAllBehaviours(racer);
         Assert.False(SkillSystem.HasModifier(racer, SkillConstants.MODIFIER_GOLDEN_FLEECE));
         Object.Destroy(racer);
+
+        // A child attached after a sibling has ended gets a network id of its own.
+        var parent = SkillBehaviour.Create(typeof(BEHAVIOUR_SPEED)).SetLocal();
+        var ended = parent.Add(typeof(BEHAVIOUR_SPEED)).SetLocal();
+        var sibling = parent.Add(typeof(BEHAVIOUR_SPEED)).SetLocal();
+        parent.RemoveChild(ended);
+        Assert.NotEqual(sibling.networkID, parent.Add(typeof(BEHAVIOUR_SPEED)).SetLocal().networkID);
     }
 
     [Fact]

@@ -179,6 +179,21 @@ public class SocialTests
         Assert.True(Harness.Until(() => friends.GetComponentsInChildren<FriendItemView>().Select(f => f.usernameText.text)
                                        .Intersect(new[] { asker.Name, declined.Name }).SequenceEqual(new[] { asker.Name })));
         Assert.Equal("friendaccept", (string)asker.Call("GET", "/status")["requests"][0]["type"]);
+
+        // A request taken back before it is approved in the list: the approval fails and the row's buttons come back.
+        var withdrawn = new Player(game.Server);
+        withdrawn.Call("POST", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        Press(friends, "Button_Refresh");
+        FriendItemView row = null;
+        Assert.True(Harness.Until(() => (row = friends.GetComponentsInChildren<FriendItemView>().SingleOrDefault(f => f.usernameText.text == withdrawn.Name)) != null));
+        withdrawn.Call("DELETE", "/friends", new JsonObject { ["friendUserId"] = User.Current.id });
+        Press(row.approveButton);
+        Assert.False(row.approveButton.interactable);
+        Assert.True(Harness.Until(() => row.approveButton.interactable && row.deleteButton.interactable, 5));
+        Assert.Null(game.Server.State.FriendState(User.Current.id, withdrawn.Id));
+        Assert.True(Harness.Until(() => ViewManager.IsViewVisible("Request") && View<RequestView>().GetLabel("Text_Username").text == withdrawn.Name));
+        Press(View<RequestView>(), "Button_Decline");
+        Assert.True(Harness.Until(() => !ViewManager.IsViewVisible("Request")));
         Press(friends, "Button_Close");
         NoErrors();
     }

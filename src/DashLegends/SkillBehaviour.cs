@@ -29,6 +29,7 @@ namespace DashLegends
         public bool IsRemote = false, LocalOnly = false;
         public bool IsLocal = true;
         public List<SkillBehaviour> children = new List<SkillBehaviour>();
+        public int childrenAdded;
         public string networkID;
         public List<SkillBehaviourDefinition> OnCreateDefinitions;
         public List<SkillBehaviourDefinition> OnCastDefinitions;
@@ -477,11 +478,11 @@ namespace DashLegends
             // An id that is already set is kept. A remote behaviour with no parent id gets none
             // generated here.
             if (!string.IsNullOrEmpty(networkID)) return;
-            // A child's id is derived from the parent's id plus the current child count. For
-            // example, parent "12" with 3 children gives "123". The id therefore depends on the
-            // order in which children are attached.
+            // A child's id is derived from the parent's id plus the number of children ever
+            // attached to it. For example, parent "12" with its 3rd child gives "12.3". The id
+            // therefore depends on the order in which children are attached.
             if (parent != null && parent.networkID != null)
-                networkID = parent.networkID + parent.children.Count;
+                networkID = parent.networkID + "." + parent.childrenAdded;
             else if (IsLocal)
                 networkID = SkillNetwork.GenerateNetworkID();
         }
@@ -510,7 +511,10 @@ namespace DashLegends
         {
             behaviour.parent = this;
             if (!children.Contains(behaviour))
+            {
                 children.Add(behaviour);
+                childrenAdded++;
+            }
 
             return this;
         }

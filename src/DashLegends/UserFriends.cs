@@ -78,6 +78,7 @@ namespace DashLegends
                 if (OnComplete != null) OnComplete();
             }, (ErrorCode errorCode) =>
             {
+                if (OnError != null) OnError(errorCode);
             });
         }
 
@@ -142,6 +143,7 @@ namespace DashLegends
                 if (OnComplete != null) OnComplete();
             }, (ErrorCode errorCode) =>
             {
+                if (OnError != null) OnError();
             });
         }
 
